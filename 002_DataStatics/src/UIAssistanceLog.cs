@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+public class UIAssistanceLog : UIassistanceLogBase
+{
+    public const string NAME = "UIAssistanceLog";
+   
+}

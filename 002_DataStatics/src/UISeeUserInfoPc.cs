@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Networking;
+using com.airsaid.sqlitelibrary;
+
+/// <summary>
+/// PC profile panel, identical in behaviour to UISeeUserInfo apart from the UIManager key.
+/// </summary>
+public class UISeeUserInfoPc : UISeeUserInfoBase
+{
+    public const string NAME = "UISeeUserInfoPc";
+}

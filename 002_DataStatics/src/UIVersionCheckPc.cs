@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIVersionCheckPc : UIVersionCheckBase
+{
+    public const string NAME = "UIVersionCheckPc";
+}
