@@ -10,7 +10,7 @@ public class ARSupManager
 {
     private ARSupportState supportState = ARSupportState.Unknow;
 
-    private const string SUPPORT_LIST_SERVER_ADDR = "http://203.0.113.10/Content/File/AppFiles/support.txt";
+    private static readonly string SUPPORT_LIST_SERVER_ADDR = AppSettings.Get("arSupportListUrl", "http://203.0.113.10/Content/File/AppFiles/support.txt");
     private const string SUPPORT_LIST_LOCAL_PATH = "SupportList";
 
     private static ARSupManager mARSupManager;

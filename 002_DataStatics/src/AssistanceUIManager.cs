@@ -46,7 +46,7 @@ public class AssistanceUIManager : MonoBehaviour
     void Start()
     {
         Root = transform.transform.Find("Root");
-        if (SYLoadManager.Ins.RunPaltform == OperatePlatform.Oculus)
+        if (SYLoadManager.Ins.RunPaltform == Platform.STANDALONE)
         {
             StartCoroutine(InitCanvasSize());
             // Makes the first scroll event load a page even when the view is not at the bottom.

@@ -151,7 +151,7 @@ public class CamView : MonoBehaviour
     private void SetRawImgTex()
     {
         //将相机画面显示到图片上
-        if (UserLoad.Ins.RunPaltform != RunPaltform.extend)
+        if (UserLoad.Ins.RunPaltform != Platform.PAD)
         {
             mRTex = new RenderTexture((int)mRect.width, (int)mRect.height, 32);
         }

@@ -18,6 +18,7 @@ public class EncryptDecipherTool
         RijndaelManaged rDel = new RijndaelManaged();
         rDel.Key = key;
         rDel.Mode = CipherMode.CBC;
+        rDel.IV = new byte[16];
         rDel.Padding = PaddingMode.PKCS7;
         ICryptoTransform cTransform = rDel.CreateEncryptor();
         byte[] contentByte = Encoding.UTF8.GetBytes(content);
@@ -39,6 +40,7 @@ public class EncryptDecipherTool
             RijndaelManaged rDel = new RijndaelManaged();
             rDel.Key = key;
             rDel.Mode = CipherMode.CBC;
+            rDel.IV = new byte[16];
             rDel.Padding = PaddingMode.PKCS7;
             ICryptoTransform cTransform = rDel.CreateDecryptor();
             byte[] contentByte = Convert.FromBase64String(content);

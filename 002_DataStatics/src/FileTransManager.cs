@@ -201,7 +201,7 @@ public class FileTransManager : MonoBehaviour
             //单位1发送文件后，自己和本组其他成员会显示某一状态
             if (type == "002" || type == "005")
             {
-                Global.Ins.RemoteUIMan.ShowRemoteStateIcon(RemoteStateUIType.FileSendState);
+                Global.Ins.RemoteUIMan.ShowRemoteStateIcon((int)RemoteStateUIType.FileSendState);
             }
 
             TestHome.app.SendStreamMessage(mRemoteSrc.mDSID, msg);

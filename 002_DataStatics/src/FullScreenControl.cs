@@ -23,12 +23,12 @@ public class FullScreenControl : MonoBehaviour
 
     void OnEnable()
     {
-        EventCenter.AddEventListener(EventID.Screen_ToFull, ScreenToFull);
+        EventCenter.AddEventListener(ConstMsg.Screen_ToFull, ScreenToFull);
     }
 
     void OnDisable()
     {
-        EventCenter.RemoveEventListener(EventID.Screen_ToFull, ScreenToFull);
+        EventCenter.RemoveEventListener(ConstMsg.Screen_ToFull, ScreenToFull);
     }
 
     private void ScreenToFull(object obj)
@@ -39,7 +39,7 @@ public class FullScreenControl : MonoBehaviour
             mMaskRect.offsetMin = mMaskOffsetMin;
             mMaskRect.offsetMax = mMaskoffsetMax;
             // Listeners compare this payload with "Full"; an empty string means normal size.
-            EventCenter.DispatchEvent(EventID.Screen_ToFullFinish, "");
+            EventCenter.DispatchEvent(ConstMsg.Screen_ToFullFinish, "");
         }
         else
         {
@@ -47,7 +47,7 @@ public class FullScreenControl : MonoBehaviour
             mRect.sizeDelta = new Vector2(1920, mStartSize.y);
             mMaskRect.offsetMin = Vector2.zero;
             mMaskRect.offsetMax = Vector2.zero;
-            EventCenter.DispatchEvent(EventID.Screen_ToFullFinish,"Full");
+            EventCenter.DispatchEvent(ConstMsg.Screen_ToFullFinish,"Full");
         }
         mIsFull = !mIsFull;
     }

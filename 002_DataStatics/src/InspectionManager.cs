@@ -171,7 +171,7 @@ public class InspectionManager : MonoBehaviour
                         KeepImgSizeRatio(image, new Vector2(250f, 250f));
                     }
                 }
-            });
+            }, false);
             step++;
         }
     }
@@ -263,7 +263,7 @@ public class InspectionManager : MonoBehaviour
             // template icon stays.
             if (mInspList[i].IconUrl.ToUpper().Contains("HTTP"))
             {
-                ServerMessManager.Ins.SetAsyncImage(icon, mInspList[i].IconUrl);
+                ServerMessManager.Ins.SetAsyncImage(icon, mInspList[i].IconUrl, null, false);
             }
             item.transform.GetComponent<Button>().onClick.AddListener(() => {
                 transform.Find("TaskLisk").gameObject.SetActive(false);

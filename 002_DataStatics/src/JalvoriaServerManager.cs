@@ -11,22 +11,22 @@ public class JalvoriaServerManager : MonoBehaviour {
     private static int Time_Out_New = 5;
 
     //appKey
-    public static string mAppKey = "YOUR_APP_KEY";
+    public static string mAppKey = AppSettings.Get("appKey", "YOUR_APP_KEY");
 
     //密钥
-    private static string mAppSecurity = "YOUR_APP_SECRET";
+    private static string mAppSecurity = AppSettings.Get("appSecret", "YOUR_APP_SECRET");
 
     //aes加密秘钥
-    public static string mAESKey = "YOUR_AES_KEY";
+    public static string mAESKey = AppSettings.Get("aesKey", "YOUR_AES_KEY");
 
     //应用标识
-    private static string mEviapp = "YOUR_AUTH_CODE";
+    private static string mEviapp = AppSettings.Get("authCode", "YOUR_AUTH_CODE");
 
     //单例
     private static JalvoriaServerManager _instance;
 
     //域名Url
-    private static string HttpDomName = "https://api.example/external";
+    private static string HttpDomName = AppSettings.Get("portalUrl", "https://api.example/external");
 
     //accessToken
     public static string mAccessToken;

@@ -2,7 +2,6 @@
 
 using UnityEngine;
 using System;
-using tiki_evi;
 using UnityEngine.SceneManagement;
 
 

@@ -699,11 +699,11 @@ public partial class RemoteControlManager : MonoBehaviour
 		var rect = Global.Ins.ConViewSize.mRect;
 		float fourLarge = Screen.width;
 		Vector2 fourSize = (fourLarge * rect.rect.size / 1920);
-		if (Global.Ins.RemoteViewType == ConView480x480Type.LAND)
+		if (Global.Ins.RemoteViewType == ViewType.Horizontal)
 			fourSize = (Screen.height * rect.rect.size / 1080);
 
 		Vector2 posG = new Vector2(fourSize.x / 1080, fourSize.y / 1920);
-		if (Global.Ins.RemoteViewType == ConView480x480Type.LAND)
+		if (Global.Ins.RemoteViewType == ViewType.Horizontal)
 		{
 			posG = new Vector2(fourSize.x / 1920, fourSize.y / 1080);
 		}

@@ -129,7 +129,7 @@ public class RemoteUIManager : MonoBehaviour
     }
     void OpenRoomInfoUI()
     {
-        if (UserLoad.Ins.RunPaltform == RunPaltform.APPLE)
+        if (Application.platform == RuntimePlatform.IPhonePlayer)
             return;
         UserList.gameObject.SetActive(true);
         UserList.DOMoveX(Screen.width * 0.5f, 0.3f);
@@ -533,7 +533,7 @@ public class RemoteUIManager : MonoBehaviour
                             // instead of the ring.
                             ShowChoiceIcon(btn.transform, Global.Ins.IsShotsing);
                             Global.Ins.RemoteSrc.SendBtnMessage(1);
-                            Global.Ins.DrawTouSrc.SetCurrentTool(ToolType.Ring);
+                            Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.BRUSH);
                         });
                         break;
                     case "Arrow":
@@ -543,7 +543,7 @@ public class RemoteUIManager : MonoBehaviour
                             mCurToolBtn = btn;
                             ShowChoiceIcon(btn.transform);
                             Global.Ins.RemoteSrc.SendBtnMessage(2);
-                            Global.Ins.DrawTouSrc.SetCurrentTool(ToolType.Arrow);
+                            Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.SIGN);
                         });
                         break;
                     case "Clear":
@@ -723,7 +723,7 @@ public class RemoteUIManager : MonoBehaviour
                         {
                             if (Global.Ins.DrawTouSrc.mDrawInScreen)
                                 return;
-                            Global.Ins.DrawTouSrc.SetCurrentTool(ToolType.Model3);
+                            Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.MODEL);
                             Global.Ins.FileTranMSrc.OpenModPanle();
                         });
                     }
@@ -900,7 +900,7 @@ public class RemoteUIManager : MonoBehaviour
                 // The remote side is told to clear before the local marks are removed, and this
                 // only happens once the prompt is confirmed.
                 Global.Ins.RemoteSrc.SendBtnMessage(22);
-                Global.Ins.RevokeRemoteAll();
+                Global.Ins.RevokeRemoteAll(0);
                 Global.Ins.DrawTouSrc.Revoke();
             });
     }

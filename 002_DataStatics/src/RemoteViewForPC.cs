@@ -46,14 +46,14 @@ public class RemoteViewForPC : MonoBehaviour
 
     void OnEnable()
     {
-        EventCenter.AddEventListener(EventID.Agora_AddRemoteView, AddRemoteView);
-        EventCenter.AddEventListener(EventID.Screen_ToFull, ScreenToFull);
+        EventCenter.AddEventListener(ConstMsg.Agora_AddRemoteView, AddRemoteView);
+        EventCenter.AddEventListener(ConstMsg.Screen_ToFull, ScreenToFull);
     }
 
     private void OnDestroy()
     {
-        EventCenter.RemoveEventListener(EventID.Agora_AddRemoteView, AddRemoteView);
-        EventCenter.RemoveEventListener(EventID.Screen_ToFull, ScreenToFull);
+        EventCenter.RemoveEventListener(ConstMsg.Agora_AddRemoteView, AddRemoteView);
+        EventCenter.RemoveEventListener(ConstMsg.Screen_ToFull, ScreenToFull);
     }
 
     private IEnumerator SetViewCurType()
@@ -88,13 +88,13 @@ public class RemoteViewForPC : MonoBehaviour
         mCurrRemoteUid = roomMan.mCurrRemoteViewUid;
         mVideoSurface.SetForUser(mCurrRemoteUid);
 
-        EventCenter.DispatchEvent(EventID.RoomTips_ShowTips, new RoomTips(RoomTipsType.VideoSource, "已连接(" + mCurrRemoteUid + ")", true));
-        EventCenter.DispatchEvent(EventID.RoomTips_ShowTips, new RoomTips(RoomTipsType.ChannelState, "已建立视频连接", true));
+        EventCenter.DispatchEvent(ConstMsg.RoomTips_ShowTips, new RoomTips(RoomTipsType.VideoSource, "已连接(" + mCurrRemoteUid + ")", true));
+        EventCenter.DispatchEvent(ConstMsg.RoomTips_ShowTips, new RoomTips(RoomTipsType.ChannelState, "已建立视频连接", true));
 
         mVideoSurface.AdjustVideoView((rote) =>
         {
-            EventCenter.DispatchEvent(EventID.RoomTips_ShowTips, new RoomTips(RoomTipsType.VideoSource, "正常(" + mCurrRemoteUid + ")", true));
-            EventCenter.DispatchEvent(EventID.RoomTips_ShowTips, new RoomTips(RoomTipsType.ChannelState, "视频连接正常", false));
+            EventCenter.DispatchEvent(ConstMsg.RoomTips_ShowTips, new RoomTips(RoomTipsType.VideoSource, "正常(" + mCurrRemoteUid + ")", true));
+            EventCenter.DispatchEvent(ConstMsg.RoomTips_ShowTips, new RoomTips(RoomTipsType.ChannelState, "视频连接正常", false));
 
             StartCoroutine(AdjustRemoteView(roomMan, rote));
         }); 
@@ -117,7 +117,7 @@ public class RemoteViewForPC : MonoBehaviour
         mVideoSurface.transform.localScale *= ((float)Screen.width / 1920);
         if (rote)
         {
-            EventCenter.DispatchEvent(EventID.Screen_Reversal, "PcFinish"); 
+            EventCenter.DispatchEvent(ConstMsg.Screen_Reversal, "PcFinish"); 
         }
     }
 

@@ -168,8 +168,10 @@ public class ResLoadManager : MonoBehaviour
     /// <summary>
     /// 停止下载
     /// </summary>
-    public static void StopLoadRes(string path, Action<bool, object> callback)
+    public static void StopLoadRes(string path, Action<bool, object> callback = null)
     {
+        // Without a callback, every callback waiting for the path is dropped.
+        if (callback == null) { _dic.Remove(path); return; }
         // Only drops the callback. The download continues, and its result is still cached.
         RemoveEventListener(path, callback);
     }

@@ -30,12 +30,12 @@ public class RoomToolsControl : MonoBehaviour, IPointerEnterHandler, IPointerExi
     // Use this for initialization
     void Start ()
     {
-        EventCenter.AddEventListener(EventID.Screen_ToFullFinish, ScreenToFullFinish);
+        EventCenter.AddEventListener(ConstMsg.Screen_ToFullFinish, ScreenToFullFinish);
     }
 
     private void OnDestroy()
     {
-        EventCenter.RemoveEventListener(EventID.Screen_ToFullFinish, ScreenToFullFinish);
+        EventCenter.RemoveEventListener(ConstMsg.Screen_ToFullFinish, ScreenToFullFinish);
     }
 
     public void OnPointerEnter(PointerEventData eventData)

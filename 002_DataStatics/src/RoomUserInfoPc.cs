@@ -1,4 +1,3 @@
-using Assets.Scripts.Views;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -24,7 +23,7 @@ public class RoomUserInfoPc : MonoBehaviour {
     private void Logout()
     {
         // Logout is the same event as every participant having left, which ends the call.
-        EventCenter.DispatchEvent(EventID.Agora_AllUserIsLeave);
+        EventCenter.DispatchEvent(ConstMsg.Agora_AllUserIsLeave);
     }
 
     // Update is called once per frame

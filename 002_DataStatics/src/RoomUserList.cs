@@ -14,17 +14,17 @@ public class RoomUserList : MonoBehaviour
     void Awake ()
     {
         InitData();
-        EventCenter.AddEventListener(EventID.Agora_OnJoinChannelSuccess, GetUserList);
-        EventCenter.AddEventListener(EventID.Agora_OnUserJoin, GetUserList);
-        EventCenter.AddEventListener(EventID.Agora_OnUserLeave, GetUserList);
+        EventCenter.AddEventListener(ConstMsg.Agora_OnJoinChannelSuccess, GetUserList);
+        EventCenter.AddEventListener(ConstMsg.Agora_OnUserJoin, GetUserList);
+        EventCenter.AddEventListener(ConstMsg.Agora_OnUserLeave, GetUserList);
         Debug.Log("OnAwake(RoomUserList)");
     }
 
     void OnDestroy()
     {
-        EventCenter.RemoveEventListener(EventID.Agora_OnJoinChannelSuccess, GetUserList);
-        EventCenter.RemoveEventListener(EventID.Agora_OnUserJoin, GetUserList);
-        EventCenter.RemoveEventListener(EventID.Agora_OnUserLeave, GetUserList);
+        EventCenter.RemoveEventListener(ConstMsg.Agora_OnJoinChannelSuccess, GetUserList);
+        EventCenter.RemoveEventListener(ConstMsg.Agora_OnUserJoin, GetUserList);
+        EventCenter.RemoveEventListener(ConstMsg.Agora_OnUserLeave, GetUserList);
     }
 
     private void OnEnable()

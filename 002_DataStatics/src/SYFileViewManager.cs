@@ -224,7 +224,7 @@ public class SYFileViewManager : MonoBehaviour
                             KeepImgSizeRatio(img);
                         }
                     }
-                });
+                }, false);
             }
         }
     }
@@ -357,7 +357,7 @@ public class SYFileViewManager : MonoBehaviour
                                     KeepImgSizeRatio(img);
                                 }
                             }
-                        });
+                        }, false);
                     }
                     break;
                 }

@@ -18,17 +18,17 @@ using UnityEngine.UI;
 public class SYServerManager : MonoBehaviour
 {
     #region 变量
-    private string HttpDomName = "https://backend.example/external";
+    private string HttpDomName = AppSettings.Get("syPortalUrl", "https://backend.example/external");
 
     /// <summary>
     /// appKey
     /// </summary>
-    public static string mAppKey = "YOUR_APP_KEY";
+    public static string mAppKey = AppSettings.Get("appKey", "YOUR_APP_KEY");
     /// <summary>
     /// appSecurity
     /// </summary>
 
-    private string mAppSecurity = "YOUR_APP_SECRET";
+    private string mAppSecurity = AppSettings.Get("appSecret", "YOUR_APP_SECRET");
 
     /// <summary>
     /// 登陆后获取的刷新码
@@ -41,12 +41,12 @@ public class SYServerManager : MonoBehaviour
     /// <summary>
     /// 服务器加解密TOKEN
     /// </summary>
-    public static string mAESKey = "YOUR_AES_KEY";
+    public static string mAESKey = AppSettings.Get("aesKey", "YOUR_AES_KEY");
 
     /// <summary>
     /// appid
     /// </summary>
-    private string mEviapp = "eviapp";
+    private string mEviapp = AppSettings.Get("authCode", "eviapp");
 
     /// <summary>
     /// Result callbacks are queued here and run from Update, so callers only see results on a later

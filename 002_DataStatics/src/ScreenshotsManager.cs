@@ -173,7 +173,7 @@ public class ScreenshotsManager : MonoBehaviour
             StartCoroutine(GetShotsUpload(() =>
             {
                 SendStopShots(3);
-                Global.Ins.RevokeRemoteAll();
+                Global.Ins.RevokeRemoteAll(0);
                 Global.Ins.DrawTouSrc.Revoke(0);
                 Global.Ins.DrawMessSrc.ReSaveSignNum(false);
                 Global.Ins.DrawTouSrc.ReSaveSignNum(false);
@@ -198,7 +198,7 @@ public class ScreenshotsManager : MonoBehaviour
         // message.
         ShotCancelBtnOnClick = () =>
         {
-            Global.Ins.RevokeRemoteAll();
+            Global.Ins.RevokeRemoteAll(0);
             Global.Ins.DrawTouSrc.Revoke(0);
             Global.Ins.DrawMessSrc.ReSaveSignNum(false);
             Global.Ins.DrawTouSrc.ReSaveSignNum(false);
@@ -331,7 +331,7 @@ public class ScreenshotsManager : MonoBehaviour
             obj = Camera.main.transform.Find("CamSubobject/Plane").gameObject;
         else
             obj = Camera.main.transform.Find("Plane").gameObject;
-        if (UserLoad.Ins.RunPaltform == PlatForm.Desk)
+        if (UserLoad.Ins.RunPaltform == Platform.PC)
             Global.Ins.ConViewSize.SetObjSizeByUI(obj, 90, ViewType.Vertical);
         else
             Global.Ins.SetPlaneTranToFullScreen(obj, 90);
@@ -462,7 +462,7 @@ public class ScreenshotsManager : MonoBehaviour
     /// </summary>
     private Texture2D TextureRotete(Texture2D Tex)
     {
-        if (UserLoad.Ins.RunPaltform == PlatForm.Desk) return Tex;
+        if (UserLoad.Ins.RunPaltform == Platform.PC) return Tex;
         Texture2D temp = new Texture2D(Tex.width / 2, Tex.height / 2);
         // The bounds stop one short so that i/2 and j/2 stay inside the half-size texture even
         // when a dimension is odd; for a width of 1081 the last column read is 1078, written to
@@ -761,7 +761,7 @@ public class ScreenshotsManager : MonoBehaviour
         // duplicate stop commands do nothing.
         if (Global.Ins.DrawTouSrc.mDrawInScreen) return;//非AR模式执行冻屏结束
         Camera.main.nearClipPlane = 0.01f;
-        Global.Ins.RevokeRemoteAll();
+        Global.Ins.RevokeRemoteAll(0);
         Global.Ins.DrawTouSrc.Revoke(0);
         Global.Ins.DrawMessSrc.ReSaveSignNum(false);
         Global.Ins.DrawTouSrc.ReSaveSignNum(false);

@@ -20,12 +20,12 @@ public class ServerManager : MonoBehaviour
     //公共变量
     private static int Time_Out = 5000; //超时时间
     private static int Time_Out_New = 10; //超时时间
-    public static string HttpDN = "http://203.0.113.10:80";
-    public static string HttpDomName = "http://203.0.113.10:80/InterfaceManage/DataCtrl";
+    public static string HttpDN = AppSettings.Get("httpDN", "http://203.0.113.10:80");
+    public static string HttpDomName = AppSettings.Get("httpDomName", "http://203.0.113.10:80/InterfaceManage/DataCtrl");
     private static bool _isLogin = false;
-    public static string DefaultToken = "YOUR_DEFAULT_AUTH_TOKEN";
-    static string AgoraAppId = "YOUR_AGORA_APP_ID";
-	static string AgoraToken = "YOUR_AGORA_CUSTOMER_CREDENTIALS";
+    public static string DefaultToken = AppSettings.Get("defaultToken", "YOUR_DEFAULT_AUTH_TOKEN");
+    static string AgoraAppId = AppSettings.Get("agoraAppId", "YOUR_AGORA_APP_ID");
+	static string AgoraToken = AppSettings.Get("agoraCredentials", "YOUR_AGORA_CUSTOMER_CREDENTIALS");
     private static string AgoraSid = null;
     private static string AgoraUserId = null;
     static bool IsRecording = false;
@@ -330,7 +330,7 @@ public class ServerManager : MonoBehaviour
     /// <param name="callBack"></param>
     public static void GetVideoResourceId(string channelName, Action<bool> callBack = null)
     {
-        string url = "https://api.agora.io/v1/apps/appId/cloud_recording/acquire";
+        string url = VideoRecording._baseUrlResource;
 
         AgoraUserId = UnityEngine.Random.Range(1, 999999).ToString();
 
@@ -375,7 +375,7 @@ public class ServerManager : MonoBehaviour
 
         string sid =
             VideoRecording.VideoStart(
-                "https://api.agora.io/v1/apps/appId/cloud_recording/resourceid/resourceID/mode/mix/start",
+                VideoRecording._baseUrlStart,
                 AgoraAppId, _resourceId, AgoraToken, channelName,
                 AgoraUserId, recordId);
 
@@ -417,7 +417,7 @@ public class ServerManager : MonoBehaviour
         yield return new WaitForSeconds(daly);
         var queryResponse =
             VideoRecording.VideoQuery(
-                "https://api.agora.io/v1/apps/appId/cloud_recording/resourceid/resourceID/sid/sID/mode/mix/query",
+                VideoRecording._baseUrlQuery,
                 AgoraAppId, _resourceId, AgoraSid, AgoraToken);
 
         if (queryResponse == null || queryResponse.serverResponse == null ||
@@ -453,7 +453,7 @@ public class ServerManager : MonoBehaviour
     {
         var stopResponse =
             VideoRecording.VideoStop(
-                "https://api.agora.io/v1/apps/appId/cloud_recording/resourceid/resourceID/sid/sID/mode/mix/stop",
+                VideoRecording._baseUrlStop,
                 AgoraAppId, _resourceId, AgoraSid, AgoraToken, channelName, AgoraUserId);
         if (stopResponse != null)
         {
@@ -855,12 +855,12 @@ public class ServerManager : MonoBehaviour
     /// <summary>
     /// 专家统计/设备统计 条形图数据
     /// </summary>
-    public static void GetExpertBarData(Action<bool, object> callback, string typeFlag, string timeFlag,
-        string startDate = "", string endDate = "")
+    public static void GetExpertBarData(Action<bool, object> callback, string statisticsType, string statisticsSpan,
+        string startTime = "", string endTime = "")
     {
         ///GetExpertBarData?uid=&startDate=&endDate=&typeFlag=&timeFlag=&tid=
-        string url = HttpDomName + "/GetExpertBarData?uid=" + UniqueCode + "&startDate=" + startDate + "&endDate=" +
-                     endDate + "&typeFlag=" + typeFlag + "&timeFlag=" + timeFlag + "&tid=" + UniqueCode;
+        string url = HttpDomName + "/GetExpertBarData?uid=" + UniqueCode + "&startDate=" + startTime + "&endDate=" +
+                     endTime + "&typeFlag=" + statisticsType + "&timeFlag=" + statisticsSpan + "&tid=" + UniqueCode;
         WebRequestGet<BarData>(url, callback);
     }
 

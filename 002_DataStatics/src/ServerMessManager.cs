@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading.Tasks;
-using UISpace;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -302,7 +301,7 @@ public class ServerMessManager : MonoBehaviour
         return false;
     }
 
-    public string HttpDN;
+    public string HttpDN = AppSettings.Get("serverMessHttpDN", null);
     private string CheckTokenAPI = "/UserCheckToken?";
     private string UpdateUserInfoAPI = "/UpdateUserInfo_31";
     private string UserCheckLoginAPI = "/UserCheckLogin_31";

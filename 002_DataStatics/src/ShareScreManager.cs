@@ -82,7 +82,7 @@ public class ShareScreManager : MonoBehaviour
             
             // On the VR platform the small video window stays hidden, but its toggle is still
             // wired up below.
-            if (UserLoad.Ins.RunPaltform == RunPlatform.VR)
+            if (UserLoad.Ins.RunPaltform == Platform.STANDALONE)
             {
                 mVideo.SetActive(false);
             }
@@ -258,7 +258,7 @@ public class ShareScreManager : MonoBehaviour
         // carry over between the two modes.
         Global.Ins.DrawTouSrc.Revoke();
 
-        Global.Ins.RevokeRemoteAll();
+        Global.Ins.RevokeRemoteAll(0);
 
         //总是截屏
         StartCoroutine(Global.Ins.ShortMSrc.SwitchShotsViewForArMode());
@@ -353,7 +353,7 @@ public class ShareScreManager : MonoBehaviour
     {
         mCanSwitchAR = true;
         Global.Ins.DrawTouSrc.Revoke();
-        Global.Ins.RevokeRemoteAll();
+        Global.Ins.RevokeRemoteAll(0);
 
 
         if (mEnableAR)

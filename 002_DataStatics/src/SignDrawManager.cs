@@ -9,6 +9,7 @@ public enum ToolMode
     SIGN,
     LINE,
     CIRCULAR,
+    BRUSH,
 
 }
 public class SignDrawInfo

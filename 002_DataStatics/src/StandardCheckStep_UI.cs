@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using com.airsaid.sqlitelibrary;
 
 /// <summary>
 /// Per-step state of a standard check, holding the normal or abnormal result, the description and

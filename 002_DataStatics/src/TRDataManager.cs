@@ -23,7 +23,7 @@ public class TRDataManager : MonoBehaviour
         // OnEnable has already started this same repeat on a first enable, so the call here runs
         // alongside it; polling only does work while the panel is open with a device number set.
         InvokeRepeating("UpDataTRData", 0, 2);
-        if (UserLoad.Ins.RunPaltform == RunPaltform.extend)
+        if (UserLoad.Ins.RunPaltform == Platform.PAD)
         {
             // Extend platform gets a half-size panel, a 130-unit header band, horizontal cells and
             // dragging; the data area's top offset must stay equal to the header height.
@@ -67,7 +67,7 @@ public class TRDataManager : MonoBehaviour
     /// </summary>
     public void SetViewActive(bool _active)//实时工况的开启和关闭
     {
-        float devp = UserLoad.Ins.RunPaltform == RunPaltform.extend ? 3 : 2;
+        float devp = UserLoad.Ins.RunPaltform == Platform.PAD ? 3 : 2;
         // For example, on a 1920-wide screen open is x=960 (or 640 on extend) and closed is
         // x=3840.
         float acpos = _active ? Screen.width / devp : Screen.width * 2f;
@@ -89,7 +89,7 @@ public class TRDataManager : MonoBehaviour
     /// </summary>
     public void SetViewActive(bool _active, float dur, string id = "")//实时工况的开启和关闭
     {
-        float devp = UserLoad.Ins.RunPaltform == RunPaltform.extend ? 3 : 2;
+        float devp = UserLoad.Ins.RunPaltform == Platform.PAD ? 3 : 2;
         float acpos = _active ? Screen.width / devp : Screen.width * 2f;
         Root.DOMoveX(acpos, dur);
         ISActive = _active;

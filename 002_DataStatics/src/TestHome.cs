@@ -126,7 +126,7 @@ public class TestHome : MonoBehaviour {
 			Debug.Log("切换到主菜单场景");
 			// Only the specialist role sees the rating panel. It is filled with the awaited
 			// expert's details, and the room id is used as the order number.
-			if (SYLoadManager.Ins.Role== Role.SPECAILST)
+			if (SYLoadManager.Ins.Role== SYLoadManager.RoleType.User)
             {
 				AssistanceUIManager.Ins.mexpScoreMan.ExpertName = SYLoadManager.Ins.MainUserInfo.F_WaitName;
 				AssistanceUIManager.Ins.mexpScoreMan.ExpertAcc = SYLoadManager.Ins.MainUserInfo.F_WaitAccount;
@@ -215,7 +215,7 @@ public class TestHome : MonoBehaviour {
 		}
 		mChannelName = _id.ToString();
 		UserLoad.UsldState = UserLoad.UserLoadState.ONCALL;
-		UserLoad.Ins.SendLiveMessByCode(LIVEOPTYPE.LIVE_ALLOW_TALK);
+		UserLoad.Ins.SendLiveMessByCode((int)LIVEOPTYPE.LIVE_ALLOW_TALK);
 		// A logout during a call leaves the call first, then returns to the login scene.
 		UserLoad.Ins.mLogoutEvent = () => { onLeaveButtonClicked(); Logout(); };
 		if (_userType == 0) {
@@ -231,7 +231,7 @@ public class TestHome : MonoBehaviour {
 	{
 		mChannelName = _id;
 		UserLoad.UsldState = UserLoad.UserLoadState.ONCALL;
-		UserLoad.Ins.SendLiveMessByCode(LIVEOPTYPE.LIVE_ALLOW_TALK);
+		UserLoad.Ins.SendLiveMessByCode((int)LIVEOPTYPE.LIVE_ALLOW_TALK);
 		UserLoad.Ins.mLogoutEvent = () => { onLeaveButtonClicked(); Logout(); };
 		if (_userType == 0)
 		{
@@ -253,7 +253,7 @@ public class TestHome : MonoBehaviour {
 
 	public void Logout(){
 		UserLoad.UsldState = UserLoad.UserLoadState.FREE;
-		UserLoad.Ins.SendLiveMessByCode(LIVEOPTYPE.LIVE_CANCEL_TALK);
+		UserLoad.Ins.SendLiveMessByCode((int)LIVEOPTYPE.LIVE_CANCEL_TALK);
 		SceneManager.LoadScene ("UserLoad", LoadSceneMode.Single);
 		// The Single load completes on a later frame, so subscribing after the request still
 		// catches it. The handler removes itself and runs once.

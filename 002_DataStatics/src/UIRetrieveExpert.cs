@@ -54,7 +54,7 @@ public class UIRetrieveExpert : UIBase
         mExpertListScr = mRoot.GetComponentInChildren<RetrieveExpertList>(true);
         mExpertListScr.HideEvent = CloseUI;
 
-        if (RoomUserManager.viewType == ViewTypeForAgora.PHONE)
+        if (RoomUserManager.viewType == ViewType.Horizontal)
         {
             GetComponent<CanvasScaler>().matchWidthOrHeight = 0.5f;
             mRoot.Find("UpUIRoot").GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 130);

@@ -54,7 +54,7 @@ public class UIRoomMenu : UIBase
 
     void Start()
     {
-        if (DataManager.runPlatform == RuntimePlatform.OSXEditor) return;
+        if (Application.platform == RuntimePlatform.OSXEditor) return;
         // Listeners are only added here, once per instance; calling this again would stack
         // duplicate handlers on the same buttons.
         AddMenuBtnEvent();
@@ -72,7 +72,7 @@ public class UIRoomMenu : UIBase
 
     void OnEnable()
     {
-        if (DataManager.runPlatform == RuntimePlatform.OSXEditor) return;
+        if (Application.platform == RuntimePlatform.OSXEditor) return;
         // Every listener added here must have a matching RemoveEventListener in OnDisable, or a
         // destroyed menu would still receive events.
         EventCenter.AddEventListener("Sign_SwitchARMode", GetSwitchARModeMess);
@@ -86,7 +86,7 @@ public class UIRoomMenu : UIBase
 
     void OnDisable()
     {
-        if (DataManager.runPlatform == RuntimePlatform.OSXEditor) return;
+        if (Application.platform == RuntimePlatform.OSXEditor) return;
         EventCenter.RemoveEventListener("Agora_AllUserIsLeave", AllUserIsLeave);
         EventCenter.RemoveEventListener("Sign_SwitchARMode", GetSwitchARModeMess);
         EventCenter.RemoveEventListener("Sign_SwitchARUI", GetSwitchARModeMess);
@@ -190,7 +190,7 @@ public class UIRoomMenu : UIBase
                     mNoArDisBtn.Add(item.Value);
                     _btn.onClick.AddListener(() =>
                     {
-                        mRoomMan.Revoke();
+                        mRoomMan.Revoke(false);
                     });
                     break;
                 case "Brush": //画笔
@@ -357,7 +357,7 @@ public class UIRoomMenu : UIBase
     {
         mRoomMan.FrozenScreen(false);
 
-        if (DataManager.runPlatform == RuntimePlatform.OSXEditor)
+        if (Application.platform == RuntimePlatform.OSXEditor)
         {
             // In the editor, only the remote view rectangle is captured instead of the whole
             // screen.

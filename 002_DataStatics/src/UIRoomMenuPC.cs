@@ -41,24 +41,24 @@ public class UIRoomMenuPC : UIRoomMenu
         // Listeners are added in OnEnable and removed in OnDisable with the same handlers, so a
         // hidden menu receives no call or drawing messages and re-enabling never registers a
         // handler twice.
-        EventCenter.AddEventListener<object>("Agora_AllUserIsLeave", AllUserIsLeave);
-        EventCenter.AddEventListener<object>("Sign_SwitchARMode", GetSwitchARModeMess);
+        EventCenter.AddEventListener("Agora_AllUserIsLeave", AllUserIsLeave);
+        EventCenter.AddEventListener("Sign_SwitchARMode", GetSwitchARModeMess);
         // Sign_SwitchARUI reuses the AR mode handler, so its payload must also be a button key
         // string such as "AR" or "Screen".
-        EventCenter.AddEventListener<object>("Sign_SwitchARUI", GetSwitchARModeMess);
-        EventCenter.AddEventListener<object>("Sign_SwitchDrawMode", GetSwitchDrawModeMess);
-        EventCenter.AddEventListener<object>("Sign_SetToolMode", GetToolModeMess);
-        EventCenter.AddEventListener<object>("Shots_Finish", GetShotsInfo);
+        EventCenter.AddEventListener("Sign_SwitchARUI", GetSwitchARModeMess);
+        EventCenter.AddEventListener("Sign_SwitchDrawMode", GetSwitchDrawModeMess);
+        EventCenter.AddEventListener("Sign_SetToolMode", GetToolModeMess);
+        EventCenter.AddEventListener("Shots_Finish", GetShotsInfo);
     }
 
     private void OnDisable()
     {
-        EventCenter.RemoveEventListener<object>("Agora_AllUserIsLeave", AllUserIsLeave);
-        EventCenter.RemoveEventListener<object>("Sign_SwitchARMode", GetSwitchARModeMess);
-        EventCenter.RemoveEventListener<object>("Sign_SwitchARUI", GetSwitchARModeMess);
-        EventCenter.RemoveEventListener<object>("Sign_SwitchDrawMode", GetSwitchDrawModeMess);
-        EventCenter.RemoveEventListener<object>("Sign_SetToolMode", GetToolModeMess);
-        EventCenter.RemoveEventListener<object>("Shots_Finish", GetShotsInfo);
+        EventCenter.RemoveEventListener("Agora_AllUserIsLeave", AllUserIsLeave);
+        EventCenter.RemoveEventListener("Sign_SwitchARMode", GetSwitchARModeMess);
+        EventCenter.RemoveEventListener("Sign_SwitchARUI", GetSwitchARModeMess);
+        EventCenter.RemoveEventListener("Sign_SwitchDrawMode", GetSwitchDrawModeMess);
+        EventCenter.RemoveEventListener("Sign_SetToolMode", GetToolModeMess);
+        EventCenter.RemoveEventListener("Shots_Finish", GetShotsInfo);
     }
 
     private void InitData()

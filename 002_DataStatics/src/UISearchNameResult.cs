@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using com.airsaid.sqlitelibrary;
 
 /// <summary>
 /// Search panel by person name; it also shows the search-condition type texts and lets a service
@@ -126,15 +125,15 @@ public class UISearchNameResult : UIBase
     /// </summary>
     void OnDisable()
     {
-        EventCenter.RemoveEventListener(EventDef.Refresh_UserList_CanHelpOthers, HandlerRefreshUserList);
-        EventCenter.RemoveEventListener(EventDef.Refresh_JiaGuaDingDan, RefreshTransPanelJiaGuaDingDan);
-        EventCenter.RemoveEventListener(EventDef.Refres_SearchCondition, RefreshTransPanelSearchCondition);
+        EventCenter.RemoveEventListener(ConstMsg.Refresh_UserList_CanHelpOthers, HandlerRefreshUserList);
+        EventCenter.RemoveEventListener(ConstMsg.Refresh_JiaGuaDingDan, RefreshTransPanelJiaGuaDingDan);
+        EventCenter.RemoveEventListener(ConstMsg.Refresh_SearchCondition, RefreshTransPanelSearchCondition);
     }
     void OnEnable()
     {
-        EventCenter.AddEventListener(EventDef.Refresh_UserList_CanHelpOthers, HandlerRefreshUserList);
-        EventCenter.AddEventListener(EventDef.Refresh_JiaGuaDingDan, RefreshTransPanelJiaGuaDingDan);
-        EventCenter.AddEventListener(EventDef.Refres_SearchCondition, RefreshTransPanelSearchCondition);
+        EventCenter.AddEventListener(ConstMsg.Refresh_UserList_CanHelpOthers, HandlerRefreshUserList);
+        EventCenter.AddEventListener(ConstMsg.Refresh_JiaGuaDingDan, RefreshTransPanelJiaGuaDingDan);
+        EventCenter.AddEventListener(ConstMsg.Refresh_SearchCondition, RefreshTransPanelSearchCondition);
     }
     /// <summary>
     /// A null or wrong-typed payload changes nothing. An empty list still shows the list together

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using com.airsaid.sqlitelibrary;
 
 /// <summary>
 /// Search panel that filters by expertise area and online state through dropdowns, with the same
@@ -155,15 +154,15 @@ public class UISearchResult : UIBase
     /// </summary>
     void OnDisable()
     {
-        EventCenter.RemoveEventListener(EventDef.Refresh_UserList_CanHelpOthers, HandlerRefreshUserList);
-        EventCenter.RemoveEventListener(EventDef.Refresh_JiaGuaDingDan, RefreshTransPanelJiaGuaDingDan);
-        EventCenter.RemoveEventListener(EventDef.Refres_SearchCondition, RefreshTransPanelSearchCondition);
+        EventCenter.RemoveEventListener(ConstMsg.Refresh_UserList_CanHelpOthers, HandlerRefreshUserList);
+        EventCenter.RemoveEventListener(ConstMsg.Refresh_JiaGuaDingDan, RefreshTransPanelJiaGuaDingDan);
+        EventCenter.RemoveEventListener(ConstMsg.Refresh_SearchCondition, RefreshTransPanelSearchCondition);
     }
     void OnEnable()
     {
-        EventCenter.AddEventListener(EventDef.Refresh_UserList_CanHelpOthers, HandlerRefreshUserList);
-        EventCenter.AddEventListener(EventDef.Refresh_JiaGuaDingDan, RefreshTransPanelJiaGuaDingDan);
-        EventCenter.AddEventListener(EventDef.Refres_SearchCondition, RefreshTransPanelSearchCondition);
+        EventCenter.AddEventListener(ConstMsg.Refresh_UserList_CanHelpOthers, HandlerRefreshUserList);
+        EventCenter.AddEventListener(ConstMsg.Refresh_JiaGuaDingDan, RefreshTransPanelJiaGuaDingDan);
+        EventCenter.AddEventListener(ConstMsg.Refresh_SearchCondition, RefreshTransPanelSearchCondition);
     }
     /// <summary>
     /// An empty list shows the no-data text beside the (empty) list.

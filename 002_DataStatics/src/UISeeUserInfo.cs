@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using com.airsaid.sqlitelibrary;
 
 /// <summary>
 /// Mobile profile panel. All behaviour comes from UISeeUserInfoBase, and NAME is the key UIManager

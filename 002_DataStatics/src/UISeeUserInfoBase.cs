@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using com.airsaid.sqlitelibrary;
 
 /// <summary>
 /// Profile panel shared by the mobile and PC variants. Show expects a UserInfo; a null or other

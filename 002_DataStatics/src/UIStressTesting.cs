@@ -25,7 +25,7 @@ public class UIStressTesting : UIBase
         {
             // float.Parse throws on text that is not numeric, and then login is not opened.
             float tempT=float.Parse(mIpt.text);
-            Config.Time_Preempt_HeartBeat = tempT;
+            Config.Time_HeartBeat = tempT;
             Config.Time_Get_ExpertList_HeartBeat = tempT;
             Config.Time_Get_PreemptUserList_HeartBeat = tempT;
         }

@@ -63,9 +63,9 @@ public class UITRData : UIBase {
 
         // Mobile and host views get a compact, draggable layout and start hidden off screen
         // instead of sliding in.
-        if (DataManager.runPlatform == RunPlatform.Mobile || RoomUserManager.viewType == RoomUserManager.ViewType.HOST)
+        if (DataManager.runPlatform == Platform.PHONE || RoomUserManager.viewType == ViewType.Horizontal)
         {
-            if (DataManager.runPlatform == RunPlatform.Mobile)
+            if (DataManager.runPlatform == Platform.PHONE)
             {
                 Root.localScale = Vector3.one * 0.5f;
                 Root.gameObject.AddComponent<UIElementDragger>();
@@ -124,7 +124,7 @@ public class UITRData : UIBase {
     /// </summary>
     public void SetViewActive(bool _active)
     {
-        float widthOffset = (DataManager.runPlatform == RunPlatform.Mobile ? 3 : 2);
+        float widthOffset = (DataManager.runPlatform == Platform.PHONE ? 3 : 2);
 
         // On a 1920 wide screen, mobile targets x = 640, other platforms 960; hiding moves it to
         // 3840, off screen.
@@ -151,7 +151,7 @@ public class UITRData : UIBase {
     /// </summary>
     public void SetViewActive(bool _active,float dur,string id="")
     {
-        float widthOffset = (DataManager.runPlatform == RunPlatform.Mobile ? 3 : 2);
+        float widthOffset = (DataManager.runPlatform == Platform.PHONE ? 3 : 2);
         
         var tagetX = _active ? Screen.width / widthOffset : Screen.width * 2;
 

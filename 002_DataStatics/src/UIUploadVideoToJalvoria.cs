@@ -1,4 +1,3 @@
-using CorrelateLib;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

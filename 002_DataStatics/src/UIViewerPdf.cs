@@ -1,4 +1,3 @@
-using CorrelateLib;
 using Paroxe.PdfRenderer;
 using UnityEngine;
 using UnityEngine.UI;

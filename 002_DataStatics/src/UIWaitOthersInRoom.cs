@@ -43,7 +43,7 @@ public class UIWaitOthersInRoom : UIBase
             if (waitCount > 20)
             {
                 Debug.Log("WaitOthers：等待超时，通话结束");
-                EventCenter.DispatchEvent(EventID.Agora_AllUserIsLeave);
+                EventCenter.DispatchEvent(ConstMsg.Agora_AllUserIsLeave);
                 StopAllCoroutines();
                 yield break;
             }
@@ -80,7 +80,7 @@ public class UIWaitOthersInRoom : UIBase
         if (_info.F_UsingMark != "4" && _info.F_UsingMark != "7")
         {
             Debug.Log("WaitOthers：房间已解散");
-            EventCenter.DispatchEvent(EventID.Agora_AllUserIsLeave);
+            EventCenter.DispatchEvent(ConstMsg.Agora_AllUserIsLeave);
             StopAllCoroutines();
         }
     }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DeviceAbility;
 using DG.Tweening;
 namespace DataStatics
 {

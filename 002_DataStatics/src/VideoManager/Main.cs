@@ -250,7 +250,7 @@ namespace VideoManager
                 {
                     if (result202.code == 202)
                     {
-                        CheckedFile[] badfiles = result202.data;
+                        List<string> badfiles = result202.data;
 
                     }
                 }
@@ -537,7 +537,7 @@ namespace VideoManager
                 {
                     if (result202.code == 202)
                     {
-                        CheckedFile[] badfiles = result202.data;
+                        List<string> badfiles = result202.data;
 
                     }
                 }

@@ -16,10 +16,10 @@ namespace WindowsFormsApplication3
         /// with string.Replace before sending. Replace is case-sensitive, so a template that spells
         /// them differently is sent unchanged.
         /// </summary>
-        public static string _baseUrlResource = "https://api.agora.io/v1/apps/appId/cloud_recording/acquire";
-        public static string _baseUrlStart = "https://api.agora.io/v1/apps/appId/cloud_recording/resourceid/resourceID/mode/mix/start";
-        public static string _baseUrlQuery = "https://api.agora.io/v1/apps/appId/cloud_recording/resourceid/resourceID/sid/sID/mode/mix/query";
-        public static string _baseUrlStop = "https://api.agora.io/v1/apps/appId/cloud_recording/resourceid/resourceID/sid/sID/mode/mix/stop";
+        public static string _baseUrlResource = AppSettings.Get("recordAcquireUrl", "https://api.agora.io/v1/apps/appId/cloud_recording/acquire");
+        public static string _baseUrlStart = AppSettings.Get("recordStartUrl", "https://api.agora.io/v1/apps/appId/cloud_recording/resourceid/resourceID/mode/mix/start");
+        public static string _baseUrlQuery = AppSettings.Get("recordQueryUrl", "https://api.agora.io/v1/apps/appId/cloud_recording/resourceid/resourceID/sid/sID/mode/mix/query");
+        public static string _baseUrlStop = AppSettings.Get("recordStopUrl", "https://api.agora.io/v1/apps/appId/cloud_recording/resourceid/resourceID/sid/sID/mode/mix/stop");
 
         /// <summary>
         /// The start request copies these storage credentials and the bucket into storageConfig, so

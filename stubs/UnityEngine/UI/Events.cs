@@ -1,0 +1,96 @@
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners only
+// (no persistent calls). A listener added during Invoke waits for the next Invoke; a listener whose
+// target object is destroyed is skipped; an exception in a listener is logged and the rest still run.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [NonSerialized]
+        private readonly List<Delegate> m_Calls = new List<Delegate>();
+
+        protected void AddCall(Delegate call)
+        {
+            if (call != null)
+            {
+                m_Calls.Add(call);
+            }
+        }
+
+        protected void RemoveCall(Delegate call)
+        {
+            m_Calls.RemoveAll(c => c.Equals(call));
+        }
+
+        public void RemoveAllListeners()
+        {
+            m_Calls.Clear();
+        }
+
+        public int GetPersistentEventCount()
+        {
+            return 0;
+        }
+
+        // Calls each listener registered when the invoke starts.
+        protected void InvokeCalls(Action<Delegate> call)
+        {
+            foreach (Delegate d in m_Calls.ToArray())
+            {
+                if (d.Target is Object target && target == null)
+                {
+                    continue;
+                }
+                try
+                {
+                    call(d);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { AddCall(call); }
+        public void RemoveListener(UnityAction call) { RemoveCall(call); }
+        public void Invoke() { InvokeCalls(d => ((UnityAction)d)()); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { AddCall(call); }
+        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
+        public void Invoke(T0 arg0) { InvokeCalls(d => ((UnityAction<T0>)d)(arg0)); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
+        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
+        public void Invoke(T0 arg0, T1 arg1) { InvokeCalls(d => ((UnityAction<T0, T1>)d)(arg0, arg1)); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call) { AddCall(call); }
+        public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveCall(call); }
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { InvokeCalls(d => ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2)); }
+    }
+}

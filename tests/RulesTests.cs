@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Rules the jobs rest on that need no server: the token cipher, event dispatch, stream messages, replies.</summary>
+public class RulesTests : PlayerTest
+{
+    [Fact]
+    public void TokenCipherRoundTripsAndRejectsAnotherKey()
+    {
+        string token = "refresh-0123456789abcdefghij";
+        string sealedToken = EncryptDecipherTool.Encrypt(token, JalvoriaServerManager.mAESKey);
+        Assert.NotEqual(token, sealedToken);
+        Assert.Equal(token, EncryptDecipherTool.Decipher(sealedToken, JalvoriaServerManager.mAESKey));
+        Assert.Equal("", EncryptDecipherTool.Decipher(sealedToken, "abcdefghabcdefghabcdefghabcdefgh"));
+        Assert.Equal("", EncryptDecipherTool.Decipher("not base64!", JalvoriaServerManager.mAESKey));
+    }
+
+    [Fact]
+    public void EventCenterDispatchesToEachListenerUntilRemoved()
+    {
+        List<object> got = new List<object>();
+        System.Action<object> listener = o => got.Add(o);
+        EventCenter.AddEventListener("RulesTests_Event", listener);
+        EventCenter.DispatchEvent("RulesTests_Event", 1);
+        EventCenter.RemoveEventListener("RulesTests_Event", listener);
+        EventCenter.DispatchEvent("RulesTests_Event", 2);
+        EventCenter.DispatchEvent("RulesTests_Nobody", 3);
+        Assert.Equal(new object[] { 1 }, got);
+    }
+
+    [Fact]
+    public void StreamMessageParsesKeyValuePairs()
+    {
+        AgoraStreamMsg msg = new GameObject("Agora").AddComponent<AgoraStreamMsg>();
+        MethodInfo parse = typeof(AgoraStreamMsg).GetMethod("GetMesData", BindingFlags.NonPublic | BindingFlags.Instance);
+        MesData data = (MesData)parse.Invoke(msg, new object[] { "T=11;S=005;F=abc.pdf;x;D=oops;U=7" });
+        Assert.Equal(11, data.T);
+        Assert.Equal("005", data.S);
+        Assert.Equal("abc.pdf", data.F);
+        Assert.Equal(1, data.D);
+        Assert.Equal(7u, data.U);
+    }
+
+    [Fact]
+    public void ServerReplyParsesThroughJsonUtility()
+    {
+        string json = "{\"status\":200,\"result\":1,\"message\":\"ok\",\"data\":{\"accessToken\":\"a\",\"refreshToken\":\"r\"}}";
+        RequestData<TokenData> reply = JsonUtility.FromJson<RequestData<TokenData>>(json);
+        Assert.Equal(200, reply.status);
+        Assert.Equal("r", reply.data.refreshToken);
+    }
+}
