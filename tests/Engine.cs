@@ -1,21 +1,55 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using StubServer;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+/// <summary>
+/// The world every test runs in: the replacement server started once in-process on a free port, and a data
+/// folder whose settings point at it (Resources and the other StreamingAssets are the shipped ones).
+/// </summary>
+public static class TestWorld
+{
+    public static readonly string SourceData = FindDataPath();
+    public static readonly ServerHost Server = StubServer.Server.Start(0);
+    public static readonly string DataPath = MakeDataPath();
+
+    static string FindDataPath([CallerFilePath] string source = "")
+    {
+        return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(source)), "002_DataStatics");
+    }
+
+    static string MakeDataPath()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "player-tests", "data-" + Server.Port);
+        Directory.CreateDirectory(Path.Combine(dir, "StreamingAssets"));
+        string resources = Path.Combine(dir, "Resources");
+        if (!Directory.Exists(resources)) Directory.CreateSymbolicLink(resources, Path.Combine(SourceData, "Resources"));
+        foreach (string file in Directory.GetFiles(Path.Combine(SourceData, "StreamingAssets")))
+        {
+            string text = File.ReadAllText(file);
+            string target = Path.Combine(dir, "StreamingAssets", Path.GetFileName(file));
+            if (file.EndsWith(".json")) File.WriteAllText(target, Regex.Replace(text, @"127\.0\.0\.1:\d+", "127.0.0.1:" + Server.Port));
+            else File.Copy(file, target, true);
+        }
+        return dir;
+    }
+}
+
 /// <summary>Each test starts on a fresh player: no objects, time zero, PlayerPrefs in a new folder.</summary>
 public abstract class PlayerTest : IDisposable
 {
-    public static readonly string DataPath = FindDataPath();
-
     protected PlayerTest()
     {
         Host.Reset();
         string persistent = Path.Combine(Path.GetTempPath(), "player-tests", Guid.NewGuid().ToString("N"));
-        Host.Configure(DataPath, persistent);
+        Host.Configure(TestWorld.DataPath, persistent);
     }
 
     public virtual void Dispose()
@@ -23,8 +57,38 @@ public abstract class PlayerTest : IDisposable
         Host.Reset();
     }
 
-    static string FindDataPath([CallerFilePath] string source = "")
+    /// <summary>Runs frames until the condition holds; fails the test after the given simulated seconds.</summary>
+    protected static void Until(Func<bool> done, float seconds = 20, string what = "condition")
     {
-        return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(source)), "002_DataStatics");
+        Assert.True(Host.RunUntil(done, seconds), "timed out waiting for " + what + "\n" + Program.Describe());
+    }
+
+    /// <summary>A user's input, as the start takes it.</summary>
+    protected static void Do(string command)
+    {
+        Assert.True(Program.Command(command));
+        Host.RunFrames(3);
+    }
+
+    protected static GameObject Find(string path)
+    {
+        return Program.FindPath(path);
+    }
+
+    protected static string TextOf(string path)
+    {
+        GameObject go = Find(path);
+        Assert.True(go != null, "no active object " + path + "\n" + Program.Describe());
+        return go.GetComponent<Text>().text;
+    }
+}
+
+/// <summary>A test that starts the app as the start does: generation A's first scene with Main and its managers.</summary>
+public abstract class AppTest : PlayerTest
+{
+    protected AppTest()
+    {
+        Program.BuildFirstScene();
+        Host.RunFrames(3);
     }
 }

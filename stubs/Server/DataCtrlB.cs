@@ -30,8 +30,9 @@ namespace StubServer
                 }
                 foreach (string rename in renames)
                 {
-                    string[] kv = rename.Split('=');
-                    if (r.P(kv[1]) != "") r.Form[kv[0]] = r.P(kv[1]);
+                    // "uid=field" copies a parameter; "uid=field:001" turns a gen C account into that role's unique code.
+                    string[] kv = rename.Split('=', ':');
+                    if (r.P(kv[1]) != "") r.Form[kv[0]] = kv.Length > 2 ? AccountUid(r.P(kv[1]), kv[2] == "role" ? r.P("roleType") : kv[2]) : r.P(kv[1]);
                 }
                 JObject a = JObject.Parse(System.Text.Encoding.UTF8.GetString(handler(r).Data));
                 bool ok = (int?)a["result"] == 1;
@@ -48,6 +49,7 @@ namespace StubServer
 
         private void AddGenB()
         {
+            AddGenC();
             var libMaterial = _api["GetMaterialList"];
             var libVideo = _api["GetVideoList"];
             B("GetMaterialList", libMaterial, false);
@@ -75,7 +77,7 @@ namespace StubServer
                 Res res = AcceptCall(r);
                 return (int)JObject.Parse(System.Text.Encoding.UTF8.GetString(res.Data))["result"] == 1 ? Ok((string)r.Form["roomId"]) : res;
             }, true);
-            B("ExpertRefuseInvite_31", r => Mark(Me(r)) == "5" ? RefuseInvite(r) : RefuseCall(r), true, "uid=ansUniqueCode");
+            B("ExpertRefuseInvite_31", Decline, true, "uid=ansUniqueCode");
             B("ExpertAcceptInvite_31", r => Mark(Me(r)) == "5" ? AcceptInvite(r) : AcceptCall(r), true, "uid=expertUniqueCode");
             B("InviteOtherExpert_31", InviteUser, true, "uid=askUniqueCode", "tid=ansUniqueCode");
             B("GetAssistanceInfo_31", GetAssistList, true, "uid=userUniqueCode");
@@ -115,6 +117,61 @@ namespace StubServer
                 v["F_FilePath"] = Abs(r, (string)v["F_FilePath"]);
                 return Ok(v);
             }, true);
+        }
+
+        // Gen C sends accounts (user code or phone) and a role ("001"/"1" expert) instead of unique codes.
+        private string AccountUid(string account, string role)
+        {
+            if (account.Contains('_')) return account;
+            JToken seed = _s.SeedArray("users").FirstOrDefault(u => (string)u["phone"] == account);
+            return (seed == null ? account : (string)seed["userUniquecode"]) + (role == "001" || role == "1" ? "_001" : "_002");
+        }
+
+        private void AddGenC()
+        {
+            B("UserCheckLogin", r =>
+            {
+                JToken seed = _s.SeedArray("users").FirstOrDefault(u => (string)u["userUniquecode"] == r.P("userAccount") || (string)u["phone"] == r.P("userAccount"));
+                if (seed == null || (r.P("password") != (string)seed["password"] && r.P("password").ToLowerInvariant() != Store.Md5Hex((string)seed["password"]))) return Fail("账号或密码错误");
+                r.Form["uid"] = (string)seed["userUniquecode"] + ((int)seed["isExpert"] == 1 ? "_001" : "_002");
+                return UserLogin(r);
+            }, true);
+            B("UserLogout", UserLogout, true, "uid=userAccount:role");
+            B("UpdateAgoraId", UpdateAgoraId, true, "uid=account:role");
+            B("UserWaiting", r =>
+            {
+                string role = AccountUid(r.P("userAccount"), r.P("roleType")).EndsWith("_001") ? "002" : "001";
+                return Ok(new JObject { ["otherProList"] = new JArray(_s.Users.Values.Where(u => (string)u["F_UserRole"] == role && Mark(u) != "0").Select(RoleInfo)) });
+            }, true);
+            B("UserAndExpertCall", r =>
+            {
+                bool userCalls = r.P("roleType") != "001";
+                r.Form["uid"] = AccountUid(userCalls ? r.P("userAccount") : r.P("expertAccount"), userCalls ? "002" : "001");
+                r.Form["tid"] = AccountUid(userCalls ? r.P("expertAccount") : r.P("userAccount"), userCalls ? "001" : "002");
+                return StartCall(r);
+            }, true);
+            B("CreateConversationRoom", r =>
+            {
+                bool userAnswers = r.P("roleType") == "2";
+                JObject callee = User(AccountUid(userAnswers ? r.P("userAccount") : r.P("expertAccount"), userAnswers ? "002" : "001"));
+                r.Form["uid"] = (string)callee?["F_UniqueCode"] ?? "";
+                r.Form["roomId"] = (string)callee?["F_RoomId"] ?? "";
+                Res res = AcceptCall(r);
+                return (int)JObject.Parse(System.Text.Encoding.UTF8.GetString(res.Data))["result"] == 1 ? Ok(r.Form["roomId"]) : res;
+            }, true);
+            B("ExpertRefuseInvite", Decline, true, "uid=ansAccount:001");
+            B("InviteOtherExpert", InviteUser, true, "uid=askAccount:001", "tid=ansAccount:001");
+            B("ExpertAcceptInvite", AcceptInvite, true, "uid=expertAccount:001");
+        }
+
+        // Refuses an invite or a call, or leaves the room when already in it.
+        private Res Decline(Req r)
+        {
+            JObject me = Me(r);
+            if (Mark(me) == "5") return RefuseInvite(r);
+            if (r.P("roomId") == "") r.Form["roomId"] = (string)me["F_RoomId"] ?? "";
+            JObject room = Room(r.P("roomId"));
+            return room != null && room["opened"].Type != JTokenType.Null ? ExitRoom(r) : RefuseCall(r);
         }
 
         // An expert takes a published request (callFlag 1), or a user publishes/cancels one.

@@ -27,6 +27,7 @@ namespace StubServer
         {
             App.StopAsync().GetAwaiter().GetResult();
             App.DisposeAsync().AsTask().GetAwaiter().GetResult();
+            if (Store.TempDir && Directory.Exists(Store.DataDir)) Directory.Delete(Store.DataDir, true);
         }
     }
 

@@ -8,6 +8,7 @@ namespace StubServer
     public sealed class Store
     {
         public readonly string DataDir;
+        public readonly bool TempDir;     // made here, removed on Stop
         public readonly string ShippedDir = AppContext.BaseDirectory;
         public readonly JObject Seed;
         public bool Log = Environment.GetEnvironmentVariable("STUB_SERVER_LOG") == "1";
@@ -34,6 +35,7 @@ namespace StubServer
 
         public Store(string dataDir)
         {
+            TempDir = dataDir == null;
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "stubserver-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Directory.CreateDirectory(DataDir);
             string seedPath = Path.Combine(DataDir, "seed.json");
