@@ -21,6 +21,12 @@ public static class Program
             if (args[i] == "--data") data = args[i + 1];
         }
         Host.Configure(data ?? FindDataPath());
+        // The file chooser takes the path the user types on the next line.
+        OpenFileDialogUtil.NextPath = () =>
+        {
+            Console.WriteLine("file? ");
+            return Console.ReadLine();
+        };
         BuildFirstScene();
         Host.RunFrames(3);
         Console.WriteLine(Describe());
