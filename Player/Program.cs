@@ -1,5 +1,6 @@
 // The start: what the host (the Unity player) does for generation A. It builds what the first scene holds,
-// runs the engine stand-in's loop and takes a user's input from standard input, one command a line:
+// runs the engine stand-in's loop and takes a user's input from standard input, one command a line
+// (options: --data DIR, the data folder; --portrait, an upright phone screen instead of a landscape one):
 //   click PATH | type PATH TEXT | toggle PATH | select PATH INDEX | wait SECONDS | show | quit
 // PATH is a GameObject path under a root object (e.g. UIRoot/UILogin/BtnLogin), or a unique object name.
 using System;
@@ -16,9 +17,16 @@ public static class Program
     public static int Main(string[] args)
     {
         string data = null;
-        for (int i = 0; i < args.Length - 1; i++)
+        for (int i = 0; i < args.Length; i++)
         {
-            if (args[i] == "--data") data = args[i + 1];
+            if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+            else if (args[i] == "--portrait")
+            {
+                // A phone held upright: Main then opens the phone screens instead of the PC ones.
+                UnityEngine.Screen.width = 1080;
+                UnityEngine.Screen.height = 1920;
+                UnityEngine.Screen.orientation = ScreenOrientation.Portrait;
+            }
         }
         Host.Configure(data ?? FindDataPath());
         // The file chooser takes the path the user types on the next line.
@@ -67,6 +75,7 @@ public static class Program
         go.AddComponent<AgoraManager>();
         go.AddComponent<AgoraStreamMsg>();
         go.AddComponent<SYVideoUpload>();
+        go.AddComponent<DownloadManager>();
         go.AddComponent<Main>();
         return go;
     }

@@ -88,7 +88,29 @@ public abstract class AppTest : PlayerTest
 {
     protected AppTest()
     {
+        ClearDownloads();
         Program.BuildFirstScene();
         Host.RunFrames(3);
+    }
+
+    public override void Dispose()
+    {
+        ClearDownloads();
+        base.Dispose();
+    }
+
+    /// <summary>
+    /// The shared downloader's queues are statics that outlive a reset: they start empty, as in a new app, so that
+    /// callbacks left on destroyed rows do not throw in its Update in the tests that follow.
+    /// </summary>
+    static void ClearDownloads()
+    {
+        foreach (Type type in new[] { typeof(DownloadManager), typeof(ResLoadManager) })
+        {
+            foreach (System.Reflection.FieldInfo f in type.GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
+            {
+                f.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(f.GetValue(null), null);
+            }
+        }
     }
 }

@@ -117,7 +117,7 @@ public class ARCommon : MonoBehaviour
         }
         else
         {
-            cam = _goCam.transform.GetComponentInChildren<Camera>();
+            cam = _goCam.transform.GetComponentInChildren<Camera>(true);
             _goCam.SetActive(true);
         }
         // The tag lets Camera.main find this camera. A camera picked earlier keeps its tag.

@@ -22,7 +22,7 @@ public class Alert : MonoBehaviour
         _btn = TransformEx.FindInChildren(transform, "Button").GetComponent<Button>();
         _btn.onClick.AddListener(ClkBtn);
         _btn.GetComponent<Image>().color =    Color.white;
-        _btn.GetComponentInChildren<Text>().color = Color.black;
+        _btn.GetComponentInChildren<Text>(true).color = Color.black;
         _text.transform.parent.GetComponent<Image>().color = Color.white;
         _text.color =    Color.black;
     }

@@ -49,10 +49,7 @@ public partial class RemoteControlManager : MonoBehaviour
 		}
 		set
 		{
-			if (mLastMessPosDic.ContainsKey(Global.Ins.RemoteUID))
-			{
-				mLastMessPosDic[Global.Ins.RemoteUID] = value;
-			}
+			mLastMessPosDic[Global.Ins.RemoteUID] = value;
 		}
 	}
 	private Dictionary<uint, ScreenInfo> mUViewInfoDic = new Dictionary<uint, ScreenInfo>();

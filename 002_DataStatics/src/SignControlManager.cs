@@ -308,7 +308,7 @@ public partial class SignControlManager : MonoBehaviour
         {
             return;
         }
-        if (mSignDraw.mToolMode == ToolMode.POINT)//画点时的逻辑
+        if (mSignDraw.mToolMode == ToolMode.POINT || mSignDraw.mToolMode == ToolMode.BRUSH)//画点时的逻辑
         {
             var scenepos = mSignDraw.GetCurrScreenWorldPos(Input.mousePosition);
             if (_type == TOUCHTYPE.TOUCHDOWN)
@@ -417,8 +417,8 @@ public partial class SignControlManager : MonoBehaviour
         if (_points.Count > 1)
         {
             // Received lines are replayed only when this side is the recipient and is itself in
-            // POINT tool and Screen draw mode. Otherwise the line is dropped.
-            if (IsRecipient && mSignDraw.mToolMode == ToolMode.POINT)
+            // POINT (or BRUSH) tool and Screen draw mode. Otherwise the line is dropped.
+            if (IsRecipient && (mSignDraw.mToolMode == ToolMode.POINT || mSignDraw.mToolMode == ToolMode.BRUSH))
             {
                 if (mSignDraw.mDrawMode == DrawMode.Screen)
                 {

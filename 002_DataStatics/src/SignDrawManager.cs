@@ -135,7 +135,7 @@ public class SignDrawManager : MonoBehaviour
     }
     private void ScreenSignControl(TOUCHTYPE _type, Vector3 _pos)
     {
-        if (mToolMode == ToolMode.POINT)
+        if (mToolMode == ToolMode.POINT || mToolMode == ToolMode.BRUSH)
         {
             ShowLineUI(_type, _pos);
         }
@@ -296,11 +296,12 @@ public class SignDrawManager : MonoBehaviour
     private GameObject GetObjByToolType()
     {
         GameObject obj = null;
-        // SIGN and POINT are the only modes handled. In any other mode obj stays null and the code
-        // below throws.
+        // BRUSH draws as POINT does (a line on a frozen screen, a circle in the scene). In any other
+        // mode than these and SIGN obj stays null and the code below throws.
         switch (mToolMode)
         {
             case ToolMode.POINT:
+            case ToolMode.BRUSH:
                 if (mDrawMode == DrawMode.Screen)
                 {
                     obj = Instantiate(mLineObj);

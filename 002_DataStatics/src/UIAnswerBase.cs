@@ -151,8 +151,7 @@ public class UIAnswerBase : UIBase
     {
         if (_timeout < 0)
         {
-            ServerManager.RefuseCall(HandlerRefuseCall, DataManager.userInfo.F_RoomId);
-            Hide();
+            ClkBtnRefuse();
             return;
         }
         if (_t >= 1)

@@ -126,7 +126,8 @@ namespace StubServer
                 ["F_UserHeaderUrl"] = seed["headIco"], ["F_MobilePhone"] = seed["phone"], ["F_Email"] = "",
                 ["F_UserCompany"] = seed["divisionId"], ["F_UserDepartment"] = seed["orgId"], ["F_UserStar"] = seed["userStar"],
                 ["F_UserMedal"] = seed["badgeName"], ["F_UserSkillLevel"] = seed["gradeName"],
-                ["F_UserExpertiseAreas"] = string.Join(",", seed["areas"] ?? new JArray()), ["F_UsingMark"] = "0", ["F_RoomId"] = "", ["F_UserToken"] = "",
+                ["F_UserExpertiseAreas"] = string.Join("|", seed["areas"] ?? new JArray()),
+                ["F_UserExpertiseProducts"] = "", ["F_UserExpertiseProductTypes"] = "", ["listTeamId"] = new JArray(seed["divisionId"]), ["F_UsingMark"] = "0", ["F_RoomId"] = "", ["F_UserToken"] = "",
             };
         }
 
@@ -369,6 +370,9 @@ namespace StubServer
             Enter(room, caller, inRoom);
             Enter(room, me, inRoom);
             Link(me, caller, "Asker");
+            // "Wait" is the other party of the call on both sides: whom the rating or case report names.
+            Link(me, caller, "Wait");
+            Link(caller, me, "Wait");
             return Ok("");
         }
 
@@ -427,12 +431,17 @@ namespace StubServer
             if (((JArray)room["members"]).Count < 2) Close(room, 3);
         }
 
+        // data "0": the call took place (the client then asks for a rating); "1": it never connected.
+        // Leaving a room the other side already closed is no error.
         private Res ExitRoom(Req r)
         {
             JObject me = User(r.P("uid")), room = Room(r.P("roomId"));
-            if (me == null || room == null) return Fail("房间不存在");
+            JObject ended = _s.Assists.LastOrDefault(a => (string)a["F_RoomId"] == r.P("roomId"));
+            if (me == null || (room == null && ended == null)) return Fail("房间不存在");
+            if (room == null) return Ok((int)ended["F_Status"] == 3 ? "0" : "1");
+            bool talked = room["opened"].Type != JTokenType.Null;
             Leave(room, me);
-            return Ok("");
+            return Ok(talked ? "0" : "1");
         }
 
         private Res InviteUser(Req r)
@@ -556,9 +565,10 @@ namespace StubServer
             string company = r.P("companyName"), dep = r.P("departmentName"), areas = r.P("expertAreaIds"), name = r.P(nameKey), online = r.P("onlineFlag");
             if (company != "" && (string)u["F_UserCompany"] != company) return false;
             if (dep != "" && (string)u["F_UserDepartment"] != dep) return false;
-            if (areas != "" && !areas.Split(',', StringSplitOptions.RemoveEmptyEntries).Any(a => ((string)u["F_UserExpertiseAreas"] ?? "").Split(',').Contains(a))) return false;
+            if (areas != "" && !areas.Split(',', StringSplitOptions.RemoveEmptyEntries).Any(a => ((string)u["F_UserExpertiseAreas"] ?? "").Split('|').Contains(a))) return false;
             if (name != "" && !((string)u["F_UserName"] ?? "").Contains(name)) return false;
-            if (online == "1" && Mark(u) == "0") return false;
+            // onlineFlag is the state dropdown's index - 1: "0" offline, "1" idle, "2" busy.
+            if (online != "" && online != (Mark(u) == "0" ? "0" : Mark(u) == "1" ? "1" : "2")) return false;
             return true;
         }
 
@@ -618,7 +628,7 @@ namespace StubServer
             return string.IsNullOrEmpty(path) || path.StartsWith("http") ? path : r.Host + path;
         }
 
-        // --- assist records, ratings, case reports ---
+        // --- assist records, ratings, case reports (a record is named by its id, or by its room id right after the call) ---
         private IEnumerable<JObject> AssistsOf(string uid)
         {
             return _s.Assists.Where(a => (string)a["F_ActiveUniqueCode"] == uid || (string)a["F_PassiveUniqueCode"] == uid
@@ -629,13 +639,28 @@ namespace StubServer
         {
             int page = int.TryParse(r.P("pageNo"), out int p) && p > 0 ? p : 1, size = PageSize(r);
             var list = AssistsOf(r.P("uid")).Reverse();
-            if (r.P("callFlag") == "1") list = list.Where(a => (int)a["F_Status"] != 0);
-            return Ok(new JArray(list.Skip((page - 1) * size).Take(size)));
+            // callFlag 1: the calls the user made, 2: the calls the user took part in otherwise.
+            if (r.P("callFlag") != "") list = list.Where(a => ((string)a["F_ActiveUniqueCode"] == r.P("uid")) == (r.P("callFlag") == "1"));
+            return Ok(new JArray(list.Skip((page - 1) * size).Take(size).Select(AssistView)));
+        }
+
+        // A record as the client's log reads it: F_AssistOrderType is the call type, F_CallTypeId the outcome
+        // (001 connected, 002 not answered, 003 refused), F_Status 1 once rated, the order's videos as "name|url&...".
+        private JObject AssistView(JObject a)
+        {
+            var v = (JObject)a.DeepClone();
+            int status = (int)a["F_Status"];
+            v["F_AssistOrderType"] = a["F_CallTypeId"];
+            v["F_CallTypeId"] = status == 1 || status == 3 ? "001" : status == 2 ? "003" : "002";
+            v["F_Status"] = a["F_ScoreTime"] != null ? 1 : 0;
+            JToken videos = _s.SeedArray("orders").FirstOrDefault(o => (string)o["srvNo"] == (string)a["F_OrderId"])?["orderVideoList"];
+            if (videos != null) v["F_EviVideoList"] = string.Join("&", videos.Select((x, i) => "视频" + (i + 1) + "|" + (string)x["video"]));
+            return v;
         }
 
         private Res EvaluateScore(Req r)
         {
-            JObject a = _s.Assists.FirstOrDefault(x => (string)x["F_Id"] == r.P("assistId") || (string)x["F_Id"] == r.P("recordId"));
+            JObject a = _s.Assists.FirstOrDefault(x => (string)x["F_Id"] == r.P("assistId") || (string)x["F_Id"] == r.P("recordId") || (string)x["F_RoomId"] == r.P("assistId"));
             if (a == null) return Fail("应援记录不存在");
             var stars = new List<(string Code, double Star, string Desc)>();
             if (r.P("starJson") != "")
@@ -663,7 +688,7 @@ namespace StubServer
 
         private Res UpdateAssistClass(Req r)
         {
-            JObject a = _s.Assists.FirstOrDefault(x => (string)x["F_Id"] == r.P("assistId"));
+            JObject a = _s.Assists.FirstOrDefault(x => (string)x["F_Id"] == r.P("assistId") || (string)x["F_RoomId"] == r.P("assistId"));
             if (a == null) return Fail("应援记录不存在");
             a["F_FaultModel"] = r.P("faultModel");
             a["F_SupportType"] = r.P("supportType");

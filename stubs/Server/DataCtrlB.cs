@@ -69,8 +69,9 @@ namespace StubServer
             B("UserAndExpertCall_31", CallB, true);
             B("CreateConversationRoom_31", r =>
             {
-                JObject callee = User(r.P("roleType") == "001" ? r.P("userUniqueCode") : r.P("expertUniqueCode"));
-                JObject caller = User(r.P("roleType") == "001" ? r.P("expertUniqueCode") : r.P("userUniqueCode"));
+                // roleType is the answering side's own role (SYPubRoomManager.AgreeUserCall: the expert sends "001").
+                JObject callee = User(r.P("roleType") == "001" ? r.P("expertUniqueCode") : r.P("userUniqueCode"));
+                JObject caller = User(r.P("roleType") == "001" ? r.P("userUniqueCode") : r.P("expertUniqueCode"));
                 r.Form["uid"] = (string)callee?["F_UniqueCode"] ?? "";
                 r.Form["tid"] = (string)caller?["F_UniqueCode"] ?? "";
                 r.Form["roomId"] = (string)callee?["F_RoomId"] ?? "";
@@ -140,8 +141,15 @@ namespace StubServer
             B("UpdateAgoraId", UpdateAgoraId, true, "uid=account:role");
             B("UserWaiting", r =>
             {
-                string role = AccountUid(r.P("userAccount"), r.P("roleType")).EndsWith("_001") ? "002" : "001";
-                return Ok(new JObject { ["otherProList"] = new JArray(_s.Users.Values.Where(u => (string)u["F_UserRole"] == role && Mark(u) != "0").Select(RoleInfo)) });
+                string uid = AccountUid(r.P("userAccount"), r.P("roleType"));
+                string role = uid.EndsWith("_001") ? "002" : "001";
+                // The caller's own row is in the list too (PubRoomManager.CheckUsingMask reads its state there); callers are named by account.
+                return Ok(new JObject { ["otherProList"] = new JArray(_s.Users.Values.Where(u => ((string)u["F_UserRole"] == role && Mark(u) != "0") || (string)u["F_UniqueCode"] == uid).Select(u =>
+                {
+                    JObject v = RoleInfo(u);
+                    foreach (string key in new[] { "F_AskerAccount", "F_WaitUserAccount" }) v[key] = (string)User((string)v[key])?["F_UserAccount"] ?? v[key];
+                    return v;
+                })) });
             }, true);
             B("UserAndExpertCall", r =>
             {

@@ -103,11 +103,12 @@ namespace StubServer
             };
         }
 
+        // orderClass 0 (SYServerManager.GetOrder's "全部") lists every class.
         private Res Orders(Req r, string code, string channel)
         {
             int current = int.TryParse(r.P("current"), out int c) && c > 0 ? c : 1, size = int.TryParse(r.P("size"), out int s) && s > 0 ? s : 20;
             var list = _s.SeedArray("orders").OfType<JObject>()
-                .Where(o => (string)o["srvEngineer"] == code && (string)o["channel"] == channel && (r.P("orderClass") == "" || (string)o["orderClass"] == r.P("orderClass")))
+                .Where(o => (string)o["srvEngineer"] == code && (string)o["channel"] == channel && (r.P("orderClass") == "" || r.P("orderClass") == "0" || (string)o["orderClass"] == r.P("orderClass")))
                 .Skip((current - 1) * size).Take(size)
                 .Select(o =>
                 {
@@ -122,7 +123,7 @@ namespace StubServer
         private Res Scan(Req r)
         {
             JToken m = _s.SeedArray("machines").FirstOrDefault(x => (string)x["qrcode"] == r.P("qrcode"));
-            return m == null ? Fail("未识别的二维码") : Ok(m["scan"]);
+            return m == null ? Fail("二维码验证失败：未识别的二维码") : Ok(m["scan"]);
         }
 
         private Res Ai(Req r)
@@ -143,7 +144,7 @@ namespace StubServer
                 ["value"] = hit == null ? "抱歉，暂时没有找到关于“" + question + "”的答案。" : (string)hit["type"] == "image" ? r.Host + (string)hit["value"] : hit["value"],
                 ["data"] = hit?["data"] ?? new JArray(), ["intention"] = hit?["intention"] ?? "intent_none",
             };
-            return Ok(new JObject { ["answer"] = answer });
+            return Ok(new JObject { ["answer"] = answer, ["notice"] = hit?["notice"] });
         }
 
         // Seed values of the machine, with its clock and work counters moving with time.

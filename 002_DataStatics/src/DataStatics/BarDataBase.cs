@@ -118,9 +118,9 @@ namespace DataStatics
                 CountYTextArray[0].text = "0";
                 for (int i = 1; i < CountYTextArray.Length; i++)
                 {
-                    // Above four digits, labels are i times the numerator with the denominator's
-                    // exponent, e.g. numerator 2 and exponent 4 give 0, 2e4, 4e4.
-                    CountYTextArray[i].text = i * numerator + "e" + (averageValueLength - 1);
+                    // Above four digits, labels are i times the step's leading digit with the
+                    // denominator's exponent, e.g. step 3e4 gives 0, 3e4, 6e4.
+                    CountYTextArray[i].text = i * (numerator + 1) + "e" + (averageValueLength - 1);
                 }
             }
 

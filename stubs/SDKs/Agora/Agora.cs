@@ -303,7 +303,8 @@ namespace agora_gaming_rtc
         public int EnableVideoObserver() { return 0; }
         public int DisableVideoObserver() { return 0; }
         public int EnableLocalVideo(bool enabled) { return 0; }
-        public int EnableLocalAudio(bool enabled) { return 0; }
+        public bool LocalAudioEnabled { get; private set; } = true;
+        public int EnableLocalAudio(bool enabled) { LocalAudioEnabled = enabled; return 0; }
         public int MuteLocalVideoStream(bool mute) { return 0; }
         public int MuteLocalAudioStream(bool mute) { return 0; }
         public int MuteRemoteVideoStream(uint uid, bool mute) { return 0; }

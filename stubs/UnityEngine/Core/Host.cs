@@ -129,8 +129,7 @@ namespace UnityEngine
             {
                 if (go.transform.m_Parent == null) Lifecycle.DestroyNow(go);
             }
-            foreach (Object o in Resources.s_Cache.Values) o.m_Destroyed = true;
-            Resources.s_Cache.Clear();
+            // Loaded resources are assets, not scene objects: they outlive the reset, as statics holding them expect.
             s_Objects.Clear();
             s_Behaviours.Clear();
             s_PendingDestroys.Clear();
@@ -141,6 +140,8 @@ namespace UnityEngine
             Input.Reset();
             SceneManager.Reset();
             QuitRequested = false;
+            WebCamTexture.s_Current = null;
+            WebCamImagePath = Environment.GetEnvironmentVariable("UNITY_WEBCAM_IMAGE");
         }
 
         internal static int RootIndex(Transform t)

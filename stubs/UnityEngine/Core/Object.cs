@@ -124,7 +124,15 @@ namespace UnityEngine
                     if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
                     if (!IsSerializable(f.FieldType, depth)) continue;
                     object v = f.GetValue(src);
-                    if (v == null && !typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+                    if (v == null && !typeof(Object).IsAssignableFrom(f.FieldType))
+                    {
+                        // Unity's serializer never leaves these null: "" and empty arrays, lists and objects.
+                        if (f.FieldType == typeof(string)) f.SetValue(dst, "");
+                        else if (f.FieldType.IsArray) f.SetValue(dst, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                        else if (!f.FieldType.IsValueType && f.FieldType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                            f.SetValue(dst, Activator.CreateInstance(f.FieldType, true));
+                        continue;
+                    }
                     f.SetValue(dst, CopyValue(f.FieldType, v, map, depth));
                 }
             }

@@ -25,7 +25,7 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
+            get { return m_Parent == null ? (IsScreenCanvas ? new Vector3(Screen.width / 2f, Screen.height / 2f, 0f) : m_LocalPosition) : m_Parent.TransformPoint(m_LocalPosition); }
             set { localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
         }
 
@@ -48,6 +48,16 @@ namespace UnityEngine
 
         static Vector3 Mul(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         static float Inv(float v) { return v == 0f ? 0f : 1f / v; }
+
+        // A root canvas drawn over the screen covers it: its centre is the screen's, its size the screen's.
+        internal bool IsScreenCanvas
+        {
+            get
+            {
+                Canvas c = m_Parent == null ? gameObject.GetComponent<Canvas>() : null;
+                return c != null && c.renderMode == RenderMode.ScreenSpaceOverlay;
+            }
+        }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Mul(lossyScale, p); }
         public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
@@ -210,8 +220,8 @@ namespace UnityEngine
             get
             {
                 Vector2 ps = ParentSize;
-                float w = ps.x * (anchorMax.x - anchorMin.x) + sizeDelta.x;
-                float h = ps.y * (anchorMax.y - anchorMin.y) + sizeDelta.y;
+                float w = IsScreenCanvas ? Screen.width : ps.x * (anchorMax.x - anchorMin.x) + sizeDelta.x;
+                float h = IsScreenCanvas ? Screen.height : ps.y * (anchorMax.y - anchorMin.y) + sizeDelta.y;
                 return new Rect(-pivot.x * w, -pivot.y * h, w, h);
             }
         }

@@ -160,8 +160,24 @@ namespace UnityEngine
         public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { Allocate(width, height, format, hasMipMap); return true; }
 
         // Nothing is rendered, so there is nothing to read: the pixels stay as they are.
-        public void ReadPixels(Rect source, int destX, int destY) { }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
+        // The screen shows what the camera sees: the playing WebCamTexture's frame, centred at its own size.
+        public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, false); }
+
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
+        {
+            WebCamTexture cam = WebCamTexture.s_Current;
+            if (cam == null || !cam.isPlaying) return;
+            int ox = (Screen.width - cam.width) / 2, oy = (Screen.height - cam.height) / 2;
+            for (int y = 0; y < (int)source.height && destY + y < m_Height; y++)
+            {
+                for (int x = 0; x < (int)source.width && destX + x < m_Width; x++)
+                {
+                    int fx = (int)source.x + x - ox, fy = (int)source.y + y - oy;
+                    bool inFrame = fx >= 0 && fy >= 0 && fx < cam.width && fy < cam.height;
+                    m_Pixels[(destY + y) * m_Width + destX + x] = inFrame ? cam.m_Frame[fy * cam.width + fx] : new Color32(0, 0, 0, 255);
+                }
+            }
+        }
 
         public byte[] GetRawTextureData()
         {
@@ -417,7 +433,8 @@ namespace UnityEngine
     public sealed class WebCamTexture : Texture
     {
         private const string DeviceName = "StandIn Camera";
-        private Color32[] m_Frame = new Color32[16 * 16];
+        internal static WebCamTexture s_Current;
+        internal Color32[] m_Frame = new Color32[16 * 16];
         private bool m_Playing;
 
         public WebCamTexture() : this(DeviceName, 0, 0, 0) { }
@@ -470,6 +487,7 @@ namespace UnityEngine
                 m_Frame = new Color32[640 * 480];
             }
             m_Playing = true;
+            s_Current = this;
         }
 
         public void Pause() { m_Playing = false; }
