@@ -571,8 +571,15 @@ public class ServerMessManager : MonoBehaviour
     }
     #region 2020_8_20接口
 
-    public void CheckToken(Action<RequestInfo> callBack)
+    public async void CheckToken(Action<RequestInfo> callBack)
     {
+        string url = HttpDomName + CheckTokenAPI + string.Format("userAccount={0}", Uri.EscapeDataString(UserLoad.mUserAccount ?? ""));
+        string res = await WebRequestGet(url);
+        RequestInfo info = JsonUtility.FromJson<RequestInfo>(res);
+        mTaskList.Add(new Action(() =>
+        {
+            callBack?.Invoke(info);
+        }));
     }
 
     /// <summary>
@@ -1710,7 +1717,7 @@ public class ServerMessManager : MonoBehaviour
     /// </summary>
     public void GetVideoResourceId(string channelName, System.Action<bool> callBack = null)
     {
-        string url = "https://api.agora.io/v1/apps/appId/cloud_recording/acquire";
+        string url = WindowsFormsApplication3.VideoRecording._baseUrlResource;
         AgoraUserId = UnityEngine.Random.Range(1, 999999).ToString();
         string resId = WindowsFormsApplication3.VideoRecording.GetVideoResourceId(url, AgoraAppId, AgoraToken, channelName, AgoraUserId);
 
@@ -1730,7 +1737,7 @@ public class ServerMessManager : MonoBehaviour
     /// </summary>
     public void StartRecording(string channelName, string recordId)
     {
-        string url = "https://api.agora.io/v1/apps/appId/cloud_recording/resourceid/resourceID/mode/mix/start";
+        string url = WindowsFormsApplication3.VideoRecording._baseUrlStart;
         string sid = WindowsFormsApplication3.VideoRecording.VideoStart(url, AgoraAppId, _resourceId, AgoraToken, channelName, AgoraUserId, recordId);
 
         if (string.IsNullOrEmpty(sid))
@@ -1747,7 +1754,7 @@ public class ServerMessManager : MonoBehaviour
     /// </summary>
     public void CheckRecordQuery()
     {
-        string url = "https://api.agora.io/v1/apps/appId/cloud_recording/resourceid/resourceID/sid/sID/mode/mix/query";
+        string url = WindowsFormsApplication3.VideoRecording._baseUrlQuery;
         var info = WindowsFormsApplication3.VideoRecording.VideoQuery(url, AgoraAppId, _resourceId, AgoraSid, AgoraToken);
 
         if (info == null)
@@ -1763,7 +1770,7 @@ public class ServerMessManager : MonoBehaviour
     /// </summary>
     public void StopRecording(string channelName)
     {
-        string url = "https://api.agora.io/v1/apps/appId/cloud_recording/resourceid/resourceID/sid/sID/mode/mix/stop";
+        string url = WindowsFormsApplication3.VideoRecording._baseUrlStop;
         var info = WindowsFormsApplication3.VideoRecording.VideoStop(url, AgoraAppId, _resourceId, AgoraSid, AgoraToken, channelName, AgoraUserId);
 
         if (info == null)

@@ -137,6 +137,8 @@ namespace StubServer
                 r.Form["uid"] = (string)seed["userUniquecode"] + ((int)seed["isExpert"] == 1 ? "_001" : "_002");
                 return UserLogin(r);
             }, true);
+            // The wrapper has already refused a token that is not the user's; an anonymous one is refused here.
+            B("UserCheckToken", r => (r.Header("authToken") ?? "").Split('|').Length == 2 ? Ok(new JObject()) : Fail("Token验证失败"), true);
             B("UserLogout", UserLogout, true, "uid=userAccount:role");
             B("UpdateAgoraId", UpdateAgoraId, true, "uid=account:role");
             B("UserWaiting", r =>
