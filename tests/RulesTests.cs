@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Rules the jobs rest on that need no server: the token cipher, event dispatch, stream messages, replies.</summary>
@@ -50,5 +51,46 @@ public class RulesTests : PlayerTest
         RequestData<TokenData> reply = JsonUtility.FromJson<RequestData<TokenData>>(json);
         Assert.Equal(200, reply.status);
         Assert.Equal("r", reply.data.refreshToken);
+    }
+
+    [Fact]
+    public void ListRowsAreReusedAndSelectOneAtATime()
+    {
+        GameObject go = new GameObject("List");
+        GameObject templete = new GameObject("Templete");
+        templete.transform.SetParent(go.transform);
+        new GameObject("Text").AddComponent<Text>().transform.SetParent(templete.transform);
+        new GameObject("Content").transform.SetParent(go.transform);
+        UIList list = go.AddComponent<UIList>();
+
+        list.SetData<OneTextItemRenderer>(new List<string> { "a", "b", "c" });
+        Transform content = go.transform.Find("Content");
+        Assert.Equal(3, content.childCount);
+        Assert.Equal("b", content.GetChild(1).GetComponentInChildren<Text>().text);
+        Assert.False(templete.activeSelf);
+        list.SelectItemByIndex(2);
+        list.SelectItemByIndex(0);
+        Assert.Equal(0, list.IndexSelected());
+
+        list.SetData<OneTextItemRenderer>(new List<string> { "x" });
+        Assert.Equal(3, content.childCount);
+        Assert.Equal("x", content.GetChild(0).GetComponentInChildren<Text>().text);
+        Assert.False(content.GetChild(1).gameObject.activeSelf);
+        list.ClearItems();
+        Assert.Equal(-1, list.IndexSelected());
+    }
+
+    [Fact]
+    public void CodeTablesMapNamesAndCodesBothWays()
+    {
+        string support = Config.GetSupportTypeById("001");
+        Assert.Equal("001", Config.GetSupportTypeId(support));
+        foreach (KeyValuePair<string, string> fault in Config.GetFaultTypeDic(support))
+        {
+            Assert.Equal(fault.Key, Config.GetFaultTypeId("001", fault.Value));
+            Assert.Equal(fault.Value, Config.GetFaultTypeById("001", fault.Key));
+        }
+        Assert.Equal("", Config.GetSupportTypeId("no such type"));
+        Assert.Empty(Config.GetFaultTypeDic("no such type"));
     }
 }

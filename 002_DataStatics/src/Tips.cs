@@ -49,7 +49,7 @@ public class Tips : MonoBehaviour
     }
 
     /// <summary>
-    /// 隐藏提示 (its onEnd is not called).
+    /// 隐藏提示. A flow waiting on the tip's onEnd still goes on when its time is up.
     /// </summary>
     public static void Hide()
     {
@@ -57,7 +57,6 @@ public class Tips : MonoBehaviour
         {
             return;
         }
-        _ins.StopAllCoroutines();
         _go.SetActive(false);
     }
 
