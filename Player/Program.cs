@@ -29,6 +29,7 @@ public static class Program
             }
         }
         Host.Configure(data ?? FindDataPath());
+        Host.RealTime = true;
         // The file chooser takes the path the user types on the next line.
         OpenFileDialogUtil.NextPath = () =>
         {

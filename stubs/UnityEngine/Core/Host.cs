@@ -12,6 +12,7 @@ namespace UnityEngine
     {
         public static float FrameTime = 1f / 30f;
         public static int PendingIO;
+        public static bool RealTime;    // every frame takes FrameTime of real time, as a player on a screen does
         public static bool QuitRequested;
         public static string WebCamImagePath = Environment.GetEnvironmentVariable("UNITY_WEBCAM_IMAGE");
 
@@ -36,7 +37,7 @@ namespace UnityEngine
         public static void Frame()
         {
             if (SynchronizationContext.Current == null) SynchronizationContext.SetSynchronizationContext(s_Context);
-            if (PendingIO > 0) Thread.Sleep((int)(FrameTime * 1000f));
+            if (PendingIO > 0 || RealTime) Thread.Sleep((int)(FrameTime * 1000f));
             Time.Advance(FrameTime);
             MonoBehaviour[] all = s_Behaviours.ToArray();
             foreach (MonoBehaviour mb in all)
