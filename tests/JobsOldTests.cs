@@ -238,7 +238,7 @@ public class JobsOldTests : PlayerTest
             Make("MenuCanvas/MainRoot/MenuGroup/BtnRoot" + p, typeof(Button));
         }
         ChatPanel<AIChatUIManager>("ChatCanvas/AIChat");
-        GameObject qr = Make("QRCheck/Scanner", typeof(Camera), typeof(ZxingTest)).transform.parent.gameObject;
+        GameObject qr = QrCheckPanel();
         GameObject inspection = Make("Inspection/Manager", typeof(InspectionManager)).transform.parent.gameObject;
         GameObject files = Make("FileView");
         MainMenuManager menu = Make("MenuCanvas", typeof(CanvasGroup), typeof(MainMenuManager)).GetComponent<MainMenuManager>();
@@ -246,6 +246,39 @@ public class JobsOldTests : PlayerTest
         SetField(menu, "mInspection", inspection);
         SetField(menu, "mFileView", files);
         return menu;
+    }
+
+    /// <summary>The QR check panel: the scanner camera with its plane, the frame the reader captures (on a screen
+    /// canvas; the scanner shows it once the camera runs), the result and the buttons.</summary>
+    static GameObject QrCheckPanel()
+    {
+        Make("QRCanvas", typeof(Canvas));
+        QRcodeScanning reader = Make("QRCanvas", typeof(QRcodeScanning)).GetComponent<QRcodeScanning>();
+        reader.mRectTran = Make("QRCanvas/Frame").GetComponent<RectTransform>();
+        Make("QRCheck/Result", typeof(Text));
+        foreach (string p in new[] { "QRCheck/Result/ResultRoot/Result1", "QRCheck/Result/ResultRoot/Result2" }) Make(p);
+        Make("QRCheck/Result/UpUIRoot/Close", typeof(Button));
+        Make("QRCheck/Result/ResultRoot/Again", typeof(Button));
+        Make("QRCheck/Logout", typeof(Button));
+        GameObject go = Make("QRCheck/Scanner", typeof(Camera));
+        go.SetActive(false);
+        ZxingTest scanner = go.AddComponent<ZxingTest>();
+        SetField(scanner, "mPlane", Make("QRPlane", typeof(MeshRenderer)).GetComponent<MeshRenderer>());
+        SetField(scanner, "mRectTran", reader.mRectTran);
+        SetField(scanner, "mResult", Find("QRCheck/Result").GetComponent<Text>());
+        SetField(scanner, "mLogoutBtn", Find("QRCheck/Logout").GetComponent<Button>());
+        scanner._QRCodeScanning = reader;
+        go.SetActive(true);
+        return go.transform.parent.gameObject;
+    }
+
+    /// <summary>Holds a QR code made by CreatQR in front of the camera.</summary>
+    static void ShowCamera(string code)
+    {
+        RawImage picture = new GameObject("Picture").AddComponent<RawImage>();
+        CreatQR.CreatQrToRaw(code, picture, new Vector2(100, 100));
+        Host.WebCamImagePath = System.IO.Path.Combine(Application.persistentDataPath, code + ".png");
+        System.IO.File.WriteAllBytes(Host.WebCamImagePath, ((Texture2D)picture.texture).EncodeToPNG());
     }
 
     /// <summary>S1's path: a token handed over by the native side on the login scene, up to the menu with the role chosen.</summary>
@@ -554,28 +587,19 @@ public class JobsOldTests : PlayerTest
     [Fact]
     public void S3_QrCheckShowsTheMachineOrTheFailure()
     {
+        ShowCamera("QR-SY75C-0001");
         TokenLogin("U3001");
         Do("click MenuCanvas/MainRoot/MenuGroup/BtnRoot1/List/Group/Btn2");
-        ZxingTest qr = UnityEngine.Object.FindObjectOfType<ZxingTest>();
-        Text result = Make("QRCheck/Result", typeof(Text)).GetComponent<Text>();
-        Button logout = Make("QRCheck/Logout", typeof(Button)).GetComponent<Button>();
-        foreach (string p in new[] { "QRCheck/Result/ResultRoot/Result1", "QRCheck/Result/ResultRoot/Result2" }) Make(p);
-        Make("QRCheck/Result/UpUIRoot/Close", typeof(Button));
-        Make("QRCheck/Result/ResultRoot/Again", typeof(Button));
-        SetField(qr, "mResult", result);
-        SetField(qr, "mLogoutBtn", logout);
-        qr.GetType().GetMethod("InitBtn", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(qr, null);
-
-        // What the scanner hands over once it has read a code.
-        Call<object>(qr, "ShowResult", "QR-SY75C-0001");
-        Wait(() => result.text != "", 10, "the machine");
-        Assert.Contains("materialName:小型挖掘机", result.text);
+        Wait(() => Find("QRCheck/Result") != null && TextOf("QRCheck/Result") != "", 10, "the machine");
+        Assert.Contains("materialName:小型挖掘机", TextOf("QRCheck/Result"));
         Assert.True(Find("QRCheck/Result/ResultRoot/Result1") != null);
 
-        result.text = "";
-        Call<object>(qr, "ShowResult", "QR-UNKNOWN");
-        Wait(() => result.text != "", 10, "the failure");
-        Assert.Contains("失败", result.text);
+        // Closed, then opened again in front of a code the server does not know.
+        Do("click QRCheck/Logout");
+        ShowCamera("QR-UNKNOWN");
+        Do("click MenuCanvas/MainRoot/MenuGroup/BtnRoot1/List/Group/Btn2");
+        Wait(() => Find("QRCheck/Result") != null && TextOf("QRCheck/Result") != "", 10, "the failure");
+        Assert.Contains("失败", TextOf("QRCheck/Result"));
         Assert.True(Find("QRCheck/Result/ResultRoot/Result2") != null && Find("QRCheck/Result/ResultRoot/Result1") == null);
     }
 
