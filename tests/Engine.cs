@@ -17,8 +17,15 @@ using Xunit;
 public static class TestWorld
 {
     public static readonly string SourceData = FindDataPath();
-    public static readonly ServerHost Server = StubServer.Server.Start(0);
+    public static readonly ServerHost Server = Start();
     public static readonly string DataPath = MakeDataPath();
+
+    static ServerHost Start()
+    {
+        ServerHost host = StubServer.Server.Start(0);
+        AppDomain.CurrentDomain.ProcessExit += (sender, e) => host.Stop();
+        return host;
+    }
 
     static string FindDataPath([CallerFilePath] string source = "")
     {
