@@ -235,7 +235,7 @@ public class JobsRecordsTests : AppTest
     public void N29_UnknownQrShowsFake()
     {
         LogIn("13700005001", "records-user");
-        ScanQr("http://example.com/not-a-part");
+        ScanQr("NOT-A-PART-0000");
         Until(() => UIManager.isShow("UIScanProductResult"), 10, "the scan result");
         Assert.NotNull(Find("UIRoot/UIScanProductResult/ImgFake"));
         Assert.Null(Find("UIRoot/UIScanProductResult/ImgReal"));
