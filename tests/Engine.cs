@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using StubServer;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -64,6 +66,18 @@ public abstract class PlayerTest : IDisposable
         Host.Reset();
     }
 
+    static readonly HttpClient Http = new HttpClient();
+
+    protected static Store Store { get { return TestWorld.Server.Store; } }
+
+    /// <summary>A DataCtrl call as another user (the shared token).</summary>
+    protected static JObject Call(string api, string query)
+    {
+        var req = new HttpRequestMessage(HttpMethod.Get, TestWorld.Server.BaseUrl + "/InterfaceManage/DataCtrl/" + api + "?" + query);
+        req.Headers.Add("authToken", Store.Cred("defaultToken"));
+        return JObject.Parse(Http.Send(req).Content.ReadAsStringAsync().Result);
+    }
+
     /// <summary>Runs frames until the condition holds; fails the test after the given simulated seconds.</summary>
     protected static void Until(Func<bool> done, float seconds = 20, string what = "condition")
     {
@@ -104,6 +118,18 @@ public abstract class AppTest : PlayerTest
     {
         ClearDownloads();
         base.Dispose();
+    }
+
+    /// <summary>Logs in from the start screen with phone and password (consenting) and waits for the phone home screen.</summary>
+    protected static void LogIn(string phone, string password)
+    {
+        Do("click UIRoot/UIStressTesting/StartTest");
+        Until(() => Find("UIRoot/UILogin/LoginByPassWord") != null && !UIManager.isShow("UIVersionCheck"), 20, "login screen");
+        Do("type UIRoot/UILogin/PhoneNumber " + phone);
+        Do("type UIRoot/UILogin/PassWord " + password);
+        if (!Find("UIRoot/UILogin/PrivacyToggle").GetComponent<Toggle>().isOn) Do("toggle UIRoot/UILogin/PrivacyToggle");
+        Do("click UIRoot/UILogin/LoginByPassWord");
+        Until(() => UIManager.isShow("UIUserMenu") || UIManager.isShow("UIMainExpert"), 30, "home screen");
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Net.Http;
 using agora_gaming_rtc;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -17,22 +16,11 @@ public class JobsAfterTests : AppTest
     const string Expert = "E1201_001", Expert2 = "E1202_001", Engineer = "U2201_002";
     const string Answer = "UIRoot/UIAnswerPc/", Search = "UIRoot/UISearchExperInRoom/", TRData = "UIRoot/UITRData/Root/";
     const string Report = "UIRoot/UIExpertEvaluate/";
-    static readonly HttpClient Http = new HttpClient();
 
     public override void Dispose()
     {
         IRtcEngine.Destroy();
         base.Dispose();
-    }
-
-    static StubServer.Store Store { get { return TestWorld.Server.Store; } }
-
-    /// <summary>A DataCtrl call as another user (the shared token).</summary>
-    static JObject Call(string api, string query)
-    {
-        var req = new HttpRequestMessage(HttpMethod.Get, TestWorld.Server.BaseUrl + "/InterfaceManage/DataCtrl/" + api + "?" + query);
-        req.Headers.Add("authToken", Store.Cred("defaultToken"));
-        return JObject.Parse(Http.Send(req).Content.ReadAsStringAsync().Result);
     }
 
     static string Mark(string user)

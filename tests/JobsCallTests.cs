@@ -26,8 +26,6 @@ public class JobsCallTests : AppTest
     public override void Dispose()
     {
         base.Dispose();
-        Screen.width = 1920;
-        Screen.height = 1080;
         // Our seed users leave every call and room, so the next test finds them idle or offline.
         foreach (string uid in new[] { User, Expert, Expert2 })
         {
@@ -56,16 +54,10 @@ public class JobsCallTests : AppTest
         return (string)TestWorld.Server.Store.Users[uid]["F_RoomId"];
     }
 
-    /// <summary>Logs in from the first scene as a user types it: load-test screen, then phone and password.</summary>
-    static void LogIn(string phone, string password)
+    /// <summary>Logs in as a user types it, then agrees to the video consent the home screen may ask for.</summary>
+    static new void LogIn(string phone, string password)
     {
-        Do("click UIRoot/UIStressTesting/StartTest");
-        Until(() => Find("UIRoot/UILogin/LoginByPassWord") != null && !UIManager.isShow("UIVersionCheck"), 20, "login screen");
-        Do("type UIRoot/UILogin/PhoneNumber " + phone);
-        Do("type UIRoot/UILogin/PassWord " + password);
-        Do("toggle UIRoot/UILogin/PrivacyToggle");
-        Do("click UIRoot/UILogin/LoginByPassWord");
-        Until(() => UIManager.isShow("UIUserMenu") || UIManager.isShow("UIMainExpert"), 20, "home screen");
+        AppTest.LogIn(phone, password);
         if (UIManager.isShow("UIVideoPermission"))
         {
             Do("click UIRoot/UIVideoPermission/Agree");

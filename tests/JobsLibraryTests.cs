@@ -18,8 +18,6 @@ public class JobsLibraryTests : AppTest
     const string Expert = "E3501_001", Engineer = "U3501_002";
     const string FileView = "UIRoot/UIFileView/", Chat = "UIRoot/UIAIChat/";
 
-    static StubServer.Store Store { get { return TestWorld.Server.Store; } }
-
     /// <summary>Waits for a service call's callback and tells whether it succeeded.</summary>
     static bool Call(Action<Action<bool, object>> request, string what)
     {

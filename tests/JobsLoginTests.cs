@@ -13,9 +13,7 @@ using Xunit;
 /// </summary>
 public class JobsLoginTests : AppTest
 {
-    static Store Store { get { return TestWorld.Server.Store; } }
-
-    // What a test may change in the shared server and the project statics, put back afterwards.
+    // What a test may change in the shared server and the project statics, put back afterwards (the player resets the screen).
     readonly JToken _appUpdate = Store.Seed["appUpdate"].DeepClone();
     readonly string _authCode = Store.Cred("authCode");
     readonly float[] _intervals = { Config.Time_HeartBeat, Config.Time_Get_ExpertList_HeartBeat, Config.Time_Get_PreemptUserList_HeartBeat };
@@ -27,8 +25,6 @@ public class JobsLoginTests : AppTest
         Config.Time_HeartBeat = _intervals[0];
         Config.Time_Get_ExpertList_HeartBeat = _intervals[1];
         Config.Time_Get_PreemptUserList_HeartBeat = _intervals[2];
-        Screen.width = 1920;
-        Screen.height = 1080;
         base.Dispose();
     }
 
@@ -79,12 +75,18 @@ public class JobsLoginTests : AppTest
         return EncryptDecipherTool.Encrypt(Store.IssueRefreshToken(userCode), JalvoriaServerManager.mAESKey);
     }
 
-    /// <summary>The device code the PC login screen shows in its QR image.</summary>
-    static string ScanQr()
+    /// <summary>The device code the PC login screen shows in its QR image, once it shows one other than the given.</summary>
+    static string ScanQr(string other = null)
     {
-        Texture2D tex = (Texture2D)Find("UIRoot/UILoginPc/RawImgQR").GetComponent<RawImage>().texture;
-        string text = new ZXing.BarcodeReader().Decode(tex.GetPixels32(), tex.width, tex.height).Text;
-        return (string)JObject.Parse(text)["deviceCode"];
+        string code = null;
+        Until(() =>
+        {
+            Texture2D tex = Find("UIRoot/UILoginPc/RawImgQR").GetComponent<RawImage>().texture as Texture2D;
+            ZXing.Result result = tex == null ? null : new ZXing.BarcodeReader().Decode(tex.GetPixels32(), tex.width, tex.height);
+            code = result == null ? null : (string)JObject.Parse(result.Text)["deviceCode"];
+            return code != null && code != other;
+        }, 10, "a QR code");
+        return code;
     }
 
     /// <summary>The phone app that scanned the code hands its (sealed) refresh token over.</summary>
@@ -229,7 +231,7 @@ public class JobsLoginTests : AppTest
         string device = ScanQr();
         UploadToken(device, "U7001");
         UntilAlert("非专家用户不能登录PC版");
-        Assert.NotEqual(device, ScanQr());
+        ScanQr(device);
         Assert.False(UIManager.isShow(UIMainExpertPc.NAME));
         Assert.False(Store.Users.ContainsKey("U7001_001"));
     }

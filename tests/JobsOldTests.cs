@@ -636,8 +636,8 @@ public class JobsOldTests : PlayerTest
 
     // ---------------------------------------------------------------- S5, S6
 
-    [Fact]
-    public void S5_UserCallsAnExpertAndJoinsTheRoomWhenAnswered()
+    /// <summary>The user signed in and on the UserList scene, with the online expert's row shown.</summary>
+    GameObject ExpertRowInUserList()
     {
         SYLoadManager load = SYLoginScene();
         SignedIn(load, "U3001_002", SYLoadManager.RoleType.User);
@@ -648,6 +648,13 @@ public class JobsOldTests : PlayerTest
         GameObject row = null;
         Wait(() => (row = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.name == "Name" && t.text == "周强" && t.gameObject.activeInHierarchy)
             .Select(t => t.transform.parent.gameObject).FirstOrDefault()) != null, 10, "the expert's row");
+        return row;
+    }
+
+    [Fact]
+    public void S5_UserCallsAnExpertAndJoinsTheRoomWhenAnswered()
+    {
+        GameObject row = ExpertRowInUserList();
         Assert.True(row.transform.Find("CallBtn").gameObject.activeSelf);
         row.transform.Find("CallBtn").GetComponent<Button>().onClick.Invoke();
         Wait(() => (string)StoredUser("E3001_001")["F_UsingMark"] == "3", 10, "the expert being called");
@@ -665,15 +672,7 @@ public class JobsOldTests : PlayerTest
     [Fact]
     public void S5_RefusedCallClosesTheWaitAndALostServerLeavesTheList()
     {
-        SYLoadManager load = SYLoginScene();
-        SignedIn(load, "U3001_002", SYLoadManager.RoleType.User);
-        Peer("UserCheckLogin_31", "userUniqueCode=E3001_001");
-        SceneManager.LoadScene("UserList");
-        Host.RunFrames(1);
-        UserListScene();
-        GameObject row = null;
-        Wait(() => (row = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.name == "Name" && t.text == "周强" && t.gameObject.activeInHierarchy)
-            .Select(t => t.transform.parent.gameObject).FirstOrDefault()) != null, 10, "the expert's row");
+        GameObject row = ExpertRowInUserList();
 
         // The expert goes offline before the list refreshes: the server refuses the call.
         Peer("UserLogout_31", "uniqueCode=E3001_001");

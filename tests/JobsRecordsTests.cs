@@ -10,19 +10,6 @@ using Xunit;
 /// <summary>Jobs N25 (assistance records), N29 (QR check), N31 (video upload), N33/N34 (standard checks).</summary>
 public class JobsRecordsTests : AppTest
 {
-    /// <summary>Logs in from the start screen with phone and password and waits for the home screen.</summary>
-    static void LogIn(string phone, string password)
-    {
-        Until(() => Find("UIRoot/UIStressTesting/StartTest") != null, 10, "start screen");
-        Do("click UIRoot/UIStressTesting/StartTest");
-        Until(() => !UIManager.isShow("UIVersionCheck"), 10, "version check");
-        Do("type UIRoot/UILogin/PhoneNumber " + phone);
-        Do("type UIRoot/UILogin/PassWord " + password);
-        if (!Find("UIRoot/UILogin/PrivacyToggle").GetComponent<Toggle>().isOn) Do("toggle UIRoot/UILogin/PrivacyToggle");
-        Do("click UIRoot/UILogin/LoginByPassWord");
-        Until(() => UIManager.isShow("UIUserMenu") || UIManager.isShow("UIMainExpert"), 30, "home screen");
-    }
-
     static string Me => DataManager.userInfo.F_UniqueCode;
 
     /// <summary>Plays a peer that has logged in on another device (it is online and idle for calls).</summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using agora_gaming_rtc;
 using Newtonsoft.Json.Linq;
@@ -15,29 +14,12 @@ public class JobsRoomTests : AppTest
 {
     const string Me = "U2101_002", Peer = "E1101_001";
     const uint PeerUid = 5001;
-    static readonly HttpClient Http = new HttpClient();
-
-    static readonly int ScreenWidth = Screen.width, ScreenHeight = Screen.height;
-    static readonly ScreenOrientation Orientation = Screen.orientation;
 
     public override void Dispose()
     {
         IRtcEngine.Destroy();
         base.Dispose();
-        Screen.width = ScreenWidth;
-        Screen.height = ScreenHeight;
-        Screen.orientation = Orientation;
         ScreenTextureManager.Init();
-    }
-
-    static StubServer.Store Store { get { return TestWorld.Server.Store; } }
-
-    /// <summary>A DataCtrl call as another user (the shared token).</summary>
-    static JObject Call(string api, string query)
-    {
-        var req = new HttpRequestMessage(HttpMethod.Get, TestWorld.Server.BaseUrl + "/InterfaceManage/DataCtrl/" + api + "?" + query);
-        req.Headers.Add("authToken", Store.Cred("defaultToken"));
-        return JObject.Parse(Http.Send(req).Content.ReadAsStringAsync().Result);
     }
 
     /// <summary>Both users fresh on the server, this side logged in and at home, the engineer calls and the expert

@@ -12,8 +12,6 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad }
-
     public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
 
     public abstract class Tween
@@ -21,25 +19,18 @@ namespace DG.Tweening
         internal Object target;
         internal bool hasTarget;
         internal float duration;
-        internal float delay;
         internal float elapsed;
         internal bool started;
         internal bool killed;
-        internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
 
         internal abstract void Startup();
         internal abstract void Apply(float t);
 
-        internal float Eased(float t)
+        // DOTween's default ease, OutQuad.
+        internal static float Eased(float t)
         {
-            switch (ease)
-            {
-                case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
-                default: return 1f - (1f - t) * (1f - t);
-            }
+            return 1f - (1f - t) * (1f - t);
         }
 
         // One frame: false once the tween is finished or dropped.
@@ -48,15 +39,6 @@ namespace DG.Tweening
             if (killed || (hasTarget && target == null))
             {
                 return false;
-            }
-            if (delay > 0f)
-            {
-                delay -= dt;
-                if (delay > 0f)
-                {
-                    return true;
-                }
-                dt = -delay;
             }
             if (!started)
             {
@@ -164,37 +146,6 @@ namespace DG.Tweening
         {
             t.onComplete = action;
             return t;
-        }
-
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween
-        {
-            t.ease = ease == Ease.Unset ? Ease.OutQuad : ease;
-            return t;
-        }
-
-        public static T SetDelay<T>(this T t, float delay) where T : Tween
-        {
-            t.delay = delay;
-            return t;
-        }
-    }
-
-    public static class TweenExtensions
-    {
-        // Stops the tween; with complete it jumps to the end value and runs OnComplete first.
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            if (t.killed)
-            {
-                return;
-            }
-            if (complete)
-            {
-                t.delay = 0f;
-                t.elapsed = t.duration;
-                t.Step(0f);
-            }
-            t.killed = true;
         }
     }
 }

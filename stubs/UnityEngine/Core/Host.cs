@@ -113,17 +113,6 @@ namespace UnityEngine
             QuitRequested = true;
         }
 
-        // Sends OnApplicationPause(paused) and OnApplicationFocus(!paused) to every live behaviour.
-        public static void Pause(bool paused)
-        {
-            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-            {
-                if (!mb.m_Awoken) continue;
-                Lifecycle.Send(mb, Lifecycle.Of(mb).OnApplicationPause, paused);
-                Lifecycle.Send(mb, Lifecycle.Of(mb).OnApplicationFocus, !paused);
-            }
-        }
-
         public static void Reset()
         {
             foreach (GameObject go in s_Objects.ToArray())
@@ -142,6 +131,7 @@ namespace UnityEngine
             SceneManager.Reset();
             QuitRequested = false;
             WebCamTexture.s_Current = null;
+            Screen.Reset();
             WebCamImagePath = Environment.GetEnvironmentVariable("UNITY_WEBCAM_IMAGE");
         }
 

@@ -62,8 +62,7 @@ namespace UnityEngine
     {
         internal sealed class Messages
         {
-            public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy,
-                OnApplicationPause, OnApplicationFocus, OnApplicationQuit;
+            public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnApplicationQuit;
         }
 
         static readonly Dictionary<Type, Messages> s_Messages = new Dictionary<Type, Messages>();
@@ -79,8 +78,7 @@ namespace UnityEngine
                     Awake = FindMethod(t, "Awake", 0), OnEnable = FindMethod(t, "OnEnable", 0), Start = FindMethod(t, "Start", 0),
                     Update = FindMethod(t, "Update", 0), LateUpdate = FindMethod(t, "LateUpdate", 0),
                     FixedUpdate = FindMethod(t, "FixedUpdate", 0), OnDisable = FindMethod(t, "OnDisable", 0),
-                    OnDestroy = FindMethod(t, "OnDestroy", 0), OnApplicationPause = FindMethod(t, "OnApplicationPause", 1),
-                    OnApplicationFocus = FindMethod(t, "OnApplicationFocus", 1), OnApplicationQuit = FindMethod(t, "OnApplicationQuit", 0)
+                    OnDestroy = FindMethod(t, "OnDestroy", 0), OnApplicationQuit = FindMethod(t, "OnApplicationQuit", 0)
                 };
                 s_Messages[t] = m;
             }

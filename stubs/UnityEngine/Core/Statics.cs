@@ -111,6 +111,13 @@ namespace UnityEngine
         public static float dpi { get; set; } = 96f;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+
+        internal static void Reset()
+        {
+            width = 1920;
+            height = 1080;
+            orientation = ScreenOrientation.LandscapeLeft;
+        }
     }
 
     public class Display

@@ -40,11 +40,6 @@ namespace UnityEngine
 
         public static string ToJson(object obj)
         {
-            return ToJson(obj, false);
-        }
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
             if (obj == null)
             {
                 return "";
@@ -59,9 +54,8 @@ namespace UnityEngine
             try
             {
                 var serializer = JsonSerializer.Create(settings);
-                serializer.Formatting = prettyPrint ? Formatting.Indented : Formatting.None;
                 var writer = new StringWriter(CultureInfo.InvariantCulture);
-                using (var json = new JsonTextWriter(writer) { Indentation = 4 })
+                using (var json = new JsonTextWriter(writer))
                 {
                     serializer.Serialize(json, obj);
                 }
@@ -75,18 +69,10 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json)
         {
-            return (T)FromJson(json, typeof(T));
-        }
-
-        public static object FromJson(string json, Type type)
-        {
-            if (type == null)
-            {
-                throw new ArgumentNullException(nameof(type));
-            }
+            Type type = typeof(T);
             if (string.IsNullOrEmpty(json))
             {
-                return type.IsValueType ? Activator.CreateInstance(type) : null;
+                return default(T);
             }
             if (typeof(Object).IsAssignableFrom(type))
             {
@@ -98,19 +84,7 @@ namespace UnityEngine
             }
             object result = CreateInstance(type);
             Populate(json, result);
-            return result;
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null)
-            {
-                throw new ArgumentNullException(nameof(objectToOverwrite));
-            }
-            if (!string.IsNullOrEmpty(json))
-            {
-                Populate(json, objectToOverwrite);
-            }
+            return (T)result;
         }
 
         static void Populate(string json, object target)
