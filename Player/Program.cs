@@ -1,7 +1,7 @@
 // The start: what the host (the Unity player) does for generation A. It builds what the first scene holds,
 // runs the engine stand-in's loop and takes a user's input from standard input, one command a line
 // (options: --data DIR, the data folder; --portrait, an upright phone screen instead of a landscape one):
-//   click PATH | type PATH TEXT | toggle PATH | select PATH INDEX | wait SECONDS | show | quit
+//   click PATH | type PATH TEXT | toggle PATH | select PATH INDEX | drag X1 Y1 X2 Y2 | wait SECONDS | show | quit
 // PATH is a GameObject path under a root object (e.g. UIRoot/UILogin/BtnLogin), or a unique object name.
 using System;
 using System.Collections.Generic;
@@ -61,7 +61,7 @@ public static class Program
         return 0;
     }
 
-    /// <summary>The first scene: Main, the managers reached through their static instance, and the scene's views.</summary>
+    /// <summary>The first scene: Main, the managers reached through their static instance, the EventSystem and the scene's views.</summary>
     public static GameObject BuildFirstScene()
     {
         foreach (string view in new[] { "Alert", "Tips", "Confirm", "ARCommon" })
@@ -69,6 +69,7 @@ public static class Program
             GameObject prefab = Resources.Load<GameObject>(view);
             if (prefab != null) UnityEngine.Object.Instantiate(prefab).name = view;
         }
+        new GameObject("EventSystem").AddComponent<EventSystem>();
         GameObject go = new GameObject("Main");
         go.AddComponent<ServerManager>();
         go.AddComponent<JalvoriaServerManager>();
@@ -105,6 +106,10 @@ public static class Program
             case "wait":
                 Host.RunFor(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
                 return true;
+            case "drag":
+                Drag(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1)
+                    .Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray());
+                return true;
         }
         GameObject go = FindPath(parts[1]);
         if (go == null) throw new Exception("no active object " + parts[1]);
@@ -129,6 +134,22 @@ public static class Program
                 throw new Exception("unknown command " + verb);
         }
         return true;
+    }
+
+    /// <summary>A finger on the screen, and the mouse the player makes of it: down at (x1, y1), moved to (x2, y2) over ten steps, up.</summary>
+    static void Drag(float[] p)
+    {
+        for (int i = 0; i <= 10; i++)
+        {
+            Vector2 at = Vector2.Lerp(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]), i / 10f);
+            Input.mousePosition = at;
+            Input.touches = new[] { new Touch { fingerId = 0, position = at } };
+            if (i == 0) Input.SetMouseButton(0, true);
+            Host.RunFrames(3);
+        }
+        Input.SetMouseButton(0, false);
+        Host.RunFrames(1);
+        Input.touches = new Touch[0];
     }
 
     static IEnumerable<GameObject> Roots()
@@ -164,7 +185,7 @@ public static class Program
         StringBuilder sb = new StringBuilder();
         foreach (GameObject root in Roots())
         {
-            if (root.name == "Main") continue;
+            if (root.name == "Main" || root.name == "EventSystem") continue;
             Print(root.transform, 0, sb);
         }
         return sb.ToString();

@@ -119,16 +119,23 @@ public class JobsRoomTests : AppTest
         Do("click UIRoot/UIRoomMenu/SignTools/Group/Color/Mask/Group/Yellow");
         Do("click UIRoot/UIRoomMenu/SignTools/Group/Size/Mask/Group/Size3");
         Assert.True(Sent(engine, "T=1;B=" + (int)ToolMode.BRUSH) && Sent(engine, "T=2;D=1") && Sent(engine, "T=2;D=-3"));
+        // A stroke of this side's finger goes to the peer as one line.
+        Do("drag 40 100 120 200");
+        Assert.Contains(engine.SentStreamMessages, m => m.data.StartsWith("T=20;F=40,100|"));
 
         // The expert draws with the brush on the frozen frame: a line here.
         PeerSends(engine, "T=1;B=" + (int)ToolMode.BRUSH);
         PeerSends(engine, "T=20;F=100,200|30,40|30,40");
-        Assert.Single(Object.FindObjectsOfType<LineRenderer>());
+        Assert.Equal(2, Object.FindObjectsOfType<LineRenderer>().Length);
 
         Do("click UIRoot/UIRoomMenu/Revoke");
         Do("click UIRoot/UIRoomMenu/SignTools/Group/Clear");
         Do("click UIRoot/UIRoomMenu/Screenshots/Tips/CancelBtn");
         Assert.True(Sent(engine, "T=1;B=21") && Sent(engine, "T=1;B=22") && Sent(engine, "T=8;D=2"));
+        // The expert turns the request into the command: the frame thaws here and the expert is told.
+        PeerSends(engine, "T=6;D=2");
+        Assert.True(Sent(engine, "T=8;D=4"));
+        Assert.Null(Find("UIRoot/UIRoomMenu/Screenshots/Tips"));
     }
 
     [Fact]

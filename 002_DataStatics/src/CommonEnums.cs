@@ -32,13 +32,14 @@ public enum VideoMode
 }
 
 /// <summary>
-/// 标注绘制模式: on the screen, in the scene, or free.
+/// 标注绘制模式: on the (frozen) screen, or in the scene. free is the frozen screen's free drawing, so the
+/// Screen mode that SignControlManager sets is the free mode that RoomUserManager reads.
 /// </summary>
 public enum DrawMode
 {
     Screen,
     scene,
-    free
+    free = Screen
 }
 
 /// <summary>

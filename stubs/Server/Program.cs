@@ -1,7 +1,8 @@
 // Stand-in for the servers the app talks to: the DataCtrl backend and its static files (gen A, gen B/C
 // ServerMessManager), the partner portal (JalvoriaServerManager, SYServerManager), the video gateway
-// (SYVideoUpload) and the Agora cloud recording REST API (VideoRecording). One loopback HTTP server that
-// keeps state in memory and uploaded files under a data folder; seed data comes from seed.json beside it.
+// (SYVideoUpload), the Agora cloud recording REST API (VideoRecording) and the Agora channels that the engine
+// stand-in joins (Channel.cs). One loopback HTTP server that keeps state in memory and uploaded files under a
+// data folder; seed data comes from seed.json beside it.
 // Start: dotnet run --project stubs/Server -- --port 8080 [--data DIR]; in-process: Server.Start(port).
 using System.Net;
 using System.Text;
@@ -186,6 +187,7 @@ namespace StubServer
         private readonly DataCtrl _dataCtrl;
         private readonly Portal _portal;
         private readonly Gateway _gateway;
+        private readonly Channel _channel = new Channel();
 
         public Router(Store store)
         {
@@ -225,6 +227,7 @@ namespace StubServer
             if (p.StartsWith("/external/")) return _portal.Handle(req, p.Substring("/external".Length));
             if (p.StartsWith("/gateway/") || p.StartsWith("/video/")) return _gateway.Handle(req);
             if (p.StartsWith("/v1/apps/")) return _gateway.Recording(req);
+            if (p.StartsWith("/agora/")) return _channel.Handle(req, p.Substring("/agora/".Length));
             if (p.StartsWith("/media/")) return _store.ServeFile("/video/files/" + p.Substring("/media/".Length));
             return _store.ServeFile(p);
         }

@@ -1,7 +1,9 @@
 // Stand-in for the Agora RTC Unity SDK (agora_gaming_rtc, legacy 2.x API): one engine from GetEngine; join,
 // leave and connection-state callbacks are raised on the player loop (a hidden runner's Update on a later
 // frame), data streams get ids 1, 2, ... and sent stream messages are kept in SentStreamMessages.
-// No media flows and remote users are not simulated: a test plays the peer by calling the callbacks.
+// The channel (AgoraChannel.cs, over the replacement server) carries joins, leaves and data-stream messages
+// between starts: the others in a channel raise OnUserJoined, OnUserOffline and OnStreamMessage here.
+// No video or audio flows; a test may also play the peer by calling the callbacks.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -155,6 +157,7 @@ namespace agora_gaming_rtc
 
         readonly AudioRawDataManager audioRawDataManager = new AudioRawDataManager();
         AgoraCallbackRunner runner;
+        AgoraChannel channel;
         CONNECTION_STATE_TYPE connectionState = CONNECTION_STATE_TYPE.CONNECTION_STATE_DISCONNECTED;
         string channelName;
         uint localUid;
@@ -181,6 +184,10 @@ namespace agora_gaming_rtc
 
         public static void Destroy()
         {
+            if (instance != null)
+            {
+                instance.CloseChannel();
+            }
             if (instance != null && instance.runner != null)
             {
                 Object.Destroy(instance.runner.gameObject);
@@ -197,6 +204,7 @@ namespace agora_gaming_rtc
         {
             if (instance != null && instance.runner == runner)
             {
+                instance.CloseChannel();
                 instance = null;
             }
         }
@@ -217,6 +225,45 @@ namespace agora_gaming_rtc
                     callback();
                 }
             });
+        }
+
+        void CloseChannel()
+        {
+            if (channel != null)
+            {
+                channel.Leave();
+                channel = null;
+            }
+        }
+
+        // Raises what the channel carried from the others, in order, after what was posted before it.
+        internal void Receive()
+        {
+            AgoraChannel.Event e;
+            while (channel != null && channel.Incoming.TryDequeue(out e))
+            {
+                AgoraChannel.Event arrived = e;
+                AgoraChannel from = channel;
+                Post(() =>
+                {
+                    if (channel != from)
+                    {
+                        return;
+                    }
+                    if (arrived.type == "joined")
+                    {
+                        OnUserJoined?.Invoke(arrived.uid, (int)((Time.realtimeSinceStartup - joinedAt) * 1000));
+                    }
+                    else if (arrived.type == "offline")
+                    {
+                        OnUserOffline?.Invoke(arrived.uid, (USER_OFFLINE_REASON)arrived.reason);
+                    }
+                    else if (arrived.type == "message")
+                    {
+                        OnStreamMessage?.Invoke(arrived.uid, arrived.streamId, arrived.data, System.Text.Encoding.UTF8.GetByteCount(arrived.data));
+                    }
+                });
+            }
         }
 
         void SetState(CONNECTION_STATE_TYPE state, CONNECTION_CHANGED_REASON_TYPE reason)
@@ -240,6 +287,11 @@ namespace agora_gaming_rtc
             }
             this.channelName = channelName;
             localUid = uid != 0 ? uid : (uint)new System.Random().Next(1, int.MaxValue);
+            string address = AgoraChannel.Address();
+            if (address != null)
+            {
+                channel = new AgoraChannel(address, channelName, localUid);
+            }
             connectionState = CONNECTION_STATE_TYPE.CONNECTION_STATE_CONNECTING;
             SetState(CONNECTION_STATE_TYPE.CONNECTION_STATE_CONNECTING, CONNECTION_CHANGED_REASON_TYPE.CONNECTION_CHANGED_CONNECTING);
             SetState(CONNECTION_STATE_TYPE.CONNECTION_STATE_CONNECTED, CONNECTION_CHANGED_REASON_TYPE.CONNECTION_CHANGED_JOIN_SUCCESS);
@@ -260,6 +312,7 @@ namespace agora_gaming_rtc
                 return 0;
             }
             channelName = null;
+            CloseChannel();
             Post(() => OnLeaveChannel?.Invoke(new RtcStats { duration = (uint)Math.Max(0f, Time.realtimeSinceStartup - joinedAt), userCount = 1 }));
             SetState(CONNECTION_STATE_TYPE.CONNECTION_STATE_DISCONNECTED, CONNECTION_CHANGED_REASON_TYPE.CONNECTION_CHANGED_LEAVE_CHANNEL);
             return 0;
@@ -278,6 +331,10 @@ namespace agora_gaming_rtc
         public int SendStreamMessage(int streamId, string data)
         {
             SentStreamMessages.Add((streamId, data));
+            if (channel != null)
+            {
+                channel.SendStreamMessage(streamId, data);
+            }
             return 0;
         }
 
@@ -329,6 +386,7 @@ namespace agora_gaming_rtc
 
         void Update()
         {
+            IRtcEngine.QueryEngine()?.Receive();
             while (posted.Count > 0 && posted[0].Key < Time.frameCount)
             {
                 Action callback = posted[0].Value;

@@ -13,6 +13,8 @@ namespace UnityEngine
         public static float FrameTime = 1f / 30f;
         public static int PendingIO;
         public static bool RealTime;    // every frame takes FrameTime of real time, as a player on a screen does
+        static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
+        static double s_NextFrame;
         public static bool QuitRequested;
         public static string WebCamImagePath = Environment.GetEnvironmentVariable("UNITY_WEBCAM_IMAGE");
 
@@ -37,7 +39,14 @@ namespace UnityEngine
         public static void Frame()
         {
             if (SynchronizationContext.Current == null) SynchronizationContext.SetSynchronizationContext(s_Context);
-            if (PendingIO > 0 || RealTime) Thread.Sleep((int)(FrameTime * 1000f));
+            if (RealTime)
+            {
+                // The frame's work counts in its time: sleep only what is left of it.
+                double left = s_NextFrame - s_Clock.Elapsed.TotalSeconds;
+                if (left > 0) Thread.Sleep((int)(left * 1000));
+                s_NextFrame = Math.Max(s_NextFrame, s_Clock.Elapsed.TotalSeconds) + FrameTime;
+            }
+            else if (PendingIO > 0) Thread.Sleep((int)(FrameTime * 1000f));
             Time.Advance(FrameTime);
             MonoBehaviour[] all = s_Behaviours.ToArray();
             foreach (MonoBehaviour mb in all)
