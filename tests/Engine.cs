@@ -107,9 +107,15 @@ public abstract class PlayerTest : IDisposable
 /// <summary>A test that starts the app as the start does: generation A's first scene with Main and its managers.</summary>
 public abstract class AppTest : PlayerTest
 {
-    protected AppTest()
+    /// <summary>Main reads the screen when it starts: upright runs the phone screens, landscape the PC ones.</summary>
+    protected AppTest(bool upright = false)
     {
         ClearDownloads();
+        if (upright)
+        {
+            Screen.width = 1080;
+            Screen.height = 1920;
+        }
         Program.BuildFirstScene();
         Host.RunFrames(3);
     }

@@ -14,8 +14,12 @@ using Xunit;
 public class JobsAfterTests : AppTest
 {
     const string Expert = "E1201_001", Expert2 = "E1202_001", Engineer = "U2201_002";
-    const string Answer = "UIRoot/UIAnswerPc/", Search = "UIRoot/UISearchExperInRoom/", TRData = "UIRoot/UITRData/Root/";
+    const string Answer = "UIRoot/UIAnswer/", Search = "UIRoot/UISearchExperInRoom/", TRData = "UIRoot/UITRData/Root/";
     const string Report = "UIRoot/UIExpertEvaluate/";
+
+    public JobsAfterTests() : base(upright: true)
+    {
+    }
 
     public override void Dispose()
     {
@@ -44,7 +48,7 @@ public class JobsAfterTests : AppTest
         Do("type UIRoot/UILogin/PassWord " + (asExpert ? "after123" : "after789"));
         Do("toggle UIRoot/UILogin/PrivacyToggle");
         Do("click UIRoot/UILogin/LoginByPassWord");
-        Until(() => UIManager.isShow(asExpert ? "UIMainExpertPc" : "UIUserMenu"), 20, "home");
+        Until(() => UIManager.isShow(asExpert ? "UIMainExpert" : "UIUserMenu"), 20, "home");
         Host.RunFor(4);
     }
 
@@ -71,14 +75,14 @@ public class JobsAfterTests : AppTest
     {
         LogIn();
         string room = EngineerCalls();
-        Until(() => UIManager.isShow("UIAnswerPc"), 10, "the answer screen");
+        Until(() => UIManager.isShow("UIAnswer"), 10, "the answer screen");
         Assert.Equal("钱进", TextOf(Answer + "TextName"));
         Assert.Equal("请求与您通话...", TextOf(Answer + "TextTitle"));
         Assert.Equal("挖掘机事业部/挖掘机事业部北京服务站", TextOf(Answer + "TextCompany"));
 
         Do("click " + Answer + "BtnAnswer");
         Until(() => UIManager.isShow("UIRoomMenu"), 10, "the room");
-        Assert.False(UIManager.isShow("UIAnswerPc"));
+        Assert.False(UIManager.isShow("UIAnswer"));
         Assert.Equal(room, DataManager.userInfo.F_RoomId);
         Assert.Equal("4", Mark(Expert));
         Assert.Equal("4", Mark(Engineer));
@@ -89,17 +93,17 @@ public class JobsAfterTests : AppTest
     {
         LogIn();
         string room = EngineerCalls();
-        Until(() => UIManager.isShow("UIAnswerPc"), 10, "the call");
+        Until(() => UIManager.isShow("UIAnswer"), 10, "the call");
         Do("click " + Answer + "BtnRefuse");
-        Assert.False(UIManager.isShow("UIAnswerPc"));
+        Assert.False(UIManager.isShow("UIAnswer"));
         Until(() => Mark(Engineer) == "1" && Mark(Expert) == "1", 5, "the call refused");
         Assert.Equal(2, (int)Store.Assists.Last(a => (string)a["F_RoomId"] == room)["F_Status"]);
 
         Host.RunFor(4);
         EngineerCalls();
-        Until(() => UIManager.isShow("UIAnswerPc"), 10, "the second call");
+        Until(() => UIManager.isShow("UIAnswer"), 10, "the second call");
         Call("StartCall", "uid=" + Engineer + "&tid=" + Expert + "&callFlag=0");
-        Until(() => !UIManager.isShow("UIAnswerPc"), 10, "the caller hung up");
+        Until(() => !UIManager.isShow("UIAnswer"), 10, "the caller hung up");
         Assert.Equal("对方已挂断", TextOf("Tips/Go/Tip"));
 
         // Another expert in a call with the engineer invites this one.
@@ -107,7 +111,7 @@ public class JobsAfterTests : AppTest
         room = (string)Call("StartCall", "uid=" + Engineer + "&tid=" + Expert2 + "&callFlag=1")["data"];
         Call("AcceptCall", "uid=" + Expert2 + "&roomId=" + room);
         Call("InviteUser", "uid=" + Expert2 + "&tid=" + Expert + "&callFlag=1");
-        Until(() => UIManager.isShow("UIAnswerPc"), 10, "the invitation");
+        Until(() => UIManager.isShow("UIAnswer"), 10, "the invitation");
         Assert.Equal("郑磊", TextOf(Answer + "TextName"));
         Assert.Equal("邀请您进入通话...", TextOf(Answer + "TextTitle"));
         Do("click " + Answer + "BtnRefuse");
@@ -117,7 +121,7 @@ public class JobsAfterTests : AppTest
         // Invited again, this side takes it and joins the call.
         Host.RunFor(4);
         Call("InviteUser", "uid=" + Expert2 + "&tid=" + Expert + "&callFlag=1");
-        Until(() => UIManager.isShow("UIAnswerPc"), 10, "the second invitation");
+        Until(() => UIManager.isShow("UIAnswer"), 10, "the second invitation");
         Do("click " + Answer + "BtnAnswer");
         Until(() => UIManager.isShow("UIRoomMenu"), 10, "the room");
         Assert.Equal(room, DataManager.userInfo.F_RoomId);
@@ -129,10 +133,10 @@ public class JobsAfterTests : AppTest
     {
         LogIn();
         EngineerCalls();
-        Until(() => UIManager.isShow("UIAnswerPc"), 10, "the call");
+        Until(() => UIManager.isShow("UIAnswer"), 10, "the call");
         Host.RunFor(55);
-        Assert.True(UIManager.isShow("UIAnswerPc"));
-        Until(() => !UIManager.isShow("UIAnswerPc"), 10, "the timeout");
+        Assert.True(UIManager.isShow("UIAnswer"));
+        Until(() => !UIManager.isShow("UIAnswer"), 10, "the timeout");
         Until(() => Mark(Engineer) == "1" && Mark(Expert) == "1", 5, "the call declined");
 
         Host.RunFor(4);
@@ -140,8 +144,8 @@ public class JobsAfterTests : AppTest
         string room = (string)Call("StartCall", "uid=" + Engineer + "&tid=" + Expert2 + "&callFlag=1")["data"];
         Call("AcceptCall", "uid=" + Expert2 + "&roomId=" + room);
         Call("InviteUser", "uid=" + Expert2 + "&tid=" + Expert + "&callFlag=1");
-        Until(() => UIManager.isShow("UIAnswerPc"), 10, "the invitation");
-        Until(() => !UIManager.isShow("UIAnswerPc"), 65, "the timeout");
+        Until(() => UIManager.isShow("UIAnswer"), 10, "the invitation");
+        Until(() => !UIManager.isShow("UIAnswer"), 65, "the timeout");
         // The invitation is declined; the call it came from goes on.
         Until(() => Mark(Expert) == "1", 5, "the invitation declined");
         Assert.Equal("4", Mark(Expert2));

@@ -16,11 +16,9 @@ public class JobsCallTests : AppTest
 {
     const string User = "U4001_002", Expert = "E4001_001", Expert2 = "E4002_001";
 
-    public JobsCallTests()
+    // a phone held upright: the phone screens (UIMainExpert rather than UIMainExpertPc)
+    public JobsCallTests() : base(upright: true)
     {
-        // a phone held upright: the phone screens (UIMainExpert rather than UIMainExpertPc)
-        Screen.width = 1080;
-        Screen.height = 1920;
     }
 
     public override void Dispose()

@@ -10,6 +10,10 @@ using Xunit;
 /// <summary>Jobs N25 (assistance records), N29 (QR check), N31 (video upload), N33/N34 (standard checks).</summary>
 public class JobsRecordsTests : AppTest
 {
+    public JobsRecordsTests() : base(upright: true)
+    {
+    }
+
     static string Me => DataManager.userInfo.F_UniqueCode;
 
     /// <summary>Plays a peer that has logged in on another device (it is online and idle for calls).</summary>

@@ -15,6 +15,10 @@ public class JobsRoomTests : AppTest
     const string Me = "U2101_002", Peer = "E1101_001";
     const uint PeerUid = 5001;
 
+    public JobsRoomTests() : base(upright: true)
+    {
+    }
+
     public override void Dispose()
     {
         IRtcEngine.Destroy();

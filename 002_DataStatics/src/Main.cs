@@ -59,8 +59,8 @@ public class Main : MonoBehaviour {
 
     void Start()
 	{
-        //设置当前运行平台为手机
-        DataManager.runPlatform = Platform.PHONE;
+        //设置当前运行平台：竖屏为手机，横屏为PC
+        DataManager.runPlatform = Screen.width < Screen.height ? Platform.PHONE : Platform.PC;
         if (isTest)
         {
             UIManager.Show("UIStressTesting");
