@@ -223,8 +223,7 @@ public class JobsCallTests : AppTest
         Do("click UIRoot/UIXunzhenSearchInfo/BtnSearch");
         Assert.Equal("孙丽", TextOf("UIRoot/UIRemoteXunzhenCall/TextName"));
         Until(() => Mark(User) == "2", 10, "the published request");
-        JObject question = JObject.Parse((string)TestWorld.Server.Store.Users[User]["F_QuestionInfo"]);
-        Assert.Equal("回转无力", (string)question["questionDes"]);
+        Assert.Equal("回转无力", (string)TestWorld.Server.Store.Users[User]["F_QuestionInfo"]);
 
         Peer("UserLogin?uid=" + Expert);
         Assert.Equal(1, Peer("AcceptCall?uid=" + Expert + "&roomId=" + RoomOf(User))["result"]);
@@ -259,7 +258,7 @@ public class JobsCallTests : AppTest
         Peer("PreemptOrder?uid=" + User + "&callFlag=1&searchInfoJson=" + Uri.EscapeDataString("{\"questionDes\":\"液压泵异响\"}"));
         LogIn("13700004003", "call-expert2");
         string row = WaitRow("UIRoot/UIMainExpert/ListUser/Content", "孙丽");
-        Assert.Contains("液压泵异响", TextOf(row + "/TextQuestion"));
+        Assert.Equal("液压泵异响", TextOf(row + "/TextQuestion"));
 
         Do("click " + row + "/BtnAnswer");
         Until(() => DataManager.CurUserMark == "4", 20, "the room mark");

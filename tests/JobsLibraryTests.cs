@@ -86,9 +86,9 @@ public class JobsLibraryTests : AppTest
     static void StoreCalls()
     {
         Store.Assists.RemoveAll(a => (string)a["F_PassiveUniqueCode"] == Expert || (string)a["F_ActiveUniqueCode"] == Engineer);
-        AddCall(3, 600, "001", "故障诊断");
-        AddCall(3, 300, "002", "故障诊断");
-        AddCall(3, 120, "001", "操作指导");
+        AddCall(3, 600, "001", "001");
+        AddCall(3, 300, "002", "001");
+        AddCall(3, 120, "001", "002");
         AddCall(2, 0, "001");
     }
 
@@ -290,7 +290,7 @@ public class JobsLibraryTests : AppTest
         Assert.Equal("17", TodayBar(ui + "ServeTime"));
         Assert.Equal(DateTime.DaysInMonth(DateTime.Today.Year, DateTime.Today.Month), Find(ui + "ServeCount/Bars/Content").transform.childCount);
         Until(() => Texts(ui + "ServeType/Tips").Length == 2 && Texts(ui + "CallSuccess/Tips").Length == 2, 10, "the pies");
-        Assert.Equal(new[] { "故障诊断", "操作指导" }, Texts(ui + "ServeType/Tips"));
+        Assert.Equal(new[] { "技术支持", "服务支持" }, Texts(ui + "ServeType/Tips"));
         Assert.Equal(new[] { "66.7%", "33.3%" }, Texts(ui + "ServeType/PieData"));
         Assert.Equal(new[] { "成功", "失败" }, Texts(ui + "CallSuccess/Tips"));
         Assert.Equal(new[] { "75.0%", "25.0%" }, Texts(ui + "CallSuccess/PieData"));
@@ -329,7 +329,7 @@ public class JobsLibraryTests : AppTest
     public void StatisticsSwitchToMonthsAndYearsAndScaleLongTimes()
     {
         StoreCalls();
-        AddCall(3, 700000, "001", "故障诊断");
+        AddCall(3, 700000, "001", "001");
         LogInExpert();
         UIManager.Show(UIDataAnalysisExpert.NAME);
         const string ui = "UIRoot/UIDataAnalysisExpert/";

@@ -56,12 +56,19 @@ public class JobsRecordsTests : AppTest
     [Fact]
     public void N25_RecordsRateCallAgainAndPlayVideo()
     {
-        LogIn("13700005001", "records-user");
+        // A call on the order that the expert took, made on the server before this side logs in.
         PeerOnline("E5001_001", "吴刚", "001");
+        Call("UserLogin", "uid=U5001_002");
+        string call = "uid=U5001_002&tid=E5001_001&callFlag=1&assistType=001&orderDtoJson=" + Uri.EscapeDataString("{\"srvNo\":\"SRV20265001\"}")
+            + "&searchInfoJson=" + Uri.EscapeDataString("{\"supportType\":\"001\",\"supportTypeSon\":\"002\",\"hoursNum\":\"1200\"}");
+        string room = (string)Call("StartCall", call)["data"];
+        Call("AcceptCall", "uid=E5001_001&roomId=" + room);
+        Call("ExitRoom", "uid=E5001_001&roomId=" + room);
+        JObject record = TestWorld.Server.Store.Assists.Last(a => (string)a["F_RoomId"] == room);
+        LogIn("13700005001", "records-user");
         bool linked = false;
         JalvoriaServerManager.SetVoidPath("SRV20265001", "http://127.0.0.1/media/demo/a.mp4", (succ, obj) => linked = succ);
         Until(() => linked, 5, "a video linked to the order");
-        JObject record = AddRecord(Me, "002", "E5001_001", "001", "SRV20265001");
 
         UIManager.Show("UIAssistanceLog");
         Until(() => LogRow(record) != null, 10, "the record");
@@ -69,6 +76,7 @@ public class JobsRecordsTests : AppTest
         string row = "UIRoot/UIAssistanceLog/List/Content/" + LogRow(record).name + "/";
         Assert.Equal("未完结", TextOf(row + "Panel01/PanelStatus/TextStatus"));
         Assert.Equal("远程协助", TextOf(row + "Panel01/TextCallType"));
+        Assert.Null(Find(row + "Panel05/Experts/U5001_002"));
 
         Do("click " + row + "MaskUpButton");
         Do("click " + row + "Panel02/Panel2_9/StringListForVideo/Content/Templete0");
@@ -76,8 +84,12 @@ public class JobsRecordsTests : AppTest
         UIManager.Hide("UIViewerVideo");
 
         Do("click " + row + "Panel06/Panel6_1/OpenScoreButton");
-        Assert.True(UIManager.isShow("UIEvaluationNew"));
-        UIManager.Hide("UIEvaluationNew");
+        Do("click UIRoot/UIEvaluationNew/Root/MainRoot/ExpertList/Expert(Clone)/UserInfo/StarRoot/Star4");
+        Do("click UIRoot/UIEvaluationNew/Root/MainRoot/BtnRoot/UPLoad");
+        Until(() => record["F_ScoreTime"] != null, 5, "the rating");
+        Assert.Equal("评分提交成功", TextOf("Alert/Go/Tip"));
+        Assert.Equal("4", (string)record["F_AssistParticipantList"].Single()["F_Score"]);
+        Until(() => LogRow(record) != null && TextOf(row + "Panel01/PanelStatus/TextStatus") == "完结", 10, "the rated record");
 
         Do("click " + row + "Panel05/Experts/E5001_001/Buttons/ButtonCallExpert");
         Assert.True(UIManager.isShow("UICall"));

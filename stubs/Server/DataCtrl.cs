@@ -247,11 +247,12 @@ namespace StubServer
 
         private JObject NewRoom(JObject caller, JObject callee, string assistType, Req r)
         {
-            string id = _s.NewId();
+            string id = _s.NewId(), assistId = _s.NewId();
             JObject order = ParseJson(r.P("orderDtoJson")), search = ParseJson(r.P("searchInfoJson"));
             var assist = new JObject
             {
-                ["F_Id"] = _s.NewId(), ["F_RoomId"] = id, ["F_CallTypeId"] = assistType, ["F_AssistOrderId"] = r.P("assistId"),
+                // A new call gets its own assist number; a call again from the records keeps the one it passes.
+                ["F_Id"] = assistId, ["F_RoomId"] = id, ["F_CallTypeId"] = assistType, ["F_AssistOrderId"] = r.P("assistId") != "" ? r.P("assistId") : "XZ" + assistId,
                 ["F_OrderId"] = order?["srvNo"], ["F_OrderType"] = order?["orderClass"]?.ToString(), ["F_OrderRequestTime"] = order?["requestTime"],
                 ["F_CallReason"] = order?["callReason"], ["F_SupportType"] = search?["supportType"], ["F_FaultType"] = search?["supportTypeSon"],
                 ["F_FaultModel"] = search?["machineTypeName"], ["F_Hours"] = search?["hoursNum"], ["F_Status"] = 0, ["F_CallTime"] = 0,
@@ -348,7 +349,7 @@ namespace StubServer
             JObject room = NewRoom(me, null, "002", r);
             room["preempt"] = true;
             SetMark(me, "2", (string)room["id"]);
-            me["F_QuestionInfo"] = r.P("searchInfoJson");
+            me["F_QuestionInfo"] = (string)ParseJson(r.P("searchInfoJson"))?["questionDes"] ?? "";
             return Ok(View(me));
         }
 
@@ -385,7 +386,8 @@ namespace StubServer
             if (!part.Any(m => (string)m == (string)u["F_UniqueCode"])) part.Add(u["F_UniqueCode"]);
             JObject assist = AssistOf(room);
             var list = (JArray)assist["F_AssistParticipantList"];
-            if (!list.Any(p => (string)p["F_UserUniqueCode"] == (string)u["F_UniqueCode"]))
+            // The participants are the others in the call: the caller is the record's active side.
+            if ((string)u["F_UniqueCode"] != (string)room["caller"] && !list.Any(p => (string)p["F_UserUniqueCode"] == (string)u["F_UniqueCode"]))
             {
                 list.Add(new JObject
                 {
@@ -769,7 +771,7 @@ namespace StubServer
             return new JObject { ["list"] = list };
         }
 
-        // typeFlag 1: services by support type; 2: connected vs not connected calls.
+        // typeFlag 1: services by support type (its name); 2: connected vs not connected calls.
         private JObject Pie(Req r)
         {
             string uid = r.P("tid") != "" ? r.P("tid") : r.P("uid");
@@ -778,7 +780,8 @@ namespace StubServer
             var mine = AssistsOf(uid).Where(a => (string)a["F_PassiveUniqueCode"] == uid && Time(a["F_CreatorTime"]) >= start && Time(a["F_CreatorTime"]) < end).ToList();
             var groups = r.P("typeFlag") == "2"
                 ? mine.GroupBy(a => (int)a["F_Status"] == 3 ? "成功" : "失败")
-                : mine.Where(a => (int)a["F_Status"] == 3).GroupBy(a => string.IsNullOrEmpty((string)a["F_SupportType"]) ? "其他" : (string)a["F_SupportType"]);
+                : mine.Where(a => (int)a["F_Status"] == 3).GroupBy(a => string.IsNullOrEmpty((string)a["F_SupportType"]) ? "其他"
+                    : (string)_s.Seed["supportTypes"][(string)a["F_SupportType"]] ?? (string)a["F_SupportType"]);
             return new JObject { ["list"] = new JArray(groups.Select(g => new JObject { ["Key"] = g.Key, ["Value"] = g.Count().ToString() })) };
         }
 
