@@ -1,12 +1,15 @@
 // The start: what the host (the Unity player) does for generation A. It builds what the first scene holds,
 // runs the engine stand-in's loop and takes a user's input from standard input, one command a line
-// (options: --data DIR, the data folder; --portrait, an upright phone screen instead of a landscape one):
-//   click PATH | type PATH TEXT | toggle PATH | select PATH INDEX | wait SECONDS | show | quit
+// (options: --data DIR, the data folder; --portrait, an upright phone screen instead of a landscape one;
+// --product, Main as the shipped scene holds it, isTest false, so the login screen opens instead of the load test):
+//   click PATH | type PATH TEXT | toggle PATH | select PATH INDEX | send OBJECT METHOD [TEXT] | wait SECONDS | show | quit
 // PATH is a GameObject path under a root object (e.g. UIRoot/UILogin/BtnLogin), or a unique object name.
+// send calls METHOD with TEXT on the components of the active object OBJECT (found as PATH is), as UnitySendMessage does.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -17,9 +20,11 @@ public static class Program
     public static int Main(string[] args)
     {
         string data = null;
+        bool product = false;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+            else if (args[i] == "--product") product = true;
             else if (args[i] == "--portrait")
             {
                 // A phone held upright: Main then opens the phone screens instead of the PC ones.
@@ -36,7 +41,7 @@ public static class Program
             Console.WriteLine("file? ");
             return Console.ReadLine();
         };
-        BuildFirstScene();
+        BuildFirstScene(product);
         Host.RunFrames(3);
         Console.WriteLine(Describe());
 
@@ -52,7 +57,7 @@ public static class Program
             }
             catch (Exception e)
             {
-                Console.WriteLine("error: " + e.Message);
+                Console.WriteLine("error: " + (e.InnerException ?? e).Message);
             }
             Host.RunFrames(3);
             Console.WriteLine(Describe());
@@ -62,7 +67,7 @@ public static class Program
     }
 
     /// <summary>The first scene: Main, the managers reached through their static instance, and the scene's views.</summary>
-    public static GameObject BuildFirstScene()
+    public static GameObject BuildFirstScene(bool product = false)
     {
         foreach (string view in new[] { "Alert", "Tips", "Confirm", "ARCommon" })
         {
@@ -70,6 +75,8 @@ public static class Program
             if (prefab != null) UnityEngine.Object.Instantiate(prefab).name = view;
         }
         GameObject go = new GameObject("Main");
+        // The scene's values are set before Awake, so the object wakes once Main holds them.
+        go.SetActive(false);
         go.AddComponent<ServerManager>();
         go.AddComponent<JalvoriaServerManager>();
         go.AddComponent<MsgPolling>();
@@ -77,7 +84,8 @@ public static class Program
         go.AddComponent<AgoraStreamMsg>();
         go.AddComponent<SYVideoUpload>();
         go.AddComponent<DownloadManager>();
-        go.AddComponent<Main>();
+        go.AddComponent<Main>().isTest = !product;
+        go.SetActive(true);
         return go;
     }
 
@@ -125,6 +133,14 @@ public static class Program
             case "select":
                 go.GetComponent<Dropdown>().value = int.Parse(parts[2]);
                 break;
+            case "send":
+                string[] call = parts[2].Split(new[] { ' ' }, 2);
+                foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+                {
+                    MethodInfo m = mb.GetType().GetMethod(call[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(string) }, null);
+                    if (m != null) m.Invoke(mb, new object[] { call.Length > 1 ? call[1] : "" });
+                }
+                break;
             default:
                 throw new Exception("unknown command " + verb);
         }
@@ -148,7 +164,7 @@ public static class Program
             }
         }
         List<GameObject> named = UnityEngine.Object.FindObjectsOfType<Transform>()
-            .Where(t => t.name == path || (path.Contains("/") && FullPath(t).EndsWith("/" + path)))
+            .Where(t => t.name == path || (path.Contains("/") && ("/" + FullPath(t)).EndsWith("/" + path)))
             .Select(t => t.gameObject).ToList();
         return named.Count == 1 ? named[0] : null;
     }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
@@ -183,7 +184,20 @@ public class JobsLoginTests : AppTest
     {
         Portrait();
         OpenLogin();
-        TheMain().GetLoginTokenFromNative("\"{\"refreshToken\":\"" + SealedToken("U7001") + "\"}\"");
+        // The login button opens the partner app, which hands its token back through UnitySendMessage.
+        TextWriter console = Console.Error;
+        StringWriter log = new StringWriter();
+        Console.SetError(log);
+        try
+        {
+            Do("click UIRoot/UILogin/BtnLogin");
+        }
+        finally
+        {
+            Console.SetError(console);
+        }
+        Assert.Contains("currentActivity.startActivity", log.ToString());
+        Do("send Main GetLoginTokenFromNative \"{\"refreshToken\":\"" + SealedToken("U7001") + "\"}\"");
         Until(() => UIManager.isShow(UIUserMenu.NAME), 20, "the engineer menu");
         Assert.Equal("何静", TextOf("UIRoot/UIUserMenu/PanelTitle/TextName"));
         Assert.Equal("1", (string)User("U7001_002")["F_UsingMark"]);
@@ -195,7 +209,7 @@ public class JobsLoginTests : AppTest
         Portrait();
         OpenLogin();
         PlayerPrefs.SetString(DataManager.RefreshTokenKey, Store.IssueRefreshToken("U7001"));
-        TheMain().WithoutTokenFromNative("");
+        Do("send Main WithoutTokenFromNative");
         Until(() => UIManager.isShow(UIUserMenu.NAME), 20, "the engineer menu");
     }
 

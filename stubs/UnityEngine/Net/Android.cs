@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Android and the AndroidJava* bridge: a desktop player has no runtime permissions
-// (all granted) and no Java VM; the bridge logs each call and returns default values so a stray call does not crash.
+// (all granted) and no Java VM; the bridge logs each call and returns default values so a stray call does not crash,
+// except that a Java object is handed back as a handle (an AndroidJavaObject named after the member) for the next call.
 using System;
 
 namespace UnityEngine.Android
@@ -44,8 +45,7 @@ namespace UnityEngine
 
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {
-            Skip(methodName);
-            return default(ReturnType);
+            return Skip<ReturnType>(methodName);
         }
 
         public void CallStatic(string methodName, params object[] args)
@@ -55,25 +55,28 @@ namespace UnityEngine
 
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
-            Skip(methodName);
-            return default(ReturnType);
+            return Skip<ReturnType>(methodName);
         }
 
         public FieldType Get<FieldType>(string fieldName)
         {
-            Skip(fieldName);
-            return default(FieldType);
+            return Skip<FieldType>(fieldName);
         }
 
         public FieldType GetStatic<FieldType>(string fieldName)
         {
-            Skip(fieldName);
-            return default(FieldType);
+            return Skip<FieldType>(fieldName);
         }
 
         void Skip(string member)
         {
             Debug.LogWarning("AndroidJavaObject is only available on Android: " + className + "." + member + " skipped");
+        }
+
+        T Skip<T>(string member)
+        {
+            Skip(member);
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + member) : default(T);
         }
 
         public void Dispose()
