@@ -76,14 +76,16 @@ public class JobsLoginTests : AppTest
         return EncryptDecipherTool.Encrypt(Store.IssueRefreshToken(userCode), JalvoriaServerManager.mAESKey);
     }
 
-    /// <summary>The device code the PC login screen shows in its QR image, once it shows one other than the given.</summary>
+    /// <summary>The device code the PC login screen shows in its QR image, once it shows one other than the given.
+    /// The image is read as the pure code it is: a search for finder patterns misses about one random code in 200.</summary>
     static string ScanQr(string other = null)
     {
         string code = null;
+        var reader = new ZXing.BarcodeReader { Options = { PureBarcode = true } };
         Until(() =>
         {
             Texture2D tex = Find("UIRoot/UILoginPc/RawImgQR").GetComponent<RawImage>().texture as Texture2D;
-            ZXing.Result result = tex == null ? null : new ZXing.BarcodeReader().Decode(tex.GetPixels32(), tex.width, tex.height);
+            ZXing.Result result = tex == null ? null : reader.Decode(tex.GetPixels32(), tex.width, tex.height);
             code = result == null ? null : (string)JObject.Parse(result.Text)["deviceCode"];
             return code != null && code != other;
         }, 10, "a QR code");
