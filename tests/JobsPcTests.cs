@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// The PC expert on a landscape screen, where Main runs as Platform.PC: answering a call into UIRoomMenuPC (N13),
-/// its chat (N18) and file view (N19), the case report UIExpertEvaluatePc (N24) and the records (N25). The test
+/// its chat both ways (N18) and file view (N19), the case report UIExpertEvaluatePc (N24) and the records (N25). The test
 /// plays the engineer U2201 with calls to the server; this side is the expert E1201 (13700001201 / after123).
 /// </summary>
 public class JobsPcTests : AppTest
@@ -40,6 +40,10 @@ public class JobsPcTests : AppTest
         Do("click " + Room + "SendMessRoot/Send");
         Until(() => Find(Room + "Chat/Mask/List/ChatItem2(Clone)") != null, 5, "the message");
         Assert.Equal("\n请检查液压泵压力\n", TextOf(Room + "Chat/Mask/List/ChatItem2(Clone)/Text"));
+        // The engineer's answer comes as the id of the stored message.
+        string id = (string)Call("SendTextAction", "uid=" + Engineer + "&roomId=" + room + "&textContent=钱进:压力正常")["data"]["F_Id"];
+        IRtcEngine.QueryEngine().OnStreamMessage(5001, 1, "T=16;F=" + id, 0);
+        Until(() => Find(Room + "Chat/Mask/List").GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == "\n压力正常\n"), 5, "the answer");
 
         Do("click " + Room + "More/Group/File");
         Until(() => Find(Files + "List1/Content/Templete0") != null, 10, "the library");
