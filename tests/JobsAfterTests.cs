@@ -343,6 +343,11 @@ public class JobsAfterTests : AppTest
         Do("select " + Report + "DropdownType 1");
         Assert.Equal("操作指导", TextOf(Report + "DropdownType2/Label"));
         Do("type " + Report + "InputVideoName 溢流阀调整");
+        // A video folder is asked for and the chooser closed without one: the report goes back to "no video".
+        Do("toggle " + Report + "ToggleYes");
+        Assert.True(UIManager.isShow("UIFileView"));
+        Do("click UIRoot/UIFileView/BtnClose");
+        Assert.False(Find(Report + "ToggleYes").GetComponent<UnityEngine.UI.Toggle>().isOn);
         Do("click " + Report + "BtnOk");
         Until(() => AlertText() == "提交失败", 5, "the server's refusal");
         Assert.True(UIManager.isShow("UIExpertEvaluate"));
