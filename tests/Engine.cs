@@ -91,6 +91,23 @@ public abstract class PlayerTest : IDisposable
         Host.RunFrames(3);
     }
 
+    /// <summary>A user's input, as the start takes it, and what the engine logged meanwhile.</summary>
+    protected static string LogOf(string command)
+    {
+        TextWriter console = Console.Error;
+        StringWriter log = new StringWriter();
+        Console.SetError(log);
+        try
+        {
+            Do(command);
+        }
+        finally
+        {
+            Console.SetError(console);
+        }
+        return log.ToString();
+    }
+
     protected static GameObject Find(string path)
     {
         return Program.FindPath(path);

@@ -347,7 +347,7 @@ public class JobsAfterTests : AppTest
         Do("toggle " + Report + "ToggleYes");
         Assert.True(UIManager.isShow("UIFileView"));
         Do("click UIRoot/UIFileView/BtnClose");
-        Assert.False(Find(Report + "ToggleYes").GetComponent<UnityEngine.UI.Toggle>().isOn);
+        Assert.False(Find(Report + "ToggleYes").GetComponent<Toggle>().isOn);
         Do("click " + Report + "BtnOk");
         Until(() => AlertText() == "提交失败", 5, "the server's refusal");
         Assert.True(UIManager.isShow("UIExpertEvaluate"));

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
@@ -200,18 +199,7 @@ public class JobsCallTests : AppTest
         Do("click " + row + "/BtnCallPhone");
         Assert.Equal(Config.Str_PhoneCall_Tip, TextOf("Confirm/Go/Tip"));
 
-        TextWriter console = Console.Error;
-        StringWriter log = new StringWriter();
-        Console.SetError(log);
-        try
-        {
-            Do("click Confirm/Go/BtnConfirm");
-        }
-        finally
-        {
-            Console.SetError(console);
-        }
-        Assert.Contains("OpenURL: tel://13700004002", log.ToString());
+        Assert.Contains("OpenURL: tel://13700004002", LogOf("click Confirm/Go/BtnConfirm"));
     }
 
     [Fact]

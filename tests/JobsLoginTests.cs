@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
@@ -187,18 +186,7 @@ public class JobsLoginTests : AppTest
         Portrait();
         OpenLogin();
         // The login button opens the partner app, which hands its token back through UnitySendMessage.
-        TextWriter console = Console.Error;
-        StringWriter log = new StringWriter();
-        Console.SetError(log);
-        try
-        {
-            Do("click UIRoot/UILogin/BtnLogin");
-        }
-        finally
-        {
-            Console.SetError(console);
-        }
-        Assert.Contains("currentActivity.startActivity", log.ToString());
+        Assert.Contains("currentActivity.startActivity", LogOf("click UIRoot/UILogin/BtnLogin"));
         Do("send Main GetLoginTokenFromNative \"{\"refreshToken\":\"" + SealedToken("U7001") + "\"}\"");
         Until(() => UIManager.isShow(UIUserMenu.NAME), 20, "the engineer menu");
         Assert.Equal("何静", TextOf("UIRoot/UIUserMenu/PanelTitle/TextName"));

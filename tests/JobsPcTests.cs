@@ -2,6 +2,7 @@ using System.Linq;
 using agora_gaming_rtc;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -43,7 +44,7 @@ public class JobsPcTests : AppTest
         // The engineer's answer comes as the id of the stored message.
         string id = (string)Call("SendTextAction", "uid=" + Engineer + "&roomId=" + room + "&textContent=钱进:压力正常")["data"]["F_Id"];
         IRtcEngine.QueryEngine().OnStreamMessage(5001, 1, "T=16;F=" + id, 0);
-        Until(() => Find(Room + "Chat/Mask/List").GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == "\n压力正常\n"), 5, "the answer");
+        Until(() => Find(Room + "Chat/Mask/List").GetComponentsInChildren<Text>().Any(t => t.text == "\n压力正常\n"), 5, "the answer");
 
         Do("click " + Room + "More/Group/File");
         Until(() => Find(Files + "List1/Content/Templete0") != null, 10, "the library");

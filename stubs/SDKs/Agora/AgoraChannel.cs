@@ -113,6 +113,10 @@ namespace agora_gaming_rtc
                 KeyValuePair<string, Dictionary<string, string>> next;
                 if (!outgoing.TryTake(out next, PollMilliseconds))
                 {
+                    if (outgoing.IsCompleted)
+                    {
+                        break;
+                    }
                     next = poll;
                 }
                 try
