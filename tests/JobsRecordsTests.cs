@@ -66,6 +66,7 @@ public class JobsRecordsTests : AppTest
         Call("ExitRoom", "uid=E5001_001&roomId=" + room);
         JObject record = TestWorld.Server.Store.Assists.Last(a => (string)a["F_RoomId"] == room);
         LogIn("13700005001", "records-user");
+        JObject other = AddRecord(Me, "002", "E5001_001", "001", "");
         bool linked = false;
         JalvoriaServerManager.SetVoidPath("SRV20265001", "http://127.0.0.1/media/demo/a.mp4", (succ, obj) => linked = succ);
         Until(() => linked, 5, "a video linked to the order");
@@ -83,13 +84,25 @@ public class JobsRecordsTests : AppTest
         Assert.True(UIManager.isShow("UIViewerVideo"));
         UIManager.Hide("UIViewerVideo");
 
+        // A low score shows the comment box; the next rating opens at five stars with it hidden and empty.
+        const string Rating = "UIRoot/UIEvaluationNew/Root/MainRoot/ExpertList/Expert(Clone)/";
         Do("click " + row + "Panel06/Panel6_1/OpenScoreButton");
-        Do("click UIRoot/UIEvaluationNew/Root/MainRoot/ExpertList/Expert(Clone)/UserInfo/StarRoot/Star4");
+        Assert.Null(Find(Rating + "InputField"));
+        Do("click " + Rating + "UserInfo/StarRoot/Star2");
+        Do("type " + Rating + "InputField 第二次讲解偏慢");
         Do("click UIRoot/UIEvaluationNew/Root/MainRoot/BtnRoot/UPLoad");
         Until(() => record["F_ScoreTime"] != null, 5, "the rating");
         Assert.Equal("评分提交成功", TextOf("Alert/Go/Tip"));
-        Assert.Equal("4", (string)record["F_AssistParticipantList"].Single()["F_Score"]);
+        Assert.Equal("2", (string)record["F_AssistParticipantList"].Single()["F_Score"]);
+        Assert.Equal("第二次讲解偏慢", (string)record["F_Description"]);
         Until(() => LogRow(record) != null && TextOf(row + "Panel01/PanelStatus/TextStatus") == "完结", 10, "the rated record");
+        Until(() => LogRow(other) != null, 10, "the other record");
+        Do("click UIRoot/UIAssistanceLog/List/Content/" + LogRow(other).name + "/Panel06/Panel6_1/OpenScoreButton");
+        Assert.Null(Find(Rating + "InputField"));
+        Do("click UIRoot/UIEvaluationNew/Root/MainRoot/BtnRoot/UPLoad");
+        Until(() => other["F_ScoreTime"] != null, 5, "the other rating");
+        Assert.Equal("5", (string)other["F_AssistParticipantList"].Single()["F_Score"]);
+        Assert.Equal("", (string)other["F_Description"]);
 
         Do("click " + row + "Panel05/Experts/E5001_001/Buttons/ButtonCallExpert");
         Assert.True(UIManager.isShow("UICall"));
