@@ -109,6 +109,13 @@ public class AIChatItemEx : MonoBehaviour
     }
 
 
+    private void OnEnable()
+    {
+        // A download cancelled by OnDisable is started again.
+        if (_data != null && _resStatus == ResStatus.Downloading)
+            StartDownload();
+    }
+
     private void OnDisable()
     {
         // Cancels this item's callback so a finished download does not touch a disabled item.
