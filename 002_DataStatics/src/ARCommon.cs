@@ -84,6 +84,7 @@ public class ARCommon : MonoBehaviour
         yield return ARSession.CheckAvailability();
         if (ARSession.state == ARSessionState.Unsupported)
         {
+            _goAR.SetActive(false);
             yield break;
         }
         else if (ARSession.state == ARSessionState.NeedsInstall)
@@ -91,6 +92,11 @@ public class ARCommon : MonoBehaviour
             yield return ARSession.Install();
             AR_SUPPORT = AR_SUPPORT.AR;
             Debug.Log("AR_SUPPORT:支持2");
+        }
+        else if (ARSession.state >= ARSessionState.Ready)
+        {
+            AR_SUPPORT = AR_SUPPORT.AR;
+            Debug.Log("AR_SUPPORT:支持3");
         }
         else
         {
