@@ -28,7 +28,8 @@ public class AdjustGroupSize : MonoBehaviour
         }
         mStartPos = mRech.localPosition;
         mStartSize = mRech.sizeDelta;
-        mCont = gameObject.GetComponent<ContentSizeFitter>() ?? gameObject.AddComponent<ContentSizeFitter>();
+        mCont = gameObject.GetComponent<ContentSizeFitter>();
+        if (mCont == null) mCont = gameObject.AddComponent<ContentSizeFitter>();
         AdjustSizeByCount();
         // Runs once now, then checks again every second.
         InvokeRepeating("AdjustSizeByCount", 1, 1);
