@@ -142,7 +142,7 @@ public class AgoraRemoteVideoManager
         // Rects narrower than tall keep a positive X scale. Wider ones get X mirrored.
         int n = rect.rect.size.x < rect.rect.size.y ? 1 : -1;
         obj.transform.localScale = new Vector3(n * sizeX, sizeY, 1);
-        obj.transform.localPosition = centerPosition;
+        obj.transform.position = centerPosition;
         mCurrCam.transform.eulerAngles = currentEuler;
     }
     void ShowShotsView(Texture2D tex)
