@@ -24,6 +24,7 @@ public class AssistanceUIManager : MonoBehaviour
     public bool FristUpdateAuto;
     public int pageNo = 1;
     int pageSize = 5;
+    bool firstPageRequested;
 
     class AssistanceList
     {
@@ -75,8 +76,9 @@ public class AssistanceUIManager : MonoBehaviour
         Root.DOMoveX(x, 0.3f);
 
         // Only the first open triggers a fetch; later pages come from scrolling.
-        if (_active && pageNo == 1)
+        if (_active && pageNo == 1 && !firstPageRequested)
         {
+            firstPageRequested = true;
             UpdateAssistanceList();
         }
     }
@@ -125,6 +127,11 @@ public class AssistanceUIManager : MonoBehaviour
                     pageNo++;
                     canUpdateList = true;
                 }
+            }
+            else if (pageNo == 1)
+            {
+                // Nothing was added, so the next open may request the first page again.
+                firstPageRequested = false;
             }
         });
     }
