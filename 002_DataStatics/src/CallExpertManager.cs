@@ -83,7 +83,6 @@ public class CallExpertManager : MonoBehaviour
         if (expertId != "" && expertHeadico != "")
         {
             ServerMessManager.Ins.AddHeadIcon(expertId, expertHeadico, userIcon);
-            expertId = "";
             expertHeadico = "";
         }
         else
@@ -128,6 +127,7 @@ public class CallExpertManager : MonoBehaviour
         dic.Add("pageNo", "1");
 
         ServerMessManager.Ins.UserWaiting(dic, (info) => {
+            if (info.state != "success" || string.IsNullOrEmpty(info.data)) return;
             UserInfo us = JsonUtility.FromJson<UserInfo>(info.data);
             switch (us.F_UsingMark)
             {
