@@ -173,8 +173,8 @@ public class CamView : MonoBehaviour
         Vector2 _size = mScreenRadio * rect.rect.size / 1920f;
         float x, y;
         x = rect.position.x - _size.x / 2;
-        // Flips y so the origin is the top-left, as the capture expects.
-        y = Screen.height - rect.position.y - _size.y / 2;//目标矩形截图坐标，左上角为基点
+        // Keeps y with the origin at the bottom-left, as the capture expects.
+        y = rect.position.y - _size.y / 2;//目标矩形截图坐标，左下角为基点
         mRect = new Rect((int)x, (int)y, (int)_size.x, (int)_size.y);
         mTexture = new Texture2D((int)mRect.width, (int)mRect.height, TextureFormat.ARGB32, false);
     }
@@ -246,7 +246,7 @@ public class CamView : MonoBehaviour
             {
                 mShowCmaview = false;
                 // A new texture each time; the earlier one is not destroyed.
-                mCamTex = new Texture2D((int)mRect.width, (int)mRect.height, TextureFormat.ARGB32, false);
+                mCamTex = new Texture2D(mRTex.width, mRTex.height, TextureFormat.ARGB32, false);
                 if (Global.Ins.mPlayingAR)
                 {
                     Camera.main.targetTexture = mRTex;
