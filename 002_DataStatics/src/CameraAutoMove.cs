@@ -60,6 +60,7 @@ public class CameraAutoMove : MonoBehaviour
             return;
         }
         _pathList = null;
+        _isMoving = false;
 
     }
 
