@@ -249,8 +249,8 @@ public class DataManager
     }
 
 	/// <summary>
-	/// Gives "division|org". DicCfgOrg is indexed directly, so a division with no org table throws
-	/// KeyNotFoundException.
+	/// Gives "division|org". A division with no org table, or an org missing from it, gives the raw
+	/// org id.
 	/// </summary>
 	public static string GetDescOfUserInfo(UserInfo info)
 	{
@@ -266,7 +266,8 @@ public class DataManager
 			strDesc += "|";
 
 			JalvoriaOrgDefDTO orgInfo;
-			if(DataManager.DicCfgOrg[divisionId].TryGetValue(orgId, out orgInfo))
+			Dictionary<string, JalvoriaOrgDefDTO> dicOrg;
+			if(DataManager.DicCfgOrg.TryGetValue(divisionId, out dicOrg) && dicOrg.TryGetValue(orgId, out orgInfo))
 			{
 				strDesc += orgInfo.orgName;
 			}
