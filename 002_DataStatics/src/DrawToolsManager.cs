@@ -79,10 +79,9 @@ public class DrawToolsManager : MonoBehaviour
         {
             m_setingBtnRoot.transform.DOLocalMoveY(900, 0.5f);
 
-            // Collapsing the root also closes all sub panels. Tools goes to -300 here while its
-            // own toggle expects -380, so ToolsObjAnim will not react until the panel is moved
-            // again.
-            m_toolsObj.transform.DOLocalMoveX(-300, 0.1f);
+            // Collapsing the root also closes all sub panels. Tools goes to -380 here, the hidden
+            // position its own toggle expects.
+            m_toolsObj.transform.DOLocalMoveX(-380, 0.1f);
             m_colorObj.transform.DOLocalMoveX(-520, 0.1f);
             m_chuxiObj.transform.DOLocalMoveX(-520, 0.1f);
         }
