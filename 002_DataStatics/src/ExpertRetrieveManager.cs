@@ -53,9 +53,15 @@ public class ExpertRetrieveManager : MonoBehaviour
     int ExpertPageNo = 1;
 
     bool IsHorizontal = false;
+    bool mStarted = false;
     // Use this for initialization
     void Start()
     {
+        if (mStarted)
+        {
+            return;
+        }
+        mStarted = true;
         // Cached once so SetViewActive can slide Root back to where the layout first placed it.
         RootSize = GetComponent<RectTransform>().rect.size;
         RootStartPos = Root.position;
@@ -187,13 +193,14 @@ public class ExpertRetrieveManager : MonoBehaviour
         }
         // A type is only sent with a concrete product, since types are looked up under that
         // product's id.
-        if (type.value == 0 || product.value == 0)
+        List<ProductTypeDTO> typeList;
+        if (type.value == 0 || product.value == 0 || !mProductTypeDic.TryGetValue(result[1], out typeList) || type.value > typeList.Count)
         {
             result[2] = "";
         }
         else
         {
-            result[2] = mProductTypeDic[result[1]][type.value - 1].productTypeId;
+            result[2] = typeList[type.value - 1].productTypeId;
         }
 
         return result;
@@ -453,30 +460,32 @@ public class ExpertRetrieveManager : MonoBehaviour
             Dropdown ety4 = mExpertRetrieveUI.Find("Condition/ProductType/Dropdown").GetComponent<Dropdown>();
             ety4.options.Clear();
             ety4.options.Add(new Dropdown.OptionData("全部"));
+            ety4.value = 0;
             ety4.RefreshShownValue();
             return;
         }
         else
         {
-            // Dropdown index 1 matches the first entry of mProductTypeDic in enumeration order,
-            // index 2 the second, and so on.
+            // Dropdown index 1 matches the first entry of mProductList, index 2 the second, and so
+            // on; its types are looked up by product id.
             id--;
         int numId=0;
+        Dropdown ety4 = mExpertRetrieveUI.Find("Condition/ProductType/Dropdown").GetComponent<Dropdown>();
+        ety4.options.Clear();
+        ety4.options.Add(new Dropdown.OptionData("全部"));
         foreach (KeyValuePair<string, List<ProductTypeDTO>> pair in mProductTypeDic)
         {
-            if (numId == id)
+            if (pair.Key == mProductList[id].productId)
             {
-                Dropdown ety4 = mExpertRetrieveUI.Find("Condition/ProductType/Dropdown").GetComponent<Dropdown>();
-                ety4.options.Clear();
-                ety4.options.Add(new Dropdown.OptionData("全部"));
                 foreach (ProductTypeDTO info in pair.Value)
                 {
                     ety4.options.Add(new Dropdown.OptionData(info.productTypeName));
                 }
-                ety4.RefreshShownValue();
             }
             numId++;
         }
+        ety4.value = 0;
+        ety4.RefreshShownValue();
        }
        
     }
