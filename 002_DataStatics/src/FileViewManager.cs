@@ -190,7 +190,7 @@ public class FileViewManager : MonoBehaviour
 
     /// <summary>
     /// This stores the list reference itself, not a copy. InitFileObj relies on that when it
-    /// compares with != to decide whether to push a title.
+    /// compares with == to decide whether to push a title.
     /// </summary>
     public void AddCurrPathList()
     {
@@ -321,7 +321,7 @@ public class FileViewManager : MonoBehaviour
                 // only if that happened. For an empty folder nothing is pushed, so the title
                 // stays.
                 ShowFileList(_fileData.SubFileList);
-                if(mPathList.Count==0||mPathList[mPathList.Count-1]!=_list) 
+                if(mPathList.Count>0&&mPathList[mPathList.Count-1]==_list) 
                 {
                     ShowTitle(_fileData.Name);
                 }
@@ -409,8 +409,8 @@ public class FileViewManager : MonoBehaviour
 
 
         Transform tNameTran = CreateChildUI(tItem, "Name", new Vector4(0f, 0f, 1f, 1f), 180f);
-        // Every branch of this line calls AddComponent.
-        Text tName = tNameTran.gameObject.AddComponent<Text>() == null ? tNameTran.gameObject.AddComponent<Text>() : tNameTran.gameObject.AddComponent<Text>();
+        // Adds a Text only when the object has none yet.
+        Text tName = tNameTran.gameObject.GetComponent<Text>() == null ? tNameTran.gameObject.AddComponent<Text>() : tNameTran.gameObject.GetComponent<Text>();
         tName.alignment = TextAnchor.MiddleLeft;
         tName.fontSize = 30;
         tName.color = new Color(0.2f, 0.2f, 0.2f, 1f);
