@@ -33,7 +33,11 @@ public class GroupManager : MonoBehaviour
             GameObject child = transform.GetChild(i).gameObject;
             // Walks backwards so that destroying children does not shift the indexes still to be
             // visited.
-            if(i != 0)Destroy(child);
+            if (i != 0)
+            {
+                child.transform.SetParent(null, false);
+                Destroy(child);
+            }
         }
     }
 
@@ -47,8 +51,8 @@ public class GroupManager : MonoBehaviour
     public GameObject AddChildByOrder()
     {
         // Counts active children only; the hidden template is not counted, so with 2 shown items
-        // this asks for id 3.
-        return AddItemById(GetChildCount() + 1);
+        // this asks for id 2, which is child 3.
+        return AddItemById(GetChildCount());
     }
 
     public GameObject AddItemById(int id)
@@ -93,7 +97,7 @@ public class GroupManager : MonoBehaviour
         for (int i = 0; i < transform.childCount; i++)
         {
             GameObject child = transform.GetChild(i).gameObject;
-            if (child.activeInHierarchy) num++;
+            if (child.activeSelf) num++;
         }
         return num;
     }
