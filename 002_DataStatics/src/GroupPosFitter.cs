@@ -31,12 +31,16 @@ public class GroupPosFitter : MonoBehaviour {
     {
         mRect = transform.GetComponent<RectTransform>();
         mStartSize = mRect.sizeDelta;
-        // Records the top and bottom edges in world space at start; growing then keeps one edge
+        // Records the top and bottom edges in parent space at start; growing then keeps one edge
         // fixed.
-        mStartTopPos = transform.position + new Vector3(0, mRect.sizeDelta.y / 2, 0);
-        mStartEndPos = transform.position - new Vector3(0, mRect.sizeDelta.y / 2, 0);
+        mStartTopPos = transform.localPosition + new Vector3(0, mRect.sizeDelta.y / 2, 0);
+        mStartEndPos = transform.localPosition - new Vector3(0, mRect.sizeDelta.y / 2, 0);
         // Adds a grid if absent, because the cell height drives the resize.
-        mGrid = gameObject.GetComponent<GridLayoutGroup>() ?? gameObject.AddComponent<GridLayoutGroup>();
+        mGrid = gameObject.GetComponent<GridLayoutGroup>();
+        if (mGrid == null)
+        {
+            mGrid = gameObject.AddComponent<GridLayoutGroup>();
+        }
         mChildrenCount = transform.childCount;
     }
 
@@ -75,11 +79,11 @@ public class GroupPosFitter : MonoBehaviour {
                 // Height becomes one cell per child, ignoring grid spacing, padding and columns;
                 // for example 4 children at 50 give 200.
                 transform.GetComponent<RectTransform>().sizeDelta = new Vector2(mRect.sizeDelta.x, mGrid.cellSize.y * transform.childCount);
-                transform.position = mStartTopPos + new Vector3(0, -mRect.sizeDelta.y / 2, 0);
+                transform.localPosition = mStartTopPos + new Vector3(0, -mRect.sizeDelta.y / 2, 0);
                 break;
             case POSTYPE.END:
                 transform.GetComponent<RectTransform>().sizeDelta = new Vector2(mRect.sizeDelta.x, mGrid.cellSize.y * transform.childCount);
-                transform.position = mStartEndPos + new Vector3(0, mRect.sizeDelta.y / 2, 0);
+                transform.localPosition = mStartEndPos + new Vector3(0, mRect.sizeDelta.y / 2, 0);
                 break;
             case POSTYPE.LEFT:
                 // LEFT and RIGHT change nothing, but the count below is still updated.
