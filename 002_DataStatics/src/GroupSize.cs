@@ -58,14 +58,14 @@ public class GroupSize : MonoBehaviour
     {
         Vector2 tRectSize;
 
-        // Destroy is deferred to the end of the frame, so childCount does not change during this
-        // loop.
+        // Destroy is deferred to the end of the frame, so each child is detached first; walking
+        // backwards keeps the indexes still to be visited.
         for (int i = transform.childCount - 1; i >= 0; i--)
         {
             GameObject child = transform.GetChild(i).gameObject;
             if (i != 0)
             {
-
+                child.transform.SetParent(null, false);
                 Destroy(child);
             }
         }
@@ -83,9 +83,9 @@ public class GroupSize : MonoBehaviour
     public GameObject AddChildByOrder()
     {
         int tChildCount = GetChildCount();
-        // Active count plus one skips the template at index 0. An index at or beyond childCount
+        // AddItemById adds one to skip the template at index 0. An index at or beyond childCount
         // instantiates a new item.
-        return AddItemById(tChildCount+1, true);
+        return AddItemById(tChildCount, true);
     }
     public GameObject AddItemById(int id, bool adjustSize = true)
     {
@@ -133,6 +133,7 @@ public class GroupSize : MonoBehaviour
             GameObject tChildObj = transform.GetChild(i).gameObject;
             if (tChildObj != mItem)
             {
+                tChildObj.transform.SetParent(null, false);
                 Destroy(tChildObj);
             }
         }
@@ -186,7 +187,7 @@ public class GroupSize : MonoBehaviour
         int childIndex = 0;
         for (int i = 0; i < transform.childCount; i++)
         {
-            if (transform.GetChild(i).gameObject.activeInHierarchy)
+            if (transform.GetChild(i).gameObject.activeSelf)
             {
                 childIndex++;
             }
