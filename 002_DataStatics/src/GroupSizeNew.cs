@@ -36,7 +36,10 @@ public class GroupSizeNew : MonoBehaviour
     {
         InitOnEnable?.Invoke();
         InitOnEnable = null;
-        AdjustGroupSizeNow();
+        if (mFinishInit)
+        {
+            AdjustGroupSizeNow();
+        }
     }
 
     /// <summary>
@@ -64,7 +67,7 @@ public class GroupSizeNew : MonoBehaviour
             GameObject child = transform.GetChild(i).gameObject;
             if (i != 0)
             {
-
+                child.transform.SetParent(null, false);
                 Destroy(child);
             }
         }
@@ -80,7 +83,7 @@ public class GroupSizeNew : MonoBehaviour
     public GameObject AddChildByOrder()
     {
         int tChildCount = GetChildCount();
-        return AddItemById(tChildCount + 1);
+        return AddItemById(tChildCount);
     }
 
     public GameObject AddItemById(int id, bool adjustSize = true)
@@ -201,8 +204,7 @@ public class GroupSizeNew : MonoBehaviour
         int tLengths = 0;
         for (int i = 0; i < transform.childCount; i++)
         {
-            // activeSelf counts items even while the group itself is hidden, unlike
-            // activeInHierarchy in GroupSize.
+            // activeSelf counts items even while the group itself is hidden, as in GroupSize.
             if (transform.GetChild(i).gameObject.activeSelf == true)
             {
                 tLengths++;
