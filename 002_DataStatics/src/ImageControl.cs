@@ -76,11 +76,14 @@ public class ImageControl : MonoBehaviour
             // Clicks are blocked during the 0.3 s zoom-in so a second tap cannot start the reset
             // mid-tween.
             GetComponent<Button>().enabled = false;
-            // Only one image may be full screen; the previous one is closed through its own click
-            // path.
+            // Only one image may be full screen; the previous one is closed at once through its
+            // own reset path.
             if (mLastImg != null && mLastImg.mIsFullScreen)
             {
-                mLastImg.OnImgClick();
+                mLastImg.CancelInvoke("OnFullClick");
+                mLastImg.mFullTouchCount = 0;
+                ShowImgCanvas.HideDesc();
+                mLastImg.ResetImgsize();
             }
             ResetImgData();
             transform.parent = CanvasBlack.parent;
