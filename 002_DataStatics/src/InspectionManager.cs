@@ -266,6 +266,11 @@ public class InspectionManager : MonoBehaviour
                 ServerMessManager.Ins.SetAsyncImage(icon, mInspList[i].IconUrl, null, false);
             }
             item.transform.GetComponent<Button>().onClick.AddListener(() => {
+                if (mInspList[id].Introduces.Count == 0)
+                {
+                    UIManagerOld.Ins.ShowTips(mInspList[id].Title + "步骤信息更新失败");
+                    return;
+                }
                 transform.Find("TaskLisk").gameObject.SetActive(false);
                 transform.Find("DRoot").gameObject.SetActive(true);
                 mCurrInspId = id;
@@ -283,6 +288,7 @@ public class InspectionManager : MonoBehaviour
             if (mFinishTakePhoto)
             {
                 UploadStandardCheckInfo();
+                mFinishTakePhoto = false;
                 UIManagerOld.Ins.ShowTips("上传完成");
                 cRoot.Find("Logout/Text").GetComponent<Text>().text = "退出检查";
             }
@@ -308,12 +314,15 @@ public class InspectionManager : MonoBehaviour
         cRoot.Find("PhotoRoots/SwitchStep/TakePhoto").GetComponent<Button>().onClick.AddListener(() => {
             Texture2D tex = TextureToTexture2D(camView.texture);
             Texture2D sprTex = TextureRotete(tex);
+            Destroy(tex);
             Sprite spr = Sprite.Create(sprTex, new Rect(0, 0, sprTex.width, sprTex.height), new Vector2(0.5f, 0.5f));
 
             Transform tran = cRoot.Find("PhotoRoots/Scroll/Group").GetChild((int)mInspList[mCurrInspId].CurrStep - 1);
             tran.GetComponent<Image>().sprite = spr;
             tran.gameObject.SetActive(true);
             tran.Find("State").gameObject.SetActive(true);
+            Texture2D oldTex = mInspList[mCurrInspId].TexList[(int)mInspList[mCurrInspId].CurrStep - 1];
+            if (oldTex != null) Destroy(oldTex);
             mInspList[mCurrInspId].TexList[(int)mInspList[mCurrInspId].CurrStep - 1] = sprTex;
             cRoot.Find("PhotoRoots/StateRoot").gameObject.SetActive(true);
             // takeOver stays true only when no step in TexList is still null.
