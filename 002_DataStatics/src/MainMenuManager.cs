@@ -123,7 +123,7 @@ public class MainMenuManager : MonoBehaviour
         // The QR, AI chat and inspection panels call ResetCanvasAlpha when they close, restoring
         // the menu that their buttons faded to alpha 0. These are wired once, before any button
         // can open a panel.
-        mCheckQRCode.GetComponentInChildren<ZxingTest>().LogoutAct = ResetCanvasAlpha;
+        mCheckQRCode.GetComponentInChildren<ZxingTest>(true).LogoutAct = ResetCanvasAlpha;
         //二维码验真伪
         mMainRoot.Find("MenuGroup/BtnRoot1/List/Group/Btn2").
             GetComponent<Button>().onClick.AddListener(() =>
@@ -167,7 +167,7 @@ public class MainMenuManager : MonoBehaviour
                 });
             });
 
-        mInspection.GetComponentInChildren<InspectionManager>().LogoutAct = ResetCanvasAlpha;
+        mInspection.GetComponentInChildren<InspectionManager>(true).LogoutAct = ResetCanvasAlpha;
         //标准化巡检
         mMainRoot.Find("MenuGroup/BtnRoot3/List/Group/Btn1").
             GetComponent<Button>().onClick.AddListener(() =>
