@@ -107,19 +107,19 @@ public class MsgPolling : MonoBehaviour {
         Tips.Show("与服务器重连中...");
         if (isDoing_Start_GetUserLIst_CanHelpOthers)
         {
-            isDoing_Start_GetUserLIst_CanHelpOthers = false;
+            Stop_GetUserLIst_CanHelpOthers();
             // StartCoroutine adds a new loop without stopping the old one, so the running loop
-            // should be stopped before this restart or two copies will poll.
+            // is stopped before this restart or two copies would poll.
             Start_GetUserLIst_CanHelpOthers();
         }
         if (isDoing_Start_GetUserList_PublishHelpMsg)
         {
-            isDoing_Start_GetUserList_PublishHelpMsg = false;
+            Stop_GetUserList_PublishHelpMsg();
             Start_GetUserList_PublishHelpMsg();
         }
         if (isDoing_Start_HeartBeat)
         {
-            isDoing_Start_HeartBeat = false;
+            Stop_HeartBeat();
             Start_HeartBeat();
         }
     }
