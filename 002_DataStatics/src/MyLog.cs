@@ -51,7 +51,7 @@ public class MyLog : MonoBehaviour
     }
     public static void ClearLog(string str)
     {
-        if (TestHome.app.mChannelName != null)
+        if (TestHome.app != null && TestHome.app.mChannelName != null)
         {
             if (TestHome.app.mChannelName != "log")
             {
