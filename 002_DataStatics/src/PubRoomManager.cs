@@ -366,8 +366,12 @@ public class PubRoomManager : MonoBehaviour
         {
             mUser1URoot.transform.Find("Quit").DOLocalMoveX(-260f,0f);
             mUser1URoot.transform.Find("Agree").gameObject.SetActive(true);
-            // Throws if the asker's name was never cached by a list poll.
-            mUser1URoot.transform.Find("Text").GetComponent<Text>().text = mUsernameDic[mUserInfo.F_AskerAccount];
+            // Keeps the call name if the asker's name was never cached by a list poll.
+            string askerName;
+            if (mUsernameDic.TryGetValue(mUserInfo.F_AskerAccount, out askerName))
+            {
+                mUser1URoot.transform.Find("Text").GetComponent<Text>().text = askerName;
+            }
         }
     }
 
@@ -432,13 +436,13 @@ public class PubRoomManager : MonoBehaviour
             }
             var dataList = isUserListOnShow ? infos.otherProList : infos.otherProList;
             GameObject waitUser = mUser1List;
-            // Loops over the larger of data and existing rows so surplus rows get hidden.
+            // Runs until all data is placed and every row past the last used one is hidden.
             int listLen = Mathf.Max(dataList.Count, waitUser.transform.childCount);
             GameObject itemUser = mUserItem1;
             Debug.Log("循环次数:"+ listLen);
             // i walks the data, j walks the rows; j is stepped back for entries that take no row,
             // so rows stay packed.
-            for (int i = 0, j = 0; i < listLen; i++, j++)
+            for (int i = 0, j = 0; i < dataList.Count || j < waitUser.transform.childCount; i++, j++)
             {
                 if (i >= dataList.Count)
                 {
