@@ -269,7 +269,7 @@ public partial class RemoteControlManager : MonoBehaviour
 	{
 		if (messType == 40 || messType == 12 || messType == 13)
 			return true;
-		if (!Global.Ins.mRemoteMatchDic.ContainsKey(_userId) && Global.Ins.mRemoteMatchDic[Global.Ins.mUserId] != _userId)
+		if (!Global.Ins.mRemoteMatchDic.ContainsKey(_userId) && (!Global.Ins.mRemoteMatchDic.ContainsKey(Global.Ins.mUserId) || Global.Ins.mRemoteMatchDic[Global.Ins.mUserId] != _userId))
 		{
 			MyLog.Log("不存在指令对象");
 			if (messType != 12 && messType != 13)
