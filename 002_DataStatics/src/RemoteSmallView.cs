@@ -93,7 +93,7 @@ public class RemoteSmallView : MonoBehaviour
 
     void OnVideoStateChange(bool ison)
     {
-        mViewRaw.enabled = ison;
+        if (mViewRaw != null) mViewRaw.enabled = ison;
         mHeadIco.gameObject.SetActive(!ison);
 
         // A recipient toggles only the local stream (remote id 0) and a sender only a remote
