@@ -296,7 +296,8 @@ public class RemoteToolsManager : MonoBehaviour
         {
             // Sub-button ids start at 1. Adding a button that is already in mToolSonBtnDic throws,
             // so this must run once per group.
-            Button btn= _group.GetChild(i).GetComponent<Button>() ?? _group.GetChild(i).gameObject.AddComponent<Button>();
+            Button btn= _group.GetChild(i).GetComponent<Button>();
+            if (btn == null) btn = _group.GetChild(i).gameObject.AddComponent<Button>();
             btn.onClick.RemoveAllListeners();
             int index = i + 1;
             mToolSonBtnDic.Add(btn,index);
@@ -347,7 +348,8 @@ public class RemoteToolsManager : MonoBehaviour
      
         for (int i = 0; i < _group.childCount; i++)
         {
-            Button btn = _group.GetChild(i).GetComponent<Button>() ?? _group.GetChild(i).gameObject.AddComponent<Button>();
+            Button btn = _group.GetChild(i).GetComponent<Button>();
+            if (btn == null) btn = _group.GetChild(i).gameObject.AddComponent<Button>();
             btn.onClick.RemoveAllListeners();
             int colorId = i;
             Debug.Log("添加按钮"+btn.name+"点击事件");
@@ -372,7 +374,8 @@ public class RemoteToolsManager : MonoBehaviour
       
         for (int i = 0; i < _group.childCount; i++)
         {
-            Button btn = _group.GetChild(i).GetComponent<Button>() ?? _group.GetChild(i).gameObject.AddComponent<Button>();
+            Button btn = _group.GetChild(i).GetComponent<Button>();
+            if (btn == null) btn = _group.GetChild(i).gameObject.AddComponent<Button>();
             btn.onClick.RemoveAllListeners();
             // Size ids start at 1, unlike colour ids, which start at 0.
             int SizeId = i + 1;
@@ -446,8 +449,8 @@ public class RemoteToolsManager : MonoBehaviour
     {
         if (null != _btn.GetComponent<Button>() && null != _group.GetComponent<GridLayoutGroup>())
         {
-            // The sign of dir decides which way the group is pushed out. Mathf.Ceil of a
-            // normalized component in (0, 1] gives 1. For example, a cell of 100 and 4 children
+            // The sign of dir decides which way the group is pushed out. Sign times Ceil of the
+            // absolute normalized component gives 1 or -1. For example, a cell of 100 and 4 children
             // give a shift of 400.
             Vector3 dir = _btn.transform.position - _group.transform.position;
             GridLayoutGroup gridLayoutGroup = _group.GetComponent<GridLayoutGroup>();
@@ -465,14 +468,14 @@ public class RemoteToolsManager : MonoBehaviour
             Vector3 endPos2 = Vector3.zero;
             if (gridLayoutGroup.startAxis == GridLayoutGroup.Axis.Vertical)
             {
-                endPos2 = _group.transform.localPosition + new Vector3(gridLayoutGroup.cellSize.x * _group.transform.childCount * Mathf.Ceil(dir.normalized.x), 0, 0);
+                endPos2 = _group.transform.localPosition + new Vector3(gridLayoutGroup.cellSize.x * _group.transform.childCount * Mathf.Sign(dir.normalized.x) * Mathf.Ceil(Mathf.Abs(dir.normalized.x)), 0, 0);
                 // Vertical-axis groups always start shifted to endPos2. Horizontal-axis groups
                 // start there only in portrait.
                 _group.transform.localPosition = endPos2;
             }
             else
             {
-                endPos2 = _group.transform.localPosition + new Vector3(0, gridLayoutGroup.cellSize.y * _group.transform.childCount * Mathf.Ceil(dir.normalized.y) + btnSize.y + gridLayoutGroup.padding.top, 0);
+                endPos2 = _group.transform.localPosition + new Vector3(0, gridLayoutGroup.cellSize.y * _group.transform.childCount * Mathf.Sign(dir.normalized.y) * Mathf.Ceil(Mathf.Abs(dir.normalized.y)) + btnSize.y + gridLayoutGroup.padding.top, 0);
                 if (mScreenType == SCREENTYPE.VERTICAL)//如果是垂直屏幕临时移动一次
                 {
                     _group.transform.localPosition = endPos2;
