@@ -293,6 +293,7 @@ public class RemoteUIManagerPC : RemoteUIManager
             child.transform.Find("Name").GetComponent<Text>().text = item.F_UserName;
             child.transform.Find("Account").GetComponent<Text>().text = item.F_AgoraId;
             SetUserHeadIco(child.transform.Find("Icon"), item.F_UniqueCode, item.F_UserHeaderUrl);
+            child.transform.Find("LeaveBtn").GetComponent<Button>().onClick.RemoveAllListeners();
             if (item.F_UserAccount == UserLoad.mUserAccount)
             {
                 child.transform.Find("LeaveBtn").GetComponent<Button>().onClick.AddListener(() =>
@@ -309,16 +310,15 @@ public class RemoteUIManagerPC : RemoteUIManager
                 });
             }
             var mVOiceBlt = child.transform.Find("Voice").GetComponent<BtnLikeToggle>();
-            // uint.Parse throws on a null or non-numeric F_AgoraId, so the null check below never
-            // protects this line.
-            uint agoiaId = uint.Parse(item.F_AgoraId);
+            // A missing (null or empty) F_AgoraId leaves the id at 0 here, as in the check below.
+            uint agoiaId = string.IsNullOrEmpty(item.F_AgoraId) ? 0 : uint.Parse(item.F_AgoraId);
 
             mVOiceBlt.OnClickEvent = () =>
             {
                 TestHome.app.mRtcEngine.MuteRemoteAudioStream(agoiaId, mVOiceBlt.IsOn);
             };
 
-            if (item.F_AgoraId != null)
+            if (!string.IsNullOrEmpty(item.F_AgoraId))
                 Global.Ins.AddUserName(uint.Parse(item.F_AgoraId), item.F_UserName);
         }
 
