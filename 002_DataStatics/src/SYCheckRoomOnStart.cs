@@ -59,7 +59,9 @@ public class SYCheckRoomOnStart : MonoBehaviour
             ServerMessManager.Ins.UserWaiting(data, (info) =>
             {
                 Debug.Log("专家列表：" + info.data);
+                if (info.state != "success" || string.IsNullOrEmpty(info.data)) return;
                 UserInfo expertData = JsonUtility.FromJson<UserInfo>(info.data);
+                if (expertData == null || string.IsNullOrEmpty(expertData.F_UsingMark)) return;
                 CheckUseingMask(expertData.F_UsingMark);
             });
         }
@@ -71,9 +73,10 @@ public class SYCheckRoomOnStart : MonoBehaviour
             data.Add("expertUniqueCode", SYLoadManager.Ins.MainUserInfo.F_UniqueCode);
             ServerMessManager.Ins.ExpertWaiting(data, (info) =>
             {
-                if (info.state == "success")
+                if (info.state == "success" && !string.IsNullOrEmpty(info.data))
                 {
                     UserInfo myDt = JsonUtility.FromJson<UserInfo>(info.data);
+                    if (myDt == null || string.IsNullOrEmpty(myDt.F_UsingMark)) return;
                     CheckUseingMask(myDt.F_UsingMark);
                 }
             });
