@@ -205,23 +205,24 @@ public class SYHallUIManager : MonoBehaviour {
 
     void InitProduceTypeUI(int id)
     {
-        if (id == 0)
+        if (id == 0 || !mProductTypeDic.ContainsKey(mProductList[id - 1].productId))
         {
             Dropdown dropdown = mExpertRetrieveUI.Find("Condition/ProductType/Dropdown").GetComponent<Dropdown>();
             dropdown.options.Clear();
             //产品类型
             dropdown.options.Add(new Dropdown.OptionData("全部"));
+            dropdown.value = 0;
             dropdown.RefreshShownValue();
             return;
         }
-        // Dropdown index 0 is "全部", so the index is shifted down by one; each entry of
-        // mProductTypeDic is then matched by its position in enumeration order, so value 1 selects
-        // the first entry.
+        // Dropdown index 0 is "全部", so the index is shifted down by one; the entry of
+        // mProductTypeDic is then matched by the product id at that index in mProductList, so
+        // value 1 selects the first product's types.
         id--;
         int i = 0;
         foreach (var item in mProductTypeDic)
         {
-            if (i == id)
+            if (item.Key == mProductList[id].productId)
             {
                 Dropdown dropdown = mExpertRetrieveUI.Find("Condition/ProductType/Dropdown").GetComponent<Dropdown>();
                 dropdown.options.Clear();
@@ -231,6 +232,7 @@ public class SYHallUIManager : MonoBehaviour {
                 {
                     dropdown.options.Add(new Dropdown.OptionData(proData.productTypeName));
                 }
+                dropdown.value = 0;
                 dropdown.RefreshShownValue();
             }
             i++;
