@@ -197,6 +197,8 @@ public class SYServerManager : MonoBehaviour
         Debug.Log("请求Headers：" + httpRequest.Headers);
         // Passing a dictionary makes this a form post and jsonParam is ignored; otherwise
         // jsonParam must not be null, since it is encoded as the body.
+        try
+        {
         if (dic != null)
         {
             httpRequest.ContentType = "application/x-www-form-urlencoded";//写入数据前先描述参数类型
@@ -238,8 +240,6 @@ public class SYServerManager : MonoBehaviour
             writer.Close();
         }
 
-        try
-        {
             var response = await httpRequest.GetResponseAsync() as HttpWebResponse;
 
             StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("utf-8"));
@@ -334,6 +334,8 @@ public class SYServerManager : MonoBehaviour
                 });
             return;
         }
+        if (jsonString.Contains("HttpWebRequestError:"))
+            return;
         RequestData<TokenData> token = JsonUtility.FromJson<RequestData<TokenData>>(jsonString);
         // The callback is queued whatever the result code, so callers must check result
         // themselves.
@@ -348,6 +350,7 @@ public class SYServerManager : MonoBehaviour
                 {
                     // Stored so the next launch can pick it up in OnAwake.
                     PlayerPrefs.SetString("RefreshToken", token.data.refreshToken);
+                    mRefreshToken = EncryptDecipherTool.Decipher(token.data.refreshToken, mAESKey);
                 }
                 if (token.data.accessToken != null)
                 {
@@ -375,6 +378,8 @@ public class SYServerManager : MonoBehaviour
     {
         string url = HttpDomName + GetUserInfoAPI;
         string jsonString = await SYWebRequestGet(url);
+        if (jsonString.StartsWith("HttpWebRequestError:"))
+            return;
         RequestData<JalvoriaUserInfo> resData = JsonUtility.FromJson<RequestData<JalvoriaUserInfo>>(jsonString);
         mTaskList.Add(() => {
             callback?.Invoke(resData);
@@ -395,6 +400,8 @@ public class SYServerManager : MonoBehaviour
         string jsonStr = "{ \"question\":\"" + JsonEscape(str) + "\",\"sessionId\":\"test\"}";
         string jsonString = await SYWebRequestPost(url, jsonStr, null);
         Debug.Log(jsonString);
+        if (jsonString.StartsWith("HttpWebRequestError:"))
+            return;
         RequestData<ChatData> aichat = JsonUtility.FromJson<RequestData<ChatData>>(jsonString);
         mTaskList.Add(() => {
             callback?.Invoke(aichat);
@@ -414,6 +421,8 @@ public class SYServerManager : MonoBehaviour
         string url = HttpDomName + scanAPI + "?qrcode=" + Uri.EscapeDataString(_qrcode ?? "") + "&lon=" + Uri.EscapeDataString(lon) + "&lat=" + Uri.EscapeDataString(lat) + "&address=" + Uri.EscapeDataString(address);
 
         string jsonString = await SYWebRequestGet(url);
+        if (jsonString.StartsWith("HttpWebRequestError:"))
+            return;
         RequestData<ScanData> aichat = JsonUtility.FromJson<RequestData<ScanData>>(jsonString);
         mTaskList.Add(() => {
             callback?.Invoke(aichat);
@@ -428,6 +437,8 @@ public class SYServerManager : MonoBehaviour
     {
         string url = HttpDomName + rtDataAPI + "?machineId=" + Uri.EscapeDataString(id ?? "");
         string jsonString = await SYWebRequestGet(url);
+        if (jsonString.StartsWith("HttpWebRequestError:"))
+            return;
         RequestData<RTDataDTO> aichat = JsonUtility.FromJson<RequestData<RTDataDTO>>(jsonString);
         mTaskList.Add(() => {
             callback?.Invoke(aichat);
@@ -452,6 +463,8 @@ public class SYServerManager : MonoBehaviour
         string url = HttpDomName + _url + "?orderClass=" + powerno + "&current=" + current + "&size=" + size;
 
         string jsonString = await SYWebRequestGet(url);
+        if (jsonString.StartsWith("HttpWebRequestError:"))
+            return;
         RequestData<List<OrderDTO>> aichat = JsonUtility.FromJson<RequestData<List<OrderDTO>>>(jsonString);
         mTaskList.Add(() => {
             callback?.Invoke(aichat);
@@ -469,15 +482,18 @@ public class SYServerManager : MonoBehaviour
         srvNoId = id;
         string url = HttpDomName + GetCosInfoAPI + "?srvNo=" + Uri.EscapeDataString(id ?? "");
         string jsonString = await SYWebRequestGet(url);
-        RequestData<CosInfoData> aichat = JsonUtility.FromJson<RequestData<CosInfoData>>(jsonString);
+        RequestData<CosInfoData> aichat = jsonString.StartsWith("HttpWebRequestError:") ? null : JsonUtility.FromJson<RequestData<CosInfoData>>(jsonString);
         // This call must complete before UpLoadVideoByCos, which reads bucket, keys, region, token
         // and base path from these fields.
-        bucket = aichat.data.bucketName;
-        secretId = aichat.data.tmpSecretId;
-        secretKey = aichat.data.tmpSecretKey;
-        region = aichat.data.region;
-        tmpToken = aichat.data.sessionToken;
-        videoBasePath = aichat.data.videoBasePath;
+        if (aichat != null && aichat.data != null)
+        {
+            bucket = aichat.data.bucketName;
+            secretId = aichat.data.tmpSecretId;
+            secretKey = aichat.data.tmpSecretKey;
+            region = aichat.data.region;
+            tmpToken = aichat.data.sessionToken;
+            videoBasePath = aichat.data.videoBasePath;
+        }
         Debug.Log(jsonString);
         // Invoked directly, not through the task queue, unlike the other request methods.
         callBack?.Invoke();
@@ -606,6 +622,8 @@ public class SYServerManager : MonoBehaviour
         dic.Add("srvNo", srvid);
         dic.Add("videoPath", tmpPath);
         string jsonString = await SYWebRequestPost(url, null, dic);
+        if (jsonString.StartsWith("HttpWebRequestError:"))
+            return;
         RequestData<bool> aichat = JsonUtility.FromJson<RequestData<bool>>(jsonString);
         mTaskList.Add(() => {
             callback?.Invoke(aichat);
@@ -629,6 +647,8 @@ public class SYServerManager : MonoBehaviour
     {
         string url = HttpDomName + AreasOfExpertiseAPI;
         string jsonString = await SYWebRequestGet(url);
+        if (jsonString.StartsWith("HttpWebRequestError:"))
+            return;
         RequestData<List<AreasDTO>> aichat = JsonUtility.FromJson<RequestData<List<AreasDTO>>>(jsonString);
         mTaskList.Add(() => {
             callback?.Invoke(aichat);
@@ -642,6 +662,8 @@ public class SYServerManager : MonoBehaviour
     {
         string url = HttpDomName + ProduceOfExpertiseAPI;
         string jsonString = await SYWebRequestGet(url);
+        if (jsonString.StartsWith("HttpWebRequestError:"))
+            return;
         RequestData<List<ProductDTO>> aichat = JsonUtility.FromJson<RequestData<List<ProductDTO>>>(jsonString);
         mTaskList.Add(() => {
             callback?.Invoke(aichat);
@@ -656,6 +678,8 @@ public class SYServerManager : MonoBehaviour
     {
         string url = HttpDomName + ProdTypeOfExpertiseAPI + "?productId=" + Uri.EscapeDataString(productId ?? "");
         string jsonString = await SYWebRequestGet(url);
+        if (jsonString.StartsWith("HttpWebRequestError:"))
+            return;
         RequestData<List<ProductTypeDTO>> aichat = JsonUtility.FromJson<RequestData<List<ProductTypeDTO>>>(jsonString);
         mTaskList.Add(() => {
             callback?.Invoke(aichat);
@@ -679,6 +703,8 @@ public class SYServerManager : MonoBehaviour
     {
         string url = HttpDomName + GetDivisionApi;
         string jsonString = await SYWebRequestGet(url);
+        if (jsonString.StartsWith("HttpWebRequestError:"))
+            return;
         RequestData<List<JalvoriaDivisionDTO>> aichat = JsonUtility.FromJson<RequestData<List<JalvoriaDivisionDTO>>>(jsonString);
         mTaskList.Add(() => {
             callback?.Invoke(aichat);
@@ -692,6 +718,8 @@ public class SYServerManager : MonoBehaviour
     {
         string url = HttpDomName + GetDivisionOrgApi + "?divisionId=" + Uri.EscapeDataString(divisionId ?? "");
         string jsonString = await SYWebRequestGet(url);
+        if (jsonString.StartsWith("HttpWebRequestError:"))
+            return;
         RequestData<List<JalvoriaOrgDefDTO>> aichat = JsonUtility.FromJson<RequestData<List<JalvoriaOrgDefDTO>>>(jsonString);
         mTaskList.Add(() => {
             callback?.Invoke(aichat);
@@ -707,8 +735,8 @@ public class SYServerManager : MonoBehaviour
         // Same endpoint as GetDivisionOrg, read into a different entry type.
         string url = HttpDomName + GetDivisionOrgApi + "?divisionId=" + Uri.EscapeDataString(divisionId ?? "");
         string jsonString = await SYWebRequestGet(url);
-        RequestData<List<OrgDefDTO>> aichat = JsonUtility.FromJson<RequestData<List<OrgDefDTO>>>(jsonString);
-        for (int i = 0; i < aichat.data.Count; i++)
+        RequestData<List<OrgDefDTO>> aichat = jsonString.StartsWith("HttpWebRequestError:") ? null : JsonUtility.FromJson<RequestData<List<OrgDefDTO>>>(jsonString);
+        for (int i = 0; aichat != null && aichat.data != null && i < aichat.data.Count; i++)
         {
             // Each entry is stamped with the requested division so callers can tell which division
             // a list belongs to.
@@ -763,14 +791,14 @@ public class SYServerManager : MonoBehaviour
     }
     public void Scan(string str)
     {
-        // Starts the request from a worker task; the result is still delivered through the task
-        // queue.
+        // Starts the request from a task on the caller's context when it has one; the result is
+        // still delivered through the task queue.
         new System.Threading.Tasks.Task(() => {
             GetScanResult(str, (RequestData<ScanData> rInfo) => {
                 Debug.Log(rInfo.message);
                 Debug.Log(rInfo.data);
             });
-        }).Start();
+        }).Start(System.Threading.SynchronizationContext.Current != null ? TaskScheduler.FromCurrentSynchronizationContext() : TaskScheduler.Default);
     }
     #endregion
 
