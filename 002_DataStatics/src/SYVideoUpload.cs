@@ -437,11 +437,11 @@ public partial class SYVideoUpload : MonoBehaviour
             {
                 var inputFile = fileName;
 
-                using (FileStream stream = new FileStream(inputFile, FileMode.Open, FileAccess.Read))
+                using (FileStream stream = new FileStream(inputFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    // The product is computed as an int; a slice offset at or past 2 GB would
-                    // overflow.
-                    stream.Position = i * _filePackageSize;
+                    // The product is computed as a long, so slice offsets at or past 2 GB stay
+                    // valid.
+                    stream.Position = (long)i * _filePackageSize;
                     using (BinaryReader reader = new BinaryReader(stream))
                     {
                         // 读取缓冲区
