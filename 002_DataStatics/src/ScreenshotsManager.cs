@@ -60,6 +60,7 @@ public class ScreenshotsManager : MonoBehaviour
     RenderTexture mRTex;
     Texture2D mTexture;
     Rect mRect;
+    Texture2D mArSwitchTex;
 
     private class MesData
     {
@@ -449,6 +450,7 @@ public class ScreenshotsManager : MonoBehaviour
         yield return new WaitUntil(()=>!CamView.mNeedReadTex);
         Texture2D temp= TextureRotete(CamView.mTexture);
         byte[] bytes = temp.EncodeToJPG();
+        if (temp != CamView.mTexture) Destroy(temp);
         Debug.Log("图片字节长度："+ bytes.Length);
         StartCoroutine(ServerMessManager.Ins.UploadTempFile("Img" + DateTime.Now + ".jpg", bytes, true));
         Global.Ins.RemoteUIMan.ShowRemoteStateIcon(0);
@@ -842,7 +844,9 @@ public class ScreenshotsManager : MonoBehaviour
         // mode switches; if the frozen view is already visible it is reused.
         if (!mShotsView.gameObject.activeInHierarchy)
         {
+            if (mArSwitchTex != null) Destroy(mArSwitchTex);
             Texture2D temp = new Texture2D(CamView.Texture.width, CamView.Texture.height, TextureFormat.RGBA32, false);
+            mArSwitchTex = temp;
             temp.LoadImage(CamView.Texture.EncodeToPNG());
             mShotsView.texture = temp;
             yield return null;
