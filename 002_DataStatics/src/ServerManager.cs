@@ -293,7 +293,7 @@ public class ServerManager : MonoBehaviour
     public static void EvaluateScore(string assistId, string star, string description, Action<bool, object> callback)
     {
         string url = HttpDomName + "/EvaluateScore?uid=" + UniqueCode + "&assistId=" + assistId + "&star=" + star +
-                     "&description=" + description;
+                     "&description=" + Uri.EscapeDataString(description ?? "");
         WebRequestGet<string>(url, callback);
     }
 
@@ -307,7 +307,7 @@ public class ServerManager : MonoBehaviour
     public static void EvaluateScoreNew(string assistId, string recordId, string starJson, Action<bool, object> callback)
     {
         string url = HttpDomName + "/EvaluateScore?uid=" + UniqueCode + "&assistId=" + assistId +
-                     "&recordId=" + recordId + "&starJson=" + starJson;
+                     "&recordId=" + recordId + "&starJson=" + Uri.EscapeDataString(starJson);
         Debug.LogError("新分数接口：" + url);
         WebRequestGet<string>(url, callback);
     }
@@ -527,7 +527,7 @@ public class ServerManager : MonoBehaviour
         questionInfo.questionDes = "";
         string q = JsonUtility.ToJson(questionInfo);
         string url = HttpDomName + "/StartCall?uid=" + UniqueCode + "&tid=" + targetId
-                     + "&roleType=" + RoleType + "&orderDtoJson=" + str + "&searchInfoJson=" + q
+                     + "&roleType=" + RoleType + "&orderDtoJson=" + Uri.EscapeDataString(str) + "&searchInfoJson=" + Uri.EscapeDataString(q)
                      + "&callFlag=1" + "&assistType=" + assistType + "&assistId=" + assistId;
         Debug.Log("StartCall==>" + url);
         
@@ -602,9 +602,9 @@ public class ServerManager : MonoBehaviour
         }
 
         string q = JsonUtility.ToJson(questionInfo);
-        string url = HttpDomName + "/PreemptOrder?uid=" + UniqueCode + "&callFlag=1" + "&searchInfoJson=" + q +
+        string url = HttpDomName + "/PreemptOrder?uid=" + UniqueCode + "&callFlag=1" + "&searchInfoJson=" + Uri.EscapeDataString(q) +
                      "&orderDtoJson=" +
-                     str;
+                     Uri.EscapeDataString(str);
         Debug.Log("PublishHelpMsg==>" + url);
         WebRequestGet<UserInfo>(url, callback);
         Debug.LogError("发起巡诊==》"+url);
@@ -766,7 +766,7 @@ public class ServerManager : MonoBehaviour
         string url = HttpDomName + "/GetPreemptUserList" + "?uid=" + UniqueCode
                      + "&companyName=" + companyName + "&roleType=" + roleType
                      + "&departmentName=" + departmentName + "&expertAreaIds=" + expertAreaIds
-                     + "&searchName=" + expertName + "&onlineFlag=" + onlineFlag
+                     + "&searchName=" + Uri.EscapeDataString(expertName ?? "") + "&onlineFlag=" + onlineFlag
                      + "&queryFlag=" + queryFlag + "&pageNo=1" +
                      "&pageSize=" + pageSize;
 
@@ -789,7 +789,7 @@ public class ServerManager : MonoBehaviour
     {
         string url = HttpDomName + "/GetSelectExpertList?uid=" + UniqueCode + "&pageNo=1&pageSize=" + pageSize +
                      "&companyName=" + companyName + "&departmentName=" + departmentName + "&expertAreaIds=" +
-                     expertAreaIds + "&expertName=" + expertName + "&onlineFlag=" + onlineFlag;
+                     expertAreaIds + "&expertName=" + Uri.EscapeDataString(expertName ?? "") + "&onlineFlag=" + onlineFlag;
         WebRequestGet<UserInfo>(url, callback);
     }
 
