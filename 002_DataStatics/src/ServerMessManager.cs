@@ -473,7 +473,7 @@ public class ServerMessManager : MonoBehaviour
             {
                 if (i > 0)
                     builder.Append("&");
-                builder.AppendFormat("{0}={1}", item.Key, item.Value);
+                builder.AppendFormat("{0}={1}", Uri.EscapeDataString(item.Key), Uri.EscapeDataString(item.Value ?? ""));
                 i++;
             }
             Debug.Log(string.Format("请求参数：{0}", builder));
@@ -1430,7 +1430,7 @@ public class ServerMessManager : MonoBehaviour
     /// </summary>
     public string SendTalkMess(string mess)
     {
-        string url = HttpDomName + SendTalkMessAPI + string.Format("?textContent={0}", mess);
+        string url = HttpDomName + SendTalkMessAPI + string.Format("?textContent={0}", Uri.EscapeDataString(mess ?? ""));
         string res = HttpTest(url);
         RequestInfo resObj = JsonUtility.FromJson<RequestInfo>(res);
         if (resObj.state == "success")
@@ -1645,10 +1645,14 @@ public class ServerMessManager : MonoBehaviour
         WWW www = new WWW(url);
         StartCoroutine(ShowProgress(www, progress));
         yield return www;
-        progress?.Invoke(1, filePath);
         if (www != null && string.IsNullOrEmpty(www.error))
         {
             File.WriteAllBytes(filePath, www.bytes);
+            progress?.Invoke(1, filePath);
+        }
+        else
+        {
+            progress?.Invoke(1, null);
         }
 
     }
