@@ -569,8 +569,8 @@ public partial class SignControlManager : MonoBehaviour
         }
         bool isOnUI = true;
 
-        // Input.GetTouch(0) throws when there is no touch, for example with a mouse on PC.
-        if (!EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId))
+        // Input.GetTouch(0) is read only when a touch exists; with a mouse on PC the mouse pointer id is used.
+        if (!EventSystem.current.IsPointerOverGameObject(Input.touchCount > 0 ? Input.GetTouch(0).fingerId : -1))
         {
             isOnUI = false;
         }
