@@ -95,6 +95,7 @@ public class SignDrawManager : MonoBehaviour
     }
     private void OnDestroy()
     {
+        EventCenter.RemoveEventListener("Sign_UpdataScreenRoot", UpdataScreenRoot);
         // Both roots are created with new GameObject and are not children of this object, so they
         // must be destroyed explicitly.
         Destroy(mSceneRoot.gameObject);
@@ -248,11 +249,12 @@ public class SignDrawManager : MonoBehaviour
         // A count of zero or less clears everything and restarts numbering at 1.
         if (_count <= 0)
         {
-            _count = SignRoot.transform.childCount;
+            _count = int.MaxValue;
             NumID = 1;
         }
         int childID = SignRoot.transform.childCount;
-        for (int i = 1; i <= _count; i++)
+        int step = 0;
+        for (int i = 1; i <= childID && step < _count; i++)
         {
             if (childID - i >= 0)
             {
@@ -260,14 +262,14 @@ public class SignDrawManager : MonoBehaviour
                 if (r_obj.GetComponent<SignMapping>() != null)
                 {
                     // A SignMapping child absorbs undo steps until its own Revoke returns false.
-                    // The outer index then jumps forward to skip the steps it used.
-                    for (int j = i; j <= _count; j++)
+                    // Each absorbed step counts toward the requested count.
+                    for (int j = step; j < _count; j++)
                     {
                         if (!r_obj.GetComponent<SignMapping>().Revoke())
                         {
-                            i = j;
                             break;
                         }
+                        step++;
                     }
                 }
                 else
@@ -279,6 +281,7 @@ public class SignDrawManager : MonoBehaviour
                         NumID--;
                     }
                     Destroy(r_obj);
+                    step++;
                 }
             }
         }
