@@ -217,7 +217,7 @@ public class TestHome : MonoBehaviour {
 		UserLoad.UsldState = UserLoad.UserLoadState.ONCALL;
 		UserLoad.Ins.SendLiveMessByCode((int)LIVEOPTYPE.LIVE_ALLOW_TALK);
 		// A logout during a call leaves the call first, then returns to the login scene.
-		UserLoad.Ins.mLogoutEvent = () => { onLeaveButtonClicked(); Logout(); };
+		UserLoad.Ins.mLogoutEvent = () => { onLeaveButtonClicked(); StopAllCoroutines(); Logout(); };
 		if (_userType == 0) {
 			// Invoke finds the method by its name string, so renaming joincha0 or joincha1
 			// silently stops the join. The join runs 0.1 s later.
@@ -232,7 +232,7 @@ public class TestHome : MonoBehaviour {
 		mChannelName = _id;
 		UserLoad.UsldState = UserLoad.UserLoadState.ONCALL;
 		UserLoad.Ins.SendLiveMessByCode((int)LIVEOPTYPE.LIVE_ALLOW_TALK);
-		UserLoad.Ins.mLogoutEvent = () => { onLeaveButtonClicked(); Logout(); };
+		UserLoad.Ins.mLogoutEvent = () => { onLeaveButtonClicked(); StopAllCoroutines(); Logout(); };
 		if (_userType == 0)
 		{
 			Invoke("joincha0", 0.1f);
