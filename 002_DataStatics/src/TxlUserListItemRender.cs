@@ -134,6 +134,9 @@ public class TxlUserListItemRender : UIListItemRenderer {
 
     public override void SetData(object data)
     {
+        UserInfo prevInfo = _data as UserInfo;
+        if (prevInfo != null && !string.IsNullOrEmpty(prevInfo.F_UserHeaderUrl))
+            ResLoadManager.StopLoadRes(prevInfo.F_UserHeaderUrl, LoadHeadIconOk);
         base.SetData(data);
         try
         {
@@ -191,6 +194,10 @@ public class TxlUserListItemRender : UIListItemRenderer {
         if ((userInfo.F_UniqueCode != DataManager.userInfo.F_UniqueCode) && (userInfo.F_UserRole != DataManager.userInfo.F_UserRole) && _btnCallPhone != null)
         {
             _btnCallPhone.gameObject.SetActive(true);
+        }
+        else if (_btnCallPhone != null)
+        {
+            _btnCallPhone.gameObject.SetActive(false);
         }
 
         _imgBkgState.gameObject.SetActive(false);
