@@ -63,6 +63,11 @@ public class UIAssistanceLogListItem : UIListItemRenderer
 
     private void Awake()
     {
+        if (isInit)
+        {
+            return;
+        }
+
         Transform _transformParent = transform;
 
         _textId           = _transformParent.FindInChildren("TextId").GetComponent<Text>();
@@ -167,7 +172,7 @@ public class UIAssistanceLogListItem : UIListItemRenderer
         base.SetData(data);
 
         // A list can hand data to an item before its Awake has run, so the lookups are done here
-        // on demand. Awake runs again later but finds the same children.
+        // on demand. When Unity runs Awake later, it returns at once because isInit is set.
         if (!isInit)
         {
             Awake();
@@ -339,6 +344,10 @@ public class UIAssistanceLogListItem : UIListItemRenderer
             {
                 _openUpButton.gameObject.SetActive(false);
             }
+            else
+            {
+                _openUpButton.gameObject.SetActive(true);
+            }
             _panel6_1.SetActive(true);
             _panel6_2.SetActive(false);
         }
@@ -421,7 +430,7 @@ public class UIAssistanceLogListItem : UIListItemRenderer
         GameObject status = _textStatus.transform.parent.GetChild(0).gameObject;
         // Only type "001" can be scored. Status 1 shows the finished tag, and status 0 shows the
         // score button. Other status values leave the score button and tag as they are.
-        if (info.F_CallTypeId.Equals("001"))
+        if ("001".Equals(info.F_CallTypeId))
         {
             _boolShowPanel3or4 = true;
             if (info.F_Status == 1)
@@ -513,6 +522,7 @@ public class UIAssistanceLogListItem : UIListItemRenderer
 
     private void GetVideoList(string eviVideoList)
     {
+        _list.ClearItems();
         if (string.IsNullOrEmpty(eviVideoList))
         {
             return;
@@ -523,7 +533,6 @@ public class UIAssistanceLogListItem : UIListItemRenderer
         string[] videoParts = eviVideoList.Replace("&|&", "&").Split('&');
         List<string> videoUrls = new List<string>();
         videoUrls.Clear();
-        _list.ClearItems();
         for (int i = 0; i < videoParts.Length; i++)
         {
             if (!string.IsNullOrEmpty(videoParts[i]))
