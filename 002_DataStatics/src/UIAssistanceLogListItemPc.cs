@@ -33,6 +33,7 @@ public class UIAssistanceLogListItemPc : UIListItemRenderer
 
     void Awake()
     {
+        if (isInit) return;
         Transform trans = transform;
         _textId = trans.FindInChildren("TextId").GetComponent<Text>();
         _textStatus = trans.FindInChildren("TextStatus").GetComponent<Text>();
@@ -337,16 +338,16 @@ public class UIAssistanceLogListItemPc : UIListItemRenderer
     }
     /// <summary>
     /// The list is stored as entries separated by "&amp;" or "&amp;|&amp;", each of the form
-    /// "label|url". Empty entries are skipped. When the input is empty the method returns before
-    /// ClearItems, so the previous videos stay shown.
+    /// "label|url". Empty entries are skipped. When the input is empty the method returns after
+    /// ClearItems, so no videos are shown.
     /// </summary>
     void GetVideoList(string eviVideoList)
     {
+        _list.ClearItems();
         if (string.IsNullOrEmpty(eviVideoList)) return;
         // "&|&" is collapsed to "&" before splitting, so the '|' inside an entry is never confused
         // with the separator.
         string [] arr = eviVideoList.Replace("&|&","&").Split('&');
-        _list.ClearItems();
         List<string> listStr = new List<string>();
         listStr.Clear();
 
