@@ -127,7 +127,10 @@ public class UIEvaluation : UIBase
             ResetState();
             Hide();
         });
-        ResLoadManager.StopLoadRes(mEvalInfo.Personal.F_UserHeaderUrl);
+        if (mEvalInfo != null && mEvalInfo.Personal != null)
+        {
+            ResLoadManager.StopLoadRes(mEvalInfo.Personal.F_UserHeaderUrl);
+        }
     }
 
 
