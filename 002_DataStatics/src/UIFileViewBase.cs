@@ -221,6 +221,11 @@ public class UIFileViewBase : UIBase
     void HandlerFileData(bool succ, object obj)
     {
         _data = obj as EnterpriseFile;
+        if(!succ || _data == null)
+        {
+            Alert.Show("获取数据失败");
+            return;
+        }
         InitFileData();
         _curList.gameObject.SetActive(true);
         _preList.gameObject.SetActive(true);
