@@ -250,11 +250,11 @@ public class UIFileViewItem : UIListItemRenderer
                 {
                     // Images load as textures for the image viewer. Other files, such as PDFs,
                     // load as raw bytes.
-                    ResLoadManager.LoadRes(info.Url, HandlerLoadOK, ResType.Texture);
+                    ResLoadManager.LoadRes(info.Url, (succ, obj) => { if(_data is FileData cur && cur.Url == info.Url) HandlerLoadOK(succ, obj); }, ResType.Texture);
                 }
                 else
                 {
-                    ResLoadManager.LoadRes(info.Url, HandlerLoadOK, ResType.Bytes);
+                    ResLoadManager.LoadRes(info.Url, (succ, obj) => { if(_data is FileData cur && cur.Url == info.Url) HandlerLoadOK(succ, obj); }, ResType.Bytes);
                 }
             }
         }
