@@ -71,6 +71,7 @@ public class UIJiaGuaDingDan : UIBase
         {
             StopAllCoroutines();
             StartCoroutine(DelayLoad());
+            return;
         }
         _textNoData.gameObject.SetActive(false);
         _isLoading = true;
