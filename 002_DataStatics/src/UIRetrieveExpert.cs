@@ -180,12 +180,15 @@ public class UIRetrieveExpert : UIBase
             }
         }
 
-        // Runs after the loop and replaces whatever the loop just loaded with only "全部", so the
-        // department dropdown always ends up with that single entry here.
-        var dropdown = mOrgDefDropdown;
-        dropdown.options.Clear();
-        dropdown.options.Add(new Dropdown.OptionData("全部"));
-        dropdown.RefreshShownValue();
+        // When the division dropdown shows "全部", the department dropdown is reset to that single
+        // entry as well.
+        if (mDivisionDropdown.value == 0)
+        {
+            var dropdown = mOrgDefDropdown;
+            dropdown.options.Clear();
+            dropdown.options.Add(new Dropdown.OptionData("全部"));
+            dropdown.RefreshShownValue();
+        }
 
     }
 
