@@ -162,12 +162,14 @@ public class UIRetrieveExpertPc : MonoBehaviour
                     InitOrgDefUI(item.divisionId);
             }
         }
-        // This always resets the department dropdown to "全部" only, clearing what InitOrgDefUI just
-        // filled.
-        Dropdown dropDown = mOrgDefDropdown;
-        dropDown.options.Clear();
-        dropDown.options.Add(new Dropdown.OptionData("全部"));
-        dropDown.RefreshShownValue();
+        // When no division is preselected, the department dropdown is reset to "全部" only.
+        if (mDivisionDropdown.value == 0)
+        {
+            Dropdown dropDown = mOrgDefDropdown;
+            dropDown.options.Clear();
+            dropDown.options.Add(new Dropdown.OptionData("全部"));
+            dropDown.RefreshShownValue();
+        }
     }
 
     private int InitDivisionOrgUI()
