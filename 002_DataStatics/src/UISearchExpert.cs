@@ -83,12 +83,15 @@ public class UISearchExpert : UIBase
             // index k+1; this relies on the dropdown having been filled from JalvoriaDivisionList
             // in the same order.
             string strDivisionId = DataManager.JalvoriaDivisionList[_dropdown1.value - 1].divisionId;
-            // The indexer throws if DicOrg has no entry for this division; Show and ClkBtnSearch
-            // use TryGetValue instead.
-            List<JalvoriaOrgDefDTO> lstOrg = DataManager.DicOrg[strDivisionId];
-            foreach (JalvoriaOrgDefDTO item in lstOrg)
+            // A division with no entry in DicOrg leaves only the "all" option, as Show and
+            // ClkBtnSearch also use TryGetValue.
+            List<JalvoriaOrgDefDTO> lstOrg;
+            if (DataManager.DicOrg.TryGetValue(strDivisionId, out lstOrg))
             {
-                optionlist2.Add(item.orgName);
+                foreach (JalvoriaOrgDefDTO item in lstOrg)
+                {
+                    optionlist2.Add(item.orgName);
+                }
             }
             _dropdown2.AddOptions(optionlist2);
             // The saved org is only reapplied when one exists; otherwise the dropdown keeps the
