@@ -367,9 +367,14 @@ public class UIStandardCheck_Check : UIBase
 
         Texture2D tex =TextureToTexture2D(_rawImgCamera.texture);
         Texture2D _tex = TextureRotete(tex);
+        Destroy(tex);
         
         int index =_listImg.IndexSelected();
         
+        if (_listData[index].tex != null)
+        {
+            Destroy(_listData[index].tex);
+        }
         _listData[index].tex=_tex;
 
 
