@@ -88,10 +88,10 @@ public class UIStandardCheck_Check_ImgItem : UIListItemRenderer
                 ImgUtils.AutoSizeByParent(_img);
 
             }
-            // This sets the badges again after the branch, so a selected step with no photo still
-            // shows its status badge.
-            _goImgException.SetActive(!info.isNormal);
-            _goImgNormal.SetActive(info.isNormal);
+            // This sets the badges again after the branch, and a selected step with no photo
+            // shows no status badge.
+            _goImgException.SetActive(info.tex != null && !info.isNormal);
+            _goImgNormal.SetActive(info.tex != null && info.isNormal);
             
             // Re-sending the selection makes the check screen reload the panel for this step,
             // including its toggle and reason field.
