@@ -216,6 +216,8 @@ public class UIassistanceLogBase : UIBase
         else
         {
             Debug.LogError($"协助单列表:------{obj}");
+            _isLoading = false;
+            _goLoading.SetActive(false);
         }
         RefreshLoadList();
     }
