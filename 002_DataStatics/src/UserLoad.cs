@@ -113,7 +113,7 @@ public class UserLoad : MonoBehaviour
         if (mUserLoad == null)
         {
             mUserLoad = this;
-            InvokeRepeating("SendLiveMess", 20f, 20f);
+            InvokeRepeating("SendLiveMessRepeat", 20f, 20f);
             AndroidStatusBar.statusBarState = AndroidStatusBar.States.TranslucentOverContent;
 
         }
@@ -590,6 +590,11 @@ public class UserLoad : MonoBehaviour
         });
     }
     
+    private void SendLiveMessRepeat()
+    {
+        SendLiveMess(null);
+    }
+
     private IEnumerator ShowLogoutTips(string str)
     {
         yield return  new WaitUntil(()=> mTips!=null);
