@@ -242,6 +242,7 @@ public class UserViewManager : MonoBehaviour
                     mMainUserInfo.VideoSf.SetForUser(uid);
                     mMainUserInfo.ViewObj.SetActive(true);
                     TestHome.app.mRtcEngine.MuteRemoteAudioStream(mMainUserInfo.Uid, false);
+                    TestHome.app.mRtcEngine.MuteRemoteVideoStream(mMainUserInfo.Uid, false);
 
                     SendAddRemoteMatch(uid);
 
