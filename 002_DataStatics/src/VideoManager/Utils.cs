@@ -21,9 +21,9 @@ namespace VideoManager
         //MD5 码
         public static string FileToMD5(string path)
         {
-            // Opening with only FileMode.Open requests read-write access, so a missing or
-            // read-only file throws. The result is 32 uppercase hex digits.
-            using (FileStream file = new FileStream(path, FileMode.Open))
+            // Opened read-only and shared with writers, so only a missing or unreadable file
+            // throws. The result is 32 uppercase hex digits.
+            using (FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 MD5 md5 = new MD5CryptoServiceProvider();
                 byte[] retVal = md5.ComputeHash(file);
