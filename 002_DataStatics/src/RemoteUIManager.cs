@@ -200,7 +200,7 @@ public class RemoteUIManager : MonoBehaviour
                 mVOiceBlt.OnClickEvent = () => {
                     TestHome.app.mRtcEngine.MuteRemoteAudioStream(uint.Parse(item.F_AgoraId), mVOiceBlt.IsOn);
                 };
-                if (item.F_AgoraId != null)
+                if (!string.IsNullOrEmpty(item.F_AgoraId))
                 {
                     Global.Ins.AddUserName(uint.Parse(item.F_AgoraId), item.F_UserName);
                 }
