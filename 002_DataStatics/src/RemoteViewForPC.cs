@@ -84,7 +84,8 @@ public class RemoteViewForPC : MonoBehaviour
         Debug.Log("添加远端视窗:收到消息(" + roomMan.mCurrRemoteViewUid + ")");
 
         // Reuses an existing VideoSurface so repeated joins don't stack components.
-        mVideoSurface = gameObject.GetComponent<VideoSurface>() ?? gameObject.AddComponent<VideoSurface>();
+        mVideoSurface = gameObject.GetComponent<VideoSurface>();
+        if (mVideoSurface == null) mVideoSurface = gameObject.AddComponent<VideoSurface>();
         mCurrRemoteUid = roomMan.mCurrRemoteViewUid;
         mVideoSurface.SetForUser(mCurrRemoteUid);
 

@@ -196,7 +196,9 @@ public class SYFileViewManager : MonoBehaviour
         if (_fData.obj != null && _fData.spr != null)
         {
             _fData.obj.transform.Find("Icon").GetComponent<Image>().sprite = _fData.spr;
-            (_fData.obj.transform.Find("Icon").GetComponent<ImageControl>() ?? _fData.obj.transform.Find("Icon").gameObject.AddComponent<ImageControl>()).GetComponent<Button>().onClick.Invoke();
+            ImageControl ctrl = _fData.obj.transform.Find("Icon").GetComponent<ImageControl>();
+            if (ctrl == null) ctrl = _fData.obj.transform.Find("Icon").gameObject.AddComponent<ImageControl>();
+            ctrl.GetComponent<Button>().onClick.Invoke();
         }
         else
         {

@@ -624,7 +624,8 @@ public class SYPubRoomManager : MonoBehaviour
             SetUserHeadIco(obj.transform.Find("Icon"), item.F_UniqueCode, item.F_UserHeaderUrl);
             // Listeners are cleared before being added because pooled rows are reused on every
             // poll, and stacking them would fire one call per refresh.
-            var btnClk = obj.GetComponent<Button>()?? obj.AddComponent<Button>();
+            var btnClk = obj.GetComponent<Button>();
+            if (btnClk == null) btnClk = obj.AddComponent<Button>();
             var btn = obj.transform.Find("CallBtn").GetComponent<Button>();
             btnClk.onClick.RemoveAllListeners();
             btnClk.onClick.AddListener(() =>
