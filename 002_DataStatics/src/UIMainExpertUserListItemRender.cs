@@ -49,6 +49,9 @@ public class UIMainExpertUserListItemRender : UIListItemRenderer
 
     public override void SetData(object data)
     {
+        UserInfo prevInfo = _data as UserInfo;
+        if (prevInfo != null && !string.IsNullOrEmpty(prevInfo.F_UserHeaderUrl))
+            ResLoadManager.StopLoadRes(prevInfo.F_UserHeaderUrl, LoadHeadIconOk);
         base.SetData(data);
 
         //用户数据

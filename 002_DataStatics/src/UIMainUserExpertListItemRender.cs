@@ -109,6 +109,9 @@ public class UIMainUserExpertListItemRender : UIListItemRenderer
 
     public override void SetData(object data)
     {
+        UserInfo prevInfo = _data as UserInfo;
+        if (prevInfo != null && !string.IsNullOrEmpty(prevInfo.F_UserHeaderUrl))
+            ResLoadManager.StopLoadRes(prevInfo.F_UserHeaderUrl, LoadHeadIconOk);
         base.SetData(data);
 
         // A null UserInfo or a non-numeric F_UsingMark throws here. That is logged, and the row
