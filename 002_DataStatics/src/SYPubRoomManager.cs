@@ -774,6 +774,7 @@ public class SYPubRoomManager : MonoBehaviour
         dic.Add("pageNo", ExpertPageNo.ToString());
         ServerMessManager.Ins.UserWaiting(dic, (info) => {
             Debug.Log("专家列表：" + info.data);
+            if (info.state != "success" || string.IsNullOrEmpty(info.data)) return;
             var uInfo = JsonUtility.FromJson<UserInfo>(info.data);
             UpdateExpertListUI(uInfo.otherRoleList);
             CheckUserState(uInfo);
@@ -787,7 +788,7 @@ public class SYPubRoomManager : MonoBehaviour
         dic.Add("teamId", "1");
         dic.Add("expertUniqueCode", MainUserInfo.F_UniqueCode);
         ServerMessManager.Ins.ExpertWaiting(dic, (info) => {
-            if (info.state == "success")
+            if (info.state == "success" && !string.IsNullOrEmpty(info.data))
             {
                 var uInfo = JsonUtility.FromJson<UserInfo>(info.data);
                 UpdateOrderUserList(uInfo.otherRoleList);
