@@ -296,7 +296,7 @@ namespace VideoManager
             {
                 // The source file is reopened for each chunk and positioned at that chunk's start.
                 // The long cast keeps i × 5,242,880 from overflowing int from chunk index 410 on.
-                using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+                using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     //从视频文件的断点处读取文件
                     fs.Position = (long)i * _filePackageSize;
