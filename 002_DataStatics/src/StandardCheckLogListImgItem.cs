@@ -53,6 +53,13 @@ public class StandardCheckLogListImgItem : UIListItemRenderer
         ResLoadManager.LoadRes(info.ImgUrl, HandlerImg,ResType.Texture);
     }
 
+    private void OnEnable()
+    {
+        // A load cancelled by OnDisable is started again while the placeholder still shows.
+        if (_data != null && _goImgEmpty.activeSelf)
+            ResLoadManager.LoadRes((_data as StandardCheckStepInfo).ImgUrl, HandlerImg, ResType.Texture);
+    }
+
     private void OnDisable()
     {
         // The pending image load is cancelled when the cell goes inactive, so the callback does
