@@ -272,13 +272,13 @@ public class JobsAfterTests : AppTest
         const string Row = "UIRoot/UIEvaluationNew/Root/MainRoot/ExpertList/Expert(Clone)/";
         Assert.Equal("孙涛", TextOf(Row + "UserInfo/Name"));
         Do("click " + Row + "UserInfo/StarRoot/Star3");
-        Do("type " + Row + "InputField 讲解清楚");
+        Do("type " + Row + "InputField 讲解清楚&耐心");
         Do("click UIRoot/UIEvaluationNew/Root/MainRoot/BtnRoot/UPLoad");
         Until(() => !UIManager.isShow("UIEvaluationNew"), 5, "the rating sent");
         Assert.Equal("评分提交成功", AlertText());
         JObject assist = Store.Assists.Last(a => (string)a["F_RoomId"] == room);
         Assert.Equal("3", (string)assist["F_AssistParticipantList"].First(p => (string)p["F_UserUniqueCode"] == Expert)["F_Score"]);
-        Assert.Equal("讲解清楚", (string)assist["F_Description"]);
+        Assert.Equal("讲解清楚&耐心", (string)assist["F_Description"]);
     }
 
     [Fact]
