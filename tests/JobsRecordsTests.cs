@@ -99,6 +99,7 @@ public class JobsRecordsTests : AppTest
         Until(() => LogRow(other) != null, 10, "the other record");
         Do("click UIRoot/UIAssistanceLog/List/Content/" + LogRow(other).name + "/Panel06/Panel6_1/OpenScoreButton");
         Assert.Null(Find(Rating + "InputField"));
+        Assert.Equal(2, Find("UIRoot/UIEvaluationNew/Root/MainRoot/ExpertList").transform.childCount);
         Do("click UIRoot/UIEvaluationNew/Root/MainRoot/BtnRoot/UPLoad");
         Until(() => other["F_ScoreTime"] != null, 5, "the other rating");
         Assert.Equal("5", (string)other["F_AssistParticipantList"].Single()["F_Score"]);
