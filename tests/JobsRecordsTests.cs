@@ -78,6 +78,7 @@ public class JobsRecordsTests : AppTest
         Assert.Equal("未完结", TextOf(row + "Panel01/PanelStatus/TextStatus"));
         Assert.Equal("远程协助", TextOf(row + "Panel01/TextCallType"));
         Assert.Null(Find(row + "Panel05/Experts/U5001_002"));
+        Assert.NotNull(Find(row + "Panel06/Panel6_1/OpenUpButton"));
 
         Do("click " + row + "MaskUpButton");
         Do("click " + row + "Panel02/Panel2_9/StringListForVideo/Content/Templete0");
