@@ -319,6 +319,10 @@ public class JobsCallTests : AppTest
         Do("click UIRoot/UITxl/BtnSearchName");
         Until(() => Find("UIRoot/UITxlSearchNameResult/TextNoListData") != null, 20, "no result");
         Assert.Null(RowOf("UIRoot/UITxlSearchNameResult/List", "孙丽"));
+        // an expert found in the reused row has no phone button
+        Do("type UIRoot/UITxl/InputName 韩磊");
+        Do("click UIRoot/UITxl/BtnSearchName");
+        Assert.Null(Find(WaitRow("UIRoot/UITxlSearchNameResult/List", "韩磊") + "/BtnCallPhone"));
     }
 
     [Fact]
