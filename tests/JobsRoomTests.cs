@@ -131,6 +131,15 @@ public class JobsRoomTests : AppTest
         PeerSends(engine, "T=1;B=" + (int)ToolMode.BRUSH);
         PeerSends(engine, "T=20;F=100,200|30,40|30,40");
         Assert.Equal(2, Object.FindObjectsOfType<LineRenderer>().Length);
+        // A mouse with no touch, as on the PC, draws the same way.
+        Input.mousePosition = new Vector3(60, 100, 0);
+        Input.SetMouseButton(0, true);
+        Host.RunFrames(2);
+        Input.mousePosition = new Vector3(150, 220, 0);
+        Host.RunFrames(2);
+        Input.SetMouseButton(0, false);
+        Host.RunFrames(2);
+        Assert.Contains(engine.SentStreamMessages, m => m.data.StartsWith("T=20;F=60,100|"));
 
         Do("click UIRoot/UIRoomMenu/Revoke");
         Do("click UIRoot/UIRoomMenu/SignTools/Group/Clear");
