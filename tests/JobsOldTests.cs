@@ -245,6 +245,9 @@ public class JobsOldTests : PlayerTest
         SetField(menu, "mCheckQRCode", qr);
         SetField(menu, "mInspection", inspection);
         SetField(menu, "mFileView", files);
+        // As in the real scene, the QR and inspection panels start hidden; their buttons show them.
+        qr.SetActive(false);
+        inspection.SetActive(false);
         return menu;
     }
 
@@ -416,6 +419,11 @@ public class JobsOldTests : PlayerTest
         Assert.Equal("U3001", UserLoad.mUserAccount);
         Assert.Equal("1", (string)StoredUser("U3001_002")["F_UsingMark"]);
         Assert.Equal((string)StoredUser("U3001_002")["F_UserToken"], PlayerPrefs.GetString("Token"));
+
+        // Another device logs the account in: the keep-alive check (every 20 s) logs this one out.
+        Peer("UserCheckLogin_31", "userUniqueCode=U3001_002");
+        Host.RunFor(19);
+        Wait(() => Scene() == "UserLoad" && TipsText("Tips") == "该账号已在其它设备登录", 6, "the logout");
     }
 
     [Fact]
@@ -497,8 +505,15 @@ public class JobsOldTests : PlayerTest
         Do("type Canvas/LoadRoot/Account " + ExpertPhone);
         Do("type Canvas/LoadRoot/Password old-expert");
         Do("click Canvas/LoadRoot/LoadBtn");
-        Wait(() => UnityEngine.Object.FindObjectsOfType<Text>().Any(t => t.name == "Name" && t.text == "吴敏" && t.gameObject.activeInHierarchy), 10, "the waiting user");
+        Func<bool> listed = () => UnityEngine.Object.FindObjectsOfType<Text>().Any(t => t.name == "Name" && t.text == "吴敏" && t.gameObject.activeInHierarchy);
+        Wait(listed, 10, "the waiting user");
         Assert.Equal("周强", TextOf("RoomCanvas/User2UIRoot/UserInfo/Name"));
+
+        // The user goes offline: the next poll hides its row; back online, it is listed again.
+        Peer("UserLogout_31", "uniqueCode=U3001_002");
+        Wait(() => !listed(), 10, "the offline user's row to go");
+        Peer("UserCheckLogin_31", "userUniqueCode=U3001_002");
+        Wait(listed, 10, "the user listed again");
 
         // The user calls; the room shows who calls, with Agree.
         Peer("UserAndExpertCall", "userAccount=U3001", "expertAccount=E3001", "roleType=002", "callFlag=1");
@@ -613,9 +628,29 @@ public class JobsOldTests : PlayerTest
         PortalToken("U3001");
         mScenes["AanyHallScene"] = () => HallScene();
         mScenes["UserList"] = () => UserListScene();
+        // The first product comes without its types, so its type list is added after the second's.
+        JObject first = (JObject)Store.Seed["products"][0];
+        JToken types = first["arExpertProductTypeList"];
+        first["arExpertProductTypeList"] = new JArray();
         load.LoadScene(MyScene.HallScene);
         const string condition = "HallCanvas/MainUIRoot/ExpertRetrieve/Condition/";
-        Wait(() => Find(condition + "Areas/Dropdown") != null && Find(condition + "Areas/Dropdown").GetComponent<Dropdown>().options.Count > 1, 10, "the areas");
+        try
+        {
+            Wait(() => Find(condition + "Areas/Dropdown") != null && Find(condition + "Areas/Dropdown").GetComponent<Dropdown>().options.Count > 1
+                && Find(condition + "Product/Dropdown").GetComponent<Dropdown>().options.Count > 1, 10, "the areas and products");
+            Host.RunFor(1);
+            // The first product shows no types of its own, not the second product's.
+            Do("select " + condition + "Product/Dropdown 1");
+            Assert.Single(Find(condition + "ProductType/Dropdown").GetComponent<Dropdown>().options);
+        }
+        finally
+        {
+            first["arExpertProductTypeList"] = types;
+        }
+        // A type of the second product is picked, then the product goes back to "全部", and with it the type.
+        Do("select " + condition + "Product/Dropdown 2");
+        Do("select " + condition + "ProductType/Dropdown 1");
+        Do("select " + condition + "Product/Dropdown 0");
         Do("toggle HallCanvas/OrderRoot/ChoiceRoot/PhoneType/Evi");
         GameObject row = null;
         Wait(() => (row = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text == "SRV20263001" && t.gameObject.activeInHierarchy)
