@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Answering and after the call (N13, N20, N21, N23, N24): this side logs in through the login screen, the test
+/// Answering and after the call: this side logs in through the login screen, the test
 /// plays the other users with calls to the server. Seed users of this group: experts E1201 (13700001201 /
 /// after123) and E1202, engineer U2201 (13700001203 / after789).
 /// </summary>
@@ -71,7 +71,7 @@ public class JobsAfterTests : AppTest
     }
 
     [Fact]
-    public void N13_AnswersAnIncomingCallAndGoesIntoTheRoom()
+    public void AnswersAnIncomingCallAndGoesIntoTheRoom()
     {
         LogIn();
         string room = EngineerCalls();
@@ -89,7 +89,7 @@ public class JobsAfterTests : AppTest
     }
 
     [Fact]
-    public void N13_RefusesACallOrAnInvitationClosesWhenTheCallerHangsUpAndTakesAnInvitation()
+    public void RefusesACallOrAnInvitationClosesWhenTheCallerHangsUpAndTakesAnInvitation()
     {
         LogIn();
         string room = EngineerCalls();
@@ -129,7 +129,7 @@ public class JobsAfterTests : AppTest
     }
 
     [Fact]
-    public void N13_AnUnansweredCallOrInvitationIsDeclinedAfter60Seconds()
+    public void AnUnansweredCallOrInvitationIsDeclinedAfter60Seconds()
     {
         LogIn();
         EngineerCalls();
@@ -172,7 +172,7 @@ public class JobsAfterTests : AppTest
     }
 
     [Fact]
-    public void N20_InvitesAnotherExpertIntoTheCall()
+    public void InvitesAnotherExpertIntoTheCall()
     {
         string room = EnterRoom();
         Call("UserLogin", "uid=" + Expert2);
@@ -195,7 +195,7 @@ public class JobsAfterTests : AppTest
     }
 
     [Fact]
-    public void N20_NameSearchNeedsANameAndARefusedInviteIsReported()
+    public void NameSearchNeedsANameAndARefusedInviteIsReported()
     {
         EnterRoom();
         Call("UserLogin", "uid=" + Expert2);
@@ -216,7 +216,7 @@ public class JobsAfterTests : AppTest
     }
 
     [Fact]
-    public void N21_ShowsLiveMachineDataAndSharesItInTheCall()
+    public void ShowsLiveMachineDataAndSharesItInTheCall()
     {
         EnterRoom();
         Do("click UIRoot/UIRoomMenu/More/Group/TRData");
@@ -247,7 +247,7 @@ public class JobsAfterTests : AppTest
     }
 
     [Fact]
-    public void N21_AnEmptyOrUnknownDeviceNumberIsRefused()
+    public void AnEmptyOrUnknownDeviceNumberIsRefused()
     {
         LogIn(asExpert: false);
         UIManager.Show("UITRData");
@@ -264,7 +264,7 @@ public class JobsAfterTests : AppTest
     }
 
     [Fact]
-    public void N23_RatesTheExpertAfterTheCall()
+    public void RatesTheExpertAfterTheCall()
     {
         string room = EnterRoom(asExpert: false);
         Do("click UIRoot/UIRoomMenu/Hangup");
@@ -282,7 +282,7 @@ public class JobsAfterTests : AppTest
     }
 
     [Fact]
-    public void N23_RatingNeedsAnExpertAndAKnownRecord()
+    public void RatingNeedsAnExpertAndAKnownRecord()
     {
         LogIn(asExpert: false);
         const string Upload = "click UIRoot/UIEvaluationNew/Root/MainRoot/BtnRoot/UPLoad";
@@ -306,7 +306,7 @@ public class JobsAfterTests : AppTest
     }
 
     [Fact]
-    public void N24_ExpertReportsTheCaseAfterTheCall()
+    public void ExpertReportsTheCaseAfterTheCall()
     {
         string room = EnterRoom();
         Do("click UIRoot/UIRoomMenu/Hangup");
@@ -328,7 +328,7 @@ public class JobsAfterTests : AppTest
     }
 
     [Fact]
-    public void N24_CaseReportNeedsModelAndVideoNameAndTellsAFailedSave()
+    public void CaseReportNeedsModelAndVideoNameAndTellsAFailedSave()
     {
         LogIn();
         UIManager.Show("UIExpertEvaluate", new EvaluationInfo { RoomID = "no-such-record", Personal = new UserInfo { F_UserName = "钱进" } });

@@ -7,8 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs of the call group: search experts and call one (N9), phone a person (N10), broadcast a help request
-/// (N11), grab a waiting request (N12), link a work order (N32), the expert address book (N37).
+/// Jobs of the call group: search experts and call one, phone a person, broadcast a help request,
+/// grab a waiting request, link a work order, the expert address book.
 /// The other side is played with HTTP calls to the in-process server as that user.
 /// </summary>
 public class JobsCallTests : AppTest
@@ -105,7 +105,7 @@ public class JobsCallTests : AppTest
     }
 
     [Fact]
-    public void N9_SearchesExpertsAndCallsOneIntoTheRoom()
+    public void SearchesExpertsAndCallsOneIntoTheRoom()
     {
         Peer("UserLogin?uid=" + Expert);
         LogIn("13700004001", "call-user");
@@ -150,7 +150,7 @@ public class JobsCallTests : AppTest
     }
 
     [Fact]
-    public void N9_CallEndsOnCancelRefusalNoAnswerAndBusyExpert()
+    public void CallEndsOnCancelRefusalNoAnswerAndBusyExpert()
     {
         Peer("UserLogin?uid=" + Expert);
         LogIn("13700004001", "call-user");
@@ -192,7 +192,7 @@ public class JobsCallTests : AppTest
     }
 
     [Fact]
-    public void N10_PhoneCallsAPersonAfterConfirming()
+    public void PhoneCallsAPersonAfterConfirming()
     {
         LogIn("13700004001", "call-user");
         string row = SearchExpertByName("韩磊");
@@ -203,7 +203,7 @@ public class JobsCallTests : AppTest
     }
 
     [Fact]
-    public void N11_BroadcastsAHelpRequestThatAnExpertGrabs()
+    public void BroadcastsAHelpRequestThatAnExpertGrabs()
     {
         LogIn("13700004001", "call-user");
         OpenFromMenu("Item2/Btn3");
@@ -221,7 +221,7 @@ public class JobsCallTests : AppTest
     }
 
     [Fact]
-    public void N11_BroadcastIsWithdrawnOnCancelAndAfterSixtySeconds()
+    public void BroadcastIsWithdrawnOnCancelAndAfterSixtySeconds()
     {
         LogIn("13700004001", "call-user");
         OpenFromMenu("Item2/Btn3");
@@ -240,7 +240,7 @@ public class JobsCallTests : AppTest
     }
 
     [Fact]
-    public void N12_ExpertGrabsAWaitingRequest()
+    public void ExpertGrabsAWaitingRequest()
     {
         Peer("UserLogin?uid=" + User);
         Peer("PreemptOrder?uid=" + User + "&callFlag=1&searchInfoJson=" + Uri.EscapeDataString("{\"questionDes\":\"液压泵异响\"}"));
@@ -256,7 +256,7 @@ public class JobsCallTests : AppTest
     }
 
     [Fact]
-    public void N12_RequestTakenByAnotherExpertIsRefused()
+    public void RequestTakenByAnotherExpertIsRefused()
     {
         Peer("UserLogin?uid=" + User);
         Peer("PreemptOrder?uid=" + User + "&callFlag=1&searchInfoJson=");
@@ -273,7 +273,7 @@ public class JobsCallTests : AppTest
     }
 
     [Fact]
-    public void N32_LinksAWorkOrderThatTheCallCarries()
+    public void LinksAWorkOrderThatTheCallCarries()
     {
         Peer("UserLogin?uid=" + Expert);
         LogIn("13700004001", "call-user");
@@ -301,7 +301,7 @@ public class JobsCallTests : AppTest
     }
 
     [Fact]
-    public void N37_ExpertFindsPeopleInTheAddressBook()
+    public void ExpertFindsPeopleInTheAddressBook()
     {
         Peer("UserLogin?uid=" + User);
         LogIn("13700004003", "call-expert2");

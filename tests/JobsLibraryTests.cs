@@ -9,7 +9,7 @@ using UnityEngine.Video;
 using Xunit;
 
 /// <summary>
-/// Libraries, viewers, AI chat and statistics (N26, N27, N30, N35, N36), from UIManager.Show of the job's
+/// Libraries, viewers, AI chat and statistics, from UIManager.Show of the job's
 /// screen against the in-process server. Seed users of this group: expert E3501 (13700009501 / lib-expert),
 /// engineer U3501 (13700009502 / lib-user).
 /// </summary>
@@ -106,7 +106,7 @@ public class JobsLibraryTests : AppTest
     }
 
     [Fact]
-    public void N26_OpensAFolderOfTheKnowledgeBaseAndReadsItsPdf()
+    public void OpensAFolderOfTheKnowledgeBaseAndReadsItsPdf()
     {
         LogInEngineer();
         UIManager.Show(UIFileView.NAME, UIFileViewType.ZhiShiKu);
@@ -130,7 +130,7 @@ public class JobsLibraryTests : AppTest
     }
 
     [Fact]
-    public void N27_PlaysACaseVideoFromTheVideoLibrary()
+    public void PlaysACaseVideoFromTheVideoLibrary()
     {
         LogInEngineer();
         UIManager.Show(UIFileView.NAME, UIFileViewType.ShiPinKu);
@@ -225,7 +225,7 @@ public class JobsLibraryTests : AppTest
     }
 
     [Fact]
-    public void N30_AsksTheAIAndReadsItsAnswer()
+    public void AsksTheAIAndReadsItsAnswer()
     {
         LogInEngineer();
         UIManager.Show(UIAIChat.NAME);
@@ -275,7 +275,7 @@ public class JobsLibraryTests : AppTest
     }
 
     [Fact]
-    public void N35_ShowsTheExpertsStatisticsOfTheStoredCalls()
+    public void ShowsTheExpertsStatisticsOfTheStoredCalls()
     {
         StoreCalls();
         LogInExpert();
@@ -308,7 +308,7 @@ public class JobsLibraryTests : AppTest
     }
 
     [Fact]
-    public void N36_ShowsTheEngineersStatisticsOfTheStoredCalls()
+    public void ShowsTheEngineersStatisticsOfTheStoredCalls()
     {
         StoreCalls();
         LogInEngineer();

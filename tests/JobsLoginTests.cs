@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Login group (N1-N8, N28, N38): version check, password / partner token / QR logins, the chain after the
+/// Login group: version check, password / partner token / QR logins, the chain after the
 /// token, roles, logout, heartbeat and consent, driven from the first scene against the in-process server.
 /// Users: 13700007001 expert E7001, 13700007002 engineer U7001, 13700007003 expert with a second role B7001.
 /// </summary>
@@ -103,7 +103,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N1_OffersTheNewVersionAndDownloadsIt()
+    public void OffersTheNewVersionAndDownloadsIt()
     {
         Store.Seed["appUpdate"]["F_AppVersion"] = "9.0.0";
         string zip = Path.Combine(Path.GetDirectoryName(Application.dataPath), "安装包_9.0.0.zip");
@@ -118,7 +118,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N1_AFailedDownloadAsksAgainCancelGoesOnAndAnExpiredVersionQuits()
+    public void AFailedDownloadAsksAgainCancelGoesOnAndAnExpiredVersionQuits()
     {
         Store.Seed["appUpdate"]["F_AppVersion"] = "9.0.0";
         Store.Seed["appUpdate"]["F_AppUrl"] = "/Files/App/missing.zip";
@@ -142,7 +142,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N2_LogsInWithPhoneAndPassword()
+    public void LogsInWithPhoneAndPassword()
     {
         Portrait();
         OpenLogin();
@@ -150,7 +150,7 @@ public class JobsLoginTests : AppTest
         Until(() => UIManager.isShow(UIMainExpert.NAME), 20, "the expert home");
         Assert.False(UIManager.isShow(UILogin.NAME));
         Assert.Equal("林峰", TextOf("UIRoot/UIMainExpert/PanelTitle/TextName"));
-        // N5: the chain stored the portal profile on the server and opened a session.
+        // The chain stored the portal profile on the server and opened a session.
         JObject me = User("E7001_001");
         Assert.Equal("1", (string)me["F_UsingMark"]);
         Assert.NotEqual("", (string)me["F_UserToken"]);
@@ -160,7 +160,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N2_RefusesLoginWithoutConsentPhoneOrTheRightPassword()
+    public void RefusesLoginWithoutConsentPhoneOrTheRightPassword()
     {
         OpenLogin();
         LogIn("13700007001", "login-expert", agree: false);
@@ -181,7 +181,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N3_LogsInWithThePartnerAppsToken()
+    public void LogsInWithThePartnerAppsToken()
     {
         Portrait();
         OpenLogin();
@@ -194,7 +194,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N3_LogsInAgainWithTheSavedRefreshToken()
+    public void LogsInAgainWithTheSavedRefreshToken()
     {
         Portrait();
         OpenLogin();
@@ -204,7 +204,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N3_RefusesASealedTokenItCannotOpenOrTheServerDoesNotKnow()
+    public void RefusesASealedTokenItCannotOpenOrTheServerDoesNotKnow()
     {
         OpenLogin();
         TheMain().GetLoginTokenFromNative("{\"refreshToken\":\"not-sealed\"}");
@@ -217,7 +217,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N4_LogsInByScanningTheQrCode()
+    public void LogsInByScanningTheQrCode()
     {
         OpenLogin("UILoginPc");
         string device = ScanQr();
@@ -229,7 +229,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N4_RefusesAnEngineerOnThePcAndShowsANewCode()
+    public void RefusesAnEngineerOnThePcAndShowsANewCode()
     {
         OpenLogin("UILoginPc");
         string device = ScanQr();
@@ -241,7 +241,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N5_GivesUpAfterTheTokenRefreshIsRefusedTwice()
+    public void GivesUpAfterTheTokenRefreshIsRefusedTwice()
     {
         OpenLogin();
         Store.Seed["credentials"]["authCode"] = "changed";
@@ -252,7 +252,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N6_ChoosesAndSwitchesTheRoleOfADoubleRoleAccount()
+    public void ChoosesAndSwitchesTheRoleOfADoubleRoleAccount()
     {
         Portrait();
         OpenLogin();
@@ -273,7 +273,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N6_SingleRolesCannotSwitchAndThePcRefusesTheEngineerRole()
+    public void SingleRolesCannotSwitchAndThePcRefusesTheEngineerRole()
     {
         Portrait();
         OpenLogin();
@@ -296,7 +296,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N7_LogsOut()
+    public void LogsOut()
     {
         Portrait();
         OpenLogin();
@@ -310,7 +310,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N8_ReconnectsAfterTheHeartbeatTimesOut()
+    public void ReconnectsAfterTheHeartbeatTimesOut()
     {
         OpenLogin();
         LogIn("13700007001", "login-expert");
@@ -332,7 +332,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N8_ForcedBackToLoginWhenTheSessionIsTakenOver()
+    public void ForcedBackToLoginWhenTheSessionIsTakenOver()
     {
         OpenLogin();
         LogIn("13700007001", "login-expert");
@@ -345,7 +345,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N28_ShowsTheLegalTextsAndAsksForConsentBeforeTheScanAndTheCall()
+    public void ShowsTheLegalTextsAndAsksForConsentBeforeTheScanAndTheCall()
     {
         Portrait();
         OpenLogin();
@@ -371,7 +371,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N28_DecliningVideoConsentOnTheExpertHomeQuits()
+    public void DecliningVideoConsentOnTheExpertHomeQuits()
     {
         Portrait();
         OpenLogin();
@@ -382,7 +382,7 @@ public class JobsLoginTests : AppTest
     }
 
     [Fact]
-    public void N38_SetsTheHeartbeatIntervalsBeforeLogin()
+    public void SetsTheHeartbeatIntervalsBeforeLogin()
     {
         Do("type UIRoot/UIStressTesting/InputTime 2");
         Do("click UIRoot/UIStressTesting/StartTest");

@@ -85,7 +85,7 @@ public class JobsOldTests : PlayerTest
         }
     }
 
-    /// <summary>Logs a role of a seed user in on the server and makes it the app's user (what S1 leaves behind).</summary>
+    /// <summary>Logs a role of a seed user in on the server and makes it the app's user (what the token login leaves behind).</summary>
     static void SignedIn(SYLoadManager load, string uid, SYLoadManager.RoleType role)
     {
         JObject me = JObject.Parse((string)Peer("UserCheckLogin_31", "userUniqueCode=" + uid)["data"]);
@@ -202,7 +202,7 @@ public class JobsOldTests : PlayerTest
         return Make("HallCanvas", typeof(SYHallUIManager)).GetComponent<SYHallUIManager>();
     }
 
-    /// <summary>Token login on the portal (what S1 leaves behind): SYServerManager holds the user's access token.</summary>
+    /// <summary>Token login on the portal (what the token login leaves behind): SYServerManager holds the user's access token.</summary>
     static void PortalToken(string userCode)
     {
         SYServerManager.Ins.RefreshToken = TestWorld.Server.Store.IssueRefreshToken(userCode);
@@ -284,7 +284,7 @@ public class JobsOldTests : PlayerTest
         System.IO.File.WriteAllBytes(Host.WebCamImagePath, ((Texture2D)picture.texture).EncodeToPNG());
     }
 
-    /// <summary>S1's path: a token handed over by the native side on the login scene, up to the menu with the role chosen.</summary>
+    /// <summary>The token login's path: a token handed over by the native side on the login scene, up to the menu with the role chosen.</summary>
     SYLoadManager TokenLogin(string userCode)
     {
         SYLoadManager load = SYLoginScene();
@@ -316,7 +316,7 @@ public class JobsOldTests : PlayerTest
         return Make("Canvas", typeof(PubChannelManager)).GetComponent<PubChannelManager>();
     }
 
-    /// <summary>What O1 leaves behind for the lobby: the account's name, side and company channel.</summary>
+    /// <summary>What the account login leaves behind for the lobby: the account's name, side and company channel.</summary>
     static void OldAccount(string name, int userType)
     {
         UserLoad.UserName = name;
@@ -405,10 +405,10 @@ public class JobsOldTests : PlayerTest
             .Select(t => t.Find("Text").GetComponent<Text>().text).LastOrDefault(s => !string.IsNullOrEmpty(s));
     }
 
-    // ---------------------------------------------------------------- O1
+    // ---------------------------------------------------------------- account login
 
     [Fact]
-    public void O1_LogsInWithAccountAndPassword()
+    public void LogsInWithAccountAndPassword()
     {
         SYLoginScene();
         Do("type Canvas/LoadRoot/Account " + UserPhone);
@@ -427,7 +427,7 @@ public class JobsOldTests : PlayerTest
     }
 
     [Fact]
-    public void O1_WrongPasswordShowsTheServerMessageAndStays()
+    public void WrongPasswordShowsTheServerMessageAndStays()
     {
         SYLoginScene();
         Do("type Canvas/LoadRoot/Account " + UserPhone);
@@ -439,10 +439,10 @@ public class JobsOldTests : PlayerTest
         Assert.Equal("", UserLoad.mUserAccount);
     }
 
-    // ---------------------------------------------------------------- O2
+    // ---------------------------------------------------------------- lobby calls
 
     [Fact]
-    public void O2_LobbyCallsAPeerAndEntersTheirPrivateChannelWhenAgreed()
+    public void LobbyCallsAPeerAndEntersTheirPrivateChannelWhenAgreed()
     {
         LoginScene();
         OldAccount(UserPhone, 0);
@@ -470,7 +470,7 @@ public class JobsOldTests : PlayerTest
     }
 
     [Fact]
-    public void O2_IncomingCallOpensOnlyForThisUserAndRefusingClosesIt()
+    public void IncomingCallOpensOnlyForThisUserAndRefusingClosesIt()
     {
         LoginScene();
         OldAccount(ExpertPhone, 1);
@@ -493,10 +493,10 @@ public class JobsOldTests : PlayerTest
         Assert.Equal("HalllScene", Scene());
     }
 
-    // ---------------------------------------------------------------- O3
+    // ---------------------------------------------------------------- expert waiting room
 
     [Fact]
-    public void O3_ExpertWaitingRoomListsUsersAndShowsACallUntilTheCallerHangsUp()
+    public void ExpertWaitingRoomListsUsersAndShowsACallUntilTheCallerHangsUp()
     {
         SYLoadManager load = SYLoginScene();
         SignedIn(load, "E3001_001", SYLoadManager.RoleType.Expert);
@@ -533,10 +533,10 @@ public class JobsOldTests : PlayerTest
         Wait(() => Find("RoomCanvas/Tips/Text") != null && TextOf("RoomCanvas/Tips/Text") == "呼叫接通中", 10, "the answer");
     }
 
-    // ---------------------------------------------------------------- S1, S2
+    // ---------------------------------------------------------------- token login, version
 
     [Fact]
-    public void S1_TokenLoginReachesTheMenuAndLogsInUnderTheUsersRole()
+    public void TokenLoginReachesTheMenuAndLogsInUnderTheUsersRole()
     {
         SYLoadManager load = TokenLogin("U3001");
         Assert.Equal("MenuScene", Scene());
@@ -550,7 +550,7 @@ public class JobsOldTests : PlayerTest
     }
 
     [Fact]
-    public void S1_UnknownRefreshTokenOffersARetry()
+    public void UnknownRefreshTokenOffersARetry()
     {
         SYLoadManager load = SYLoginScene();
         SYServerManager.Ins.RefreshToken = "not-issued";
@@ -562,7 +562,7 @@ public class JobsOldTests : PlayerTest
     }
 
     [Fact]
-    public void S2_NewerVersionOffersTheDownload()
+    public void NewerVersionOffersTheDownload()
     {
         SYLoadManager load = SYLoginScene();
         JObject update = (JObject)TestWorld.Server.Store.Seed["appUpdate"];
@@ -580,10 +580,10 @@ public class JobsOldTests : PlayerTest
         Assert.Equal("检测到新版本，是否下载安装", TipsText("TipsB2"));
     }
 
-    // ---------------------------------------------------------------- S3
+    // ---------------------------------------------------------------- AI chat, QR check
 
     [Fact]
-    public void S3_AiQuestionFromTheMenuGetsTheAnswer()
+    public void AiQuestionFromTheMenuGetsTheAnswer()
     {
         TokenLogin("U3001");
         Do("click MenuCanvas/MainRoot/MenuGroup/BtnRoot2/List/Group/Btn1");
@@ -600,7 +600,7 @@ public class JobsOldTests : PlayerTest
     }
 
     [Fact]
-    public void S3_QrCheckShowsTheMachineOrTheFailure()
+    public void QrCheckShowsTheMachineOrTheFailure()
     {
         ShowCamera("QR-SY75C-0001");
         TokenLogin("U3001");
@@ -618,10 +618,10 @@ public class JobsOldTests : PlayerTest
         Assert.True(Find("QRCheck/Result/ResultRoot/Result2") != null && Find("QRCheck/Result/ResultRoot/Result1") == null);
     }
 
-    // ---------------------------------------------------------------- S4
+    // ---------------------------------------------------------------- hall
 
     [Fact]
-    public void S4_HallPicksAnOrderAndAnAreaThenListsExpertsForIt()
+    public void HallPicksAnOrderAndAnAreaThenListsExpertsForIt()
     {
         SYLoadManager load = SYLoginScene();
         SignedIn(load, "U3001_002", SYLoadManager.RoleType.User);
@@ -669,7 +669,7 @@ public class JobsOldTests : PlayerTest
             t => Assert.StartsWith("华北", t.text));
     }
 
-    // ---------------------------------------------------------------- S5, S6
+    // ---------------------------------------------------------------- call, room
 
     /// <summary>The user signed in and on the UserList scene, with the online expert's row shown.</summary>
     GameObject ExpertRowInUserList()
@@ -687,7 +687,7 @@ public class JobsOldTests : PlayerTest
     }
 
     [Fact]
-    public void S5_UserCallsAnExpertAndJoinsTheRoomWhenAnswered()
+    public void UserCallsAnExpertAndJoinsTheRoomWhenAnswered()
     {
         GameObject row = ExpertRowInUserList();
         Assert.True(row.transform.Find("CallBtn").gameObject.activeSelf);
@@ -705,7 +705,7 @@ public class JobsOldTests : PlayerTest
     }
 
     [Fact]
-    public void S5_RefusedCallClosesTheWaitAndALostServerLeavesTheList()
+    public void RefusedCallClosesTheWaitAndALostServerLeavesTheList()
     {
         GameObject row = ExpertRowInUserList();
 
@@ -725,7 +725,7 @@ public class JobsOldTests : PlayerTest
     }
 
     [Fact]
-    public void S6_ExpertInTheCallRoomMeetsThePeerAndLeavesBackToTheMenu()
+    public void ExpertInTheCallRoomMeetsThePeerAndLeavesBackToTheMenu()
     {
         SYLoadManager load = SYLoginScene();
         SignedIn(load, "E3001_001", SYLoadManager.RoleType.Expert);

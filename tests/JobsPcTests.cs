@@ -6,8 +6,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The PC expert on a landscape screen, where Main runs as Platform.PC: answering a call into UIRoomMenuPC (N13),
-/// its chat both ways (N18) and file view (N19), the case report UIExpertEvaluatePc (N24) and the records (N25). The test
+/// The PC expert on a landscape screen, where Main runs as Platform.PC: answering a call into UIRoomMenuPC,
+/// its chat both ways and file view, the case report UIExpertEvaluatePc and the records. The test
 /// plays the engineer U2201 with calls to the server; this side is the expert E1201 (13700001201 / after123).
 /// </summary>
 public class JobsPcTests : AppTest

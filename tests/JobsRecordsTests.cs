@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs N25 (assistance records), N29 (QR check), N31 (video upload), N33/N34 (standard checks).</summary>
+/// <summary>Jobs: assistance records, QR check, video upload, standard checks.</summary>
 public class JobsRecordsTests : AppTest
 {
     public JobsRecordsTests() : base(upright: true)
@@ -54,7 +54,7 @@ public class JobsRecordsTests : AppTest
     }
 
     [Fact]
-    public void N25_RecordsRateCallAgainAndPlayVideo()
+    public void RecordsRateCallAgainAndPlayVideo()
     {
         // A call on the order that the expert took, made on the server before this side logs in.
         PeerOnline("E5001_001", "吴刚", "001");
@@ -121,7 +121,7 @@ public class JobsRecordsTests : AppTest
     }
 
     [Fact]
-    public void N25_RecordStatusFollowsOutcomeRatingAndSide()
+    public void RecordStatusFollowsOutcomeRatingAndSide()
     {
         LogIn("13700005001", "records-user");
         JObject rated = AddRecord(Me, "002", "E5001_001", "001", "");
@@ -147,7 +147,7 @@ public class JobsRecordsTests : AppTest
     }
 
     [Fact]
-    public void N33_StandardCheckUploadsReport()
+    public void StandardCheckUploadsReport()
     {
         LogIn("13700005001", "records-user");
         int before = TestWorld.Server.Store.CheckResults.Count;
@@ -181,7 +181,7 @@ public class JobsRecordsTests : AppTest
     }
 
     [Fact]
-    public void N33_CheckRefusesEmptyDeviceAndUnfinishedSteps()
+    public void CheckRefusesEmptyDeviceAndUnfinishedSteps()
     {
         LogIn("13700005001", "records-user");
         int before = TestWorld.Server.Store.CheckResults.Count;
@@ -206,7 +206,7 @@ public class JobsRecordsTests : AppTest
     }
 
     [Fact]
-    public void N34_StandardCheckRecordsShowEachStep()
+    public void StandardCheckRecordsShowEachStep()
     {
         LogIn("13700005001", "records-user");
         TestWorld.Server.Store.CheckResults.Add(new JObject
@@ -238,7 +238,7 @@ public class JobsRecordsTests : AppTest
     }
 
     [Fact]
-    public void N29_ChecksPartIsGenuineByQr()
+    public void ChecksPartIsGenuineByQr()
     {
         LogIn("13700005001", "records-user");
         ScanQr("QR-SY75C-0001");
@@ -250,7 +250,7 @@ public class JobsRecordsTests : AppTest
     }
 
     [Fact]
-    public void N29_UnknownQrShowsFake()
+    public void UnknownQrShowsFake()
     {
         LogIn("13700005001", "records-user");
         ScanQr("NOT-A-PART-0000");
@@ -297,7 +297,7 @@ public class JobsRecordsTests : AppTest
     }
 
     [Fact]
-    public void N31_UploadsVideoToWorkOrder()
+    public void UploadsVideoToWorkOrder()
     {
         LogIn("13700005001", "records-user");
         string video = NewVideo();
@@ -316,7 +316,7 @@ public class JobsRecordsTests : AppTest
     }
 
     [Fact]
-    public void N31_CancelledOrRefusedUploadStoresNothing()
+    public void CancelledOrRefusedUploadStoresNothing()
     {
         LogIn("13700005001", "records-user");
         string row = OpenOrder("SRV20265001", "");

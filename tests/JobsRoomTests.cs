@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The video room (N14-N19): the engineer U2101 calls the expert E1101 on the server and the poll opens the room.
+/// The video room: the engineer U2101 calls the expert E1101 on the server and the poll opens the room.
 /// A test plays the other side through the engine's callbacks and the server.
 /// </summary>
 public class JobsRoomTests : AppTest
@@ -76,7 +76,7 @@ public class JobsRoomTests : AppTest
     }
 
     [Fact]
-    public void N14_JoinsWaitsForThePeerAndLeavesToHomeAndRating()
+    public void JoinsWaitsForThePeerAndLeavesToHomeAndRating()
     {
         IRtcEngine engine = EnterRoom();
         string room = DataManager.userInfo.F_RoomId;
@@ -97,7 +97,7 @@ public class JobsRoomTests : AppTest
     }
 
     [Fact]
-    public void N15_RecordsTheCallAndStoresTheVideoFileName()
+    public void RecordsTheCallAndStoresTheVideoFileName()
     {
         IRtcEngine engine = EnterRoom();
         string room = DataManager.userInfo.F_RoomId;
@@ -108,7 +108,7 @@ public class JobsRoomTests : AppTest
     }
 
     [Fact]
-    public void N16_FreezesTheFrameAndMarksWithBrushColourSizeAndUndo()
+    public void FreezesTheFrameAndMarksWithBrushColourSizeAndUndo()
     {
         IRtcEngine engine = EnterRoom();
         PeerJoins(engine);
@@ -152,7 +152,7 @@ public class JobsRoomTests : AppTest
     }
 
     [Fact]
-    public void N17_ExpertSendsTheAnnotatedSnapshot()
+    public void ExpertSendsTheAnnotatedSnapshot()
     {
         IRtcEngine engine = EnterRoom(asExpert: true);
         PeerJoins(engine, peerIsExpert: false);
@@ -169,7 +169,7 @@ public class JobsRoomTests : AppTest
     }
 
     [Fact]
-    public void N18_ChatsInTheRoom()
+    public void ChatsInTheRoom()
     {
         IRtcEngine engine = EnterRoom();
         PeerJoins(engine);
@@ -185,7 +185,7 @@ public class JobsRoomTests : AppTest
     }
 
     [Fact]
-    public void N22_MutesAndUnmutesTheMicrophone()
+    public void MutesAndUnmutesTheMicrophone()
     {
         IRtcEngine engine = EnterRoom();
         Do("click UIRoot/UIRoomMenu/More/Group/Voice");
@@ -195,7 +195,7 @@ public class JobsRoomTests : AppTest
     }
 
     [Fact]
-    public void N19_SendsAFileFromTheLibraryAndReceivesAnImage()
+    public void SendsAFileFromTheLibraryAndReceivesAnImage()
     {
         IRtcEngine engine = EnterRoom();
         PeerJoins(engine);
@@ -221,7 +221,7 @@ public class JobsRoomTests : AppTest
     }
 
     [Fact]
-    public void N14_WaitingGivesUpAfterTwentyHeartbeats()
+    public void WaitingGivesUpAfterTwentyHeartbeats()
     {
         EnterRoom();
         Host.RunFor(20 * Config.Time_Get_ExpertList_HeartBeat - 3);
@@ -231,7 +231,7 @@ public class JobsRoomTests : AppTest
     }
 
     [Fact]
-    public void N14_RoomEndsWhenThePeerLeavesTheChannelOrTheServerClosesIt()
+    public void RoomEndsWhenThePeerLeavesTheChannelOrTheServerClosesIt()
     {
         IRtcEngine engine = EnterRoom();
         PeerJoins(engine);
@@ -245,7 +245,7 @@ public class JobsRoomTests : AppTest
     }
 
     [Fact]
-    public void N14_RefusedExitKeepsTheCallUntilARetryWorks()
+    public void RefusedExitKeepsTheCallUntilARetryWorks()
     {
         IRtcEngine engine = EnterRoom();
         PeerJoins(engine);
@@ -264,7 +264,7 @@ public class JobsRoomTests : AppTest
     }
 
     [Fact]
-    public void N16_ARIsRefusedWithoutARSupportAndTheLaserPointerSwitches()
+    public void ARIsRefusedWithoutARSupportAndTheLaserPointerSwitches()
     {
         IRtcEngine engine = EnterRoom();
         PeerJoins(engine);
