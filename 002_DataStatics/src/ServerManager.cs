@@ -146,10 +146,10 @@ public class ServerManager : MonoBehaviour
     /// </summary>
     /// <param name="uJson"></param>
     /// <param name="aJson"></param>
-    /// <param name="orgJson"></param>
     /// <param name="departmentJson"></param>
+    /// <param name="orgJson"></param>
     /// <param name="callback"></param>
-    public static void UpdateUserInfo(string uJson, string aJson, string orgJson, string departmentJson,
+    public static void UpdateUserInfo(string uJson, string aJson, string departmentJson, string orgJson,
         Action<bool, object> callback)
     {
         _isLogin = false;
@@ -158,8 +158,8 @@ public class ServerManager : MonoBehaviour
         Dictionary<string, string> dic = new Dictionary<string, string>();
         dic.Add("userJson", uJson);
         dic.Add("areasJson", aJson);
-        dic.Add("departmentJson", orgJson);
-        dic.Add("orgJson", departmentJson);
+        dic.Add("departmentJson", departmentJson);
+        dic.Add("orgJson", orgJson);
         WebRequestPost<string>(url, dic, callback);
         Debug.Log("UpdateUserInfo:userJson=" + uJson);
     }
