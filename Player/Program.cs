@@ -95,10 +95,10 @@ public static class Program
     {
         for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
         {
-            string p = Path.Combine(d.FullName, "002_DataStatics");
+            string p = Path.Combine(d.FullName, "Assets");
             if (Directory.Exists(p)) return p;
         }
-        return Path.GetFullPath("002_DataStatics");
+        return Path.GetFullPath("Assets");
     }
 
     /// <summary>Runs one command; false ends the session.</summary>

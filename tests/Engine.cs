@@ -31,7 +31,7 @@ public static class TestWorld
 
     static string FindDataPath([CallerFilePath] string source = "")
     {
-        return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(source)), "002_DataStatics");
+        return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(source)), "Assets");
     }
 
     static string MakeDataPath()
