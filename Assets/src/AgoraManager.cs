@@ -35,7 +35,7 @@ public class AgoraManager : MonoBehaviour
     /// <summary>
     /// Timestamp for pushed frames, starting at 100 and rising by one per frame.
     /// </summary>
-    int i = 100;
+    int mFrameTimestamp = 100;
     int mDSID;//指令通道ID
     int mRoleDSID;//角色通道ID
 
@@ -394,7 +394,7 @@ public class AgoraManager : MonoBehaviour
             externalVideoFrame.cropRight = 10;
             externalVideoFrame.cropBottom = 10;
             externalVideoFrame.rotation = 180;
-            externalVideoFrame.timestamp = i++;
+            externalVideoFrame.timestamp = mFrameTimestamp++;
             //Push the external video frame with the help of an IRtcEngine object
 
             rtc.PushVideoFrame(externalVideoFrame);

@@ -111,11 +111,11 @@ public class AgoraRemoteVideoManager
         Vector3 currentEuler = mCurrCam.transform.eulerAngles;
         // The scale is the world size of the screen at distance _z. With a 60° vertical field of
         // view, the height at 90 is 2·90·tan 30° ≈ 103.9 units.
-        Vector3 tf1 = ARCommon.CurrCam.ScreenToWorldPoint(new Vector3(0, 0, _z));
-        Vector3 tf2 = ARCommon.CurrCam.ScreenToWorldPoint(new Vector3(Screen.width, 0, _z));
-        Vector3 tf3 = mCurrCam.ScreenToWorldPoint(new Vector3(0, Screen.height, _z));
-        float sizeX = Mathf.Abs(Vector3.Distance(tf2, tf1));
-        float sizeY = Mathf.Abs(Vector3.Distance(tf3, tf1));
+        Vector3 bottomLeft = ARCommon.CurrCam.ScreenToWorldPoint(new Vector3(0, 0, _z));
+        Vector3 bottomRight = ARCommon.CurrCam.ScreenToWorldPoint(new Vector3(Screen.width, 0, _z));
+        Vector3 topLeft = mCurrCam.ScreenToWorldPoint(new Vector3(0, Screen.height, _z));
+        float sizeX = Mathf.Abs(Vector3.Distance(bottomRight, bottomLeft));
+        float sizeY = Mathf.Abs(Vector3.Distance(topLeft, bottomLeft));
         _go.transform.localScale = new Vector3(sizeX, sizeY, 1);
         _go.transform.localPosition = new Vector3(0, 0, _z);
         mCurrCam.transform.eulerAngles = currentEuler;
@@ -133,11 +133,11 @@ public class AgoraRemoteVideoManager
         Vector2 size = rect.rect.size;
         // The corners are position ± half of rect.rect.size, so the rect's pivot must be centred
         // and its position given in screen pixels.
-        Vector3 point1 = mCurrCam.ScreenToWorldPoint(new Vector3(rect.position.x + size.x / 2, rect.position.y + size.y / 2, _z));
-        Vector3 point2 = mCurrCam.ScreenToWorldPoint(new Vector3(rect.position.x - size.x / 2, rect.position.y + size.y / 2, _z));
-        Vector3 point3 = mCurrCam.ScreenToWorldPoint(new Vector3(rect.position.x + size.x / 2, rect.position.y - size.y / 2, _z));
-        float sizeX = Mathf.Abs(point2.x - point1.x);
-        float sizeY = Mathf.Abs(point3.y - point1.y);
+        Vector3 topRight = mCurrCam.ScreenToWorldPoint(new Vector3(rect.position.x + size.x / 2, rect.position.y + size.y / 2, _z));
+        Vector3 topLeft = mCurrCam.ScreenToWorldPoint(new Vector3(rect.position.x - size.x / 2, rect.position.y + size.y / 2, _z));
+        Vector3 bottomRight = mCurrCam.ScreenToWorldPoint(new Vector3(rect.position.x + size.x / 2, rect.position.y - size.y / 2, _z));
+        float sizeX = Mathf.Abs(topLeft.x - topRight.x);
+        float sizeY = Mathf.Abs(bottomRight.y - topRight.y);
 
         // Rects narrower than tall keep a positive X scale. Wider ones get X mirrored.
         int n = rect.rect.size.x < rect.rect.size.y ? 1 : -1;

@@ -167,10 +167,9 @@ public class CamView : MonoBehaviour
 
     public static void SetShotsRect(RectTransform rect)
     {
-        float mScreenRadio = Screen.width;//拉伸比
         // Treats rect sizes as if on a 1920-wide reference layout and converts them to the real
         // screen width.
-        Vector2 _size = mScreenRadio * rect.rect.size / 1920f;
+        Vector2 _size = Screen.width * rect.rect.size / 1920f;
         float x, y;
         x = rect.position.x - _size.x / 2;
         // Keeps y with the origin at the bottom-left, as the capture expects.

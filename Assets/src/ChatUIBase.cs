@@ -94,12 +94,12 @@ public class ChatUIBase : MonoBehaviour
     //点发送按钮的时候做的处理
     public virtual void OnSendBtnClick(string mess = "")
     {
-        string sendStr = "";
+        string draft = "";
         // A non-empty message is posted as a system notice: the user's unfinished input is set
         // aside, the notice goes through the same path, then the input is put back.
         if (mess != "")
         {
-            sendStr = mInputField.text;
+            draft = mInputField.text;
             mInputField.text = mess;
         }
         if (mInputField.text != "")
@@ -107,16 +107,16 @@ public class ChatUIBase : MonoBehaviour
             // Remote chat lines are split at the first colon, so the sender prefix is what names
             // the row.
             string userName = mess == "" ? UserLoad.UserName : "系统提示";
-            string temp = mInputField.text;
+            string sentText = mInputField.text;
             string content = userName + ":" + mInputField.text;
             AddChatItem(content, "远端用户");
             mInputField.text = "";
-            if (sendStr != "")
+            if (draft != "")
             {
-                mInputField.text = sendStr;
+                mInputField.text = draft;
             }
             // Subclasses get the text without the name prefix.
-            AfterSend(temp);
+            AfterSend(sentText);
         }
     }
 

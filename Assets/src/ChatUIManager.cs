@@ -28,12 +28,12 @@ public class ChatUIManager : ChatUIBase
     /// </summary>
     public override void OnSendBtnClick(string mess = "")
     {
-        // When mess is given, the typed draft is saved in temp and mess is sent through the input
+        // When mess is given, the typed text is saved in draft and mess is sent through the input
         // field; the draft is restored only after a successful send.
-        var temp = "";
+        var draft = "";
         if (mess != "")
         {
-            temp = mInputField.text;
+            draft = mInputField.text;
             mInputField.text = mess;
         }
 
@@ -45,7 +45,7 @@ public class ChatUIManager : ChatUIBase
             var name = mess == "" ? DataManager.userInfo.F_UserName : "系统提示";
             // The text is captured now because the callback clears the field before the debug
             // check could read it.
-            var pos = mInputField.text;
+            var sentText = mInputField.text;
             ServerManager.SendTextAction(name + ":" + mInputField.text, (res, info) =>
             {
                 if (res)
@@ -54,9 +54,9 @@ public class ChatUIManager : ChatUIBase
                     AgoraStreamMsg.GetInstance().SendTalkMess(chatCont.F_Id);
                     EventCenter.DispatchEvent("Chat_SendMess", chatCont);
                     mInputField.text = "";
-                    if (temp != "")
+                    if (draft != "")
                     {
-                        mInputField.text = temp;
+                        mInputField.text = draft;
                     }
                 }
                 else
@@ -67,7 +67,7 @@ public class ChatUIManager : ChatUIBase
 
             // Runs right after the send request, without waiting for its result, so debug commands
             // still answer when sending fails.
-            CheckDebugMess(pos);
+            CheckDebugMess(sentText);
         }
     }
 

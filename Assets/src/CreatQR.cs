@@ -21,13 +21,13 @@ public class CreatQR : MonoBehaviour {
         return writer.Write(textForEncoding);
     }
 
-    public static void CreatQrToRaw(string str,RawImage img,Vector2 sizesize)
+    public static void CreatQrToRaw(string str,RawImage img,Vector2 size)
     {
         if(str!=null&&str!=""&&img!=null)
         {
-            encoded = new Texture2D((int)sizesize.x, (int)sizesize.y);
+            encoded = new Texture2D((int)size.x, (int)size.y);
 
-            var color32 = Encode(str, (int)sizesize.x, (int)sizesize.y);
+            var color32 = Encode(str, (int)size.x, (int)size.y);
             encoded.SetPixels32(color32);
             encoded.Apply();
 

@@ -334,29 +334,29 @@ public class DataManager
     public static string GetAreasStrFormList(List<AreasDTO> data)
 	{
         string symbols = "";
-        string jsonStr = "";
+        string ids = "";
 
         foreach (var item in data)
         {
-            jsonStr += symbols + item.areasId;
+            ids += symbols + item.areasId;
 			symbols = "|";
         }
-		UnityEngine.Debug.Log("领域:" + jsonStr.Length + jsonStr);
-		return jsonStr;
+		UnityEngine.Debug.Log("领域:" + ids.Length + ids);
+		return ids;
     }
 
 	public static string GetProductStrFormList(List<ProductDTO> data)
 	{
         string symbols = "";
-        string jsonStr = "";
+        string ids = "";
 
         foreach (var item in data)
         {
-            jsonStr += symbols + item.productId;
+            ids += symbols + item.productId;
             symbols = "|";
         }
-		UnityEngine.Debug.Log("产品:" + jsonStr.Length + jsonStr);
-		return jsonStr;
+		UnityEngine.Debug.Log("产品:" + ids.Length + ids);
+		return ids;
     }
 
     /// <summary>
@@ -365,19 +365,19 @@ public class DataManager
     public static string GetProTypeStrFormList(List<ProductDTO> data)
     {
         string symbols = "";
-        string jsonStr = "";
+        string ids = "";
 
         foreach (var item in data)
         {
 			string preFix = item.productId +"_" ;
             foreach(ProductTypeDTO proTypeDTO in item.arExpertProductTypeList){
-                jsonStr += symbols + preFix + proTypeDTO.productTypeId;
+                ids += symbols + preFix + proTypeDTO.productTypeId;
                 symbols = "|";	
 			}
 
         }
-        UnityEngine.Debug.Log("类型:" + jsonStr.Length + jsonStr);
-        return jsonStr;
+        UnityEngine.Debug.Log("类型:" + ids.Length + ids);
+        return ids;
     }
 
 

@@ -115,10 +115,10 @@ public class DownloadManager : MonoBehaviour
                         //图片
                         case ResType.Texture:
                             {
-                                Texture2D req = (df.req.downloadHandler as DownloadHandlerTexture).texture;
+                                Texture2D tex = (df.req.downloadHandler as DownloadHandlerTexture).texture;
                                 // The sprite covers the whole texture, with its pivot at the
                                 // center.
-                                Sprite sprite = Sprite.Create(req, new Rect(0, 0, req.width, req.height), new Vector2(0.5f, 0.5f));
+                                Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
                                 _listDownloading[i].callbackAction(true, df.name, sprite);
                             }
                             break;

@@ -263,11 +263,11 @@ public class EnterpriseFileManager : MonoBehaviour
                     string _path = EnterpriseFileDic[fid].FileInfo.F_FilePath.Replace('\\', '/');
                     Debug.Log(name + "path:" + _path);
                     SetEFileActive(false);
-                    string typeId = EnterpriseFileDic[fid].FileInfo.F_ItemId;
+                    string folderId = EnterpriseFileDic[fid].FileInfo.F_ItemId;
                     
 					// The item code of the parent folder selects the file kind; "001" is treated
 					// as a 3D model.
-					string itemCode = EnterpriseFileDic[typeId].FolderInfo.F_ItemCode ;
+					string itemCode = EnterpriseFileDic[folderId].FolderInfo.F_ItemCode ;
 
 					// When user type is 1, a model cannot be sent while static screen marking is
 					// on or AR is not playing.
@@ -357,12 +357,12 @@ public class EnterpriseFileManager : MonoBehaviour
             // On phone the panel slides: centred at half the screen width when shown, off to the
             // right at 1.5 times the width when hidden. The header is hidden only after the tween
             // ends.
-            float _scaleX = _active ? Screen.width  / 2 : Screen.width * 1.5f;
+            float _posX = _active ? Screen.width  / 2 : Screen.width * 1.5f;
             if (_active)
             {
                 mUpUI.gameObject.SetActive(_active);
             }
-            transform.DOMoveX(_scaleX, 0.3f).OnComplete(()=>{
+            transform.DOMoveX(_posX, 0.3f).OnComplete(()=>{
                 if(!_active)
                 {
                     mUpUI.gameObject.SetActive(_active);

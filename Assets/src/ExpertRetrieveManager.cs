@@ -276,14 +276,14 @@ public class ExpertRetrieveManager : MonoBehaviour
         foreach (string id in typeList)
         {
             // Entries without an underscore or naming a product with no loaded types are skipped.
-            string[] id4 = id.Split('_');
-            if (id4.Length >= 2 && mProductTypeDic.ContainsKey(id4[0]))
+            string[] idParts = id.Split('_');
+            if (idParts.Length >= 2 && mProductTypeDic.ContainsKey(idParts[0]))
             {
-                foreach (ProductTypeDTO product in mProductTypeDic[id4[0]])
+                foreach (ProductTypeDTO productType in mProductTypeDic[idParts[0]])
                 {
-                    if (product.productTypeId == id4[1])
+                    if (productType.productTypeId == idParts[1])
                     {
-                        result = result + split + product.productTypeName;
+                        result = result + split + productType.productTypeName;
                     }
                 }
             }
@@ -420,9 +420,9 @@ public class ExpertRetrieveManager : MonoBehaviour
             }
         }
 
-        Dropdown ety3 = mExpertRetrieveUI.Find("Condition/Product/Dropdown").GetComponent<Dropdown>();
+        Dropdown productDropdown = mExpertRetrieveUI.Find("Condition/Product/Dropdown").GetComponent<Dropdown>();
         // Picking a product rebuilds the type dropdown.
-        ety3.onValueChanged.AddListener((value) =>
+        productDropdown.onValueChanged.AddListener((value) =>
         {
             InitProduceTypeUI(value);
         });
@@ -431,37 +431,37 @@ public class ExpertRetrieveManager : MonoBehaviour
 
     void InitAreasUI()
     {
-        Dropdown ety2 = mExpertRetrieveUI.Find("Condition/Areas/Dropdown").GetComponent<Dropdown>();
-        ety2.options.Clear();
-        ety2.options.Add(new Dropdown.OptionData("全部"));
+        Dropdown areasDropdown = mExpertRetrieveUI.Find("Condition/Areas/Dropdown").GetComponent<Dropdown>();
+        areasDropdown.options.Clear();
+        areasDropdown.options.Add(new Dropdown.OptionData("全部"));
         foreach (AreasDTO info in mAreasList)
         {
-            ety2.options.Add(new Dropdown.OptionData(info.areasName));
+            areasDropdown.options.Add(new Dropdown.OptionData(info.areasName));
         }
-        ety2.RefreshShownValue();
+        areasDropdown.RefreshShownValue();
     }
 
     void InitProduceUI()
     {
-        Dropdown ety3 = mExpertRetrieveUI.Find("Condition/Product/Dropdown").GetComponent<Dropdown>();
-        ety3.options.Clear();
-        ety3.options.Add(new Dropdown.OptionData("全部"));
+        Dropdown productDropdown = mExpertRetrieveUI.Find("Condition/Product/Dropdown").GetComponent<Dropdown>();
+        productDropdown.options.Clear();
+        productDropdown.options.Add(new Dropdown.OptionData("全部"));
         foreach (ProductDTO info in mProductList)
         {
-            ety3.options.Add(new Dropdown.OptionData(info.productName));
+            productDropdown.options.Add(new Dropdown.OptionData(info.productName));
         }
-        ety3.RefreshShownValue();
+        productDropdown.RefreshShownValue();
     }
 
     void InitProduceTypeUI(int id)
     {
         if (id == 0)
         {
-            Dropdown ety4 = mExpertRetrieveUI.Find("Condition/ProductType/Dropdown").GetComponent<Dropdown>();
-            ety4.options.Clear();
-            ety4.options.Add(new Dropdown.OptionData("全部"));
-            ety4.value = 0;
-            ety4.RefreshShownValue();
+            Dropdown typeDropdown = mExpertRetrieveUI.Find("Condition/ProductType/Dropdown").GetComponent<Dropdown>();
+            typeDropdown.options.Clear();
+            typeDropdown.options.Add(new Dropdown.OptionData("全部"));
+            typeDropdown.value = 0;
+            typeDropdown.RefreshShownValue();
             return;
         }
         else
@@ -469,23 +469,21 @@ public class ExpertRetrieveManager : MonoBehaviour
             // Dropdown index 1 matches the first entry of mProductList, index 2 the second, and so
             // on; its types are looked up by product id.
             id--;
-        int numId=0;
-        Dropdown ety4 = mExpertRetrieveUI.Find("Condition/ProductType/Dropdown").GetComponent<Dropdown>();
-        ety4.options.Clear();
-        ety4.options.Add(new Dropdown.OptionData("全部"));
+        Dropdown typeDropdown = mExpertRetrieveUI.Find("Condition/ProductType/Dropdown").GetComponent<Dropdown>();
+        typeDropdown.options.Clear();
+        typeDropdown.options.Add(new Dropdown.OptionData("全部"));
         foreach (KeyValuePair<string, List<ProductTypeDTO>> pair in mProductTypeDic)
         {
             if (pair.Key == mProductList[id].productId)
             {
                 foreach (ProductTypeDTO info in pair.Value)
                 {
-                    ety4.options.Add(new Dropdown.OptionData(info.productTypeName));
+                    typeDropdown.options.Add(new Dropdown.OptionData(info.productTypeName));
                 }
             }
-            numId++;
         }
-        ety4.value = 0;
-        ety4.RefreshShownValue();
+        typeDropdown.value = 0;
+        typeDropdown.RefreshShownValue();
        }
        
     }

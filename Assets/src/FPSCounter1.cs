@@ -31,10 +31,10 @@ public class FPSCounter1 : MonoBehaviour
     }
     void OnGUI()
     {
-        GUIStyle bb = new GUIStyle();
-        bb.normal.background = null;
-        bb.normal.textColor = new Color(1.0f, 0.0f, 0.0f);
-        bb.fontSize = 50;
-        GUI.Label(new Rect(Screen.width - 250, 0, 200, 200), string.Format("fps:{0}", fps.ToString("n")), bb);
+        GUIStyle style = new GUIStyle();
+        style.normal.background = null;
+        style.normal.textColor = new Color(1.0f, 0.0f, 0.0f);
+        style.fontSize = 50;
+        GUI.Label(new Rect(Screen.width - 250, 0, 200, 200), string.Format("fps:{0}", fps.ToString("n")), style);
     }
 }

@@ -233,22 +233,22 @@ public class FileTransManager : MonoBehaviour
     }
     string GetDateStr()
     {
-        string m = "";
-        string d = "";
+        string monthPad = "";
+        string dayPad = "";
         int y = System.DateTime.Now.Year;
-        int t1 = System.DateTime.Now.Month;
-        int t2 = System.DateTime.Now.Day;
-        if (t1 < 10)
+        int month = System.DateTime.Now.Month;
+        int day = System.DateTime.Now.Day;
+        if (month < 10)
         {
-            m = "0";
+            monthPad = "0";
         }
-        if (t2 < 10)
+        if (day < 10)
         {
-            d = "0";
+            dayPad = "0";
         }
         // Month and day are zero-padded to two digits, so year y, month 3, day 7 gives y followed
         // by "0307".
-        return y + m + t1 + d + t2;
+        return y + monthPad + month + dayPad + day;
     }
     void Start()
     {
@@ -330,10 +330,10 @@ public class FileTransManager : MonoBehaviour
         // The upload fills _result in this call. The file message goes out only when the parsed
         // state is "success".
         mSf.UploadFiles(ref _result, path, _fileName);
-        UploadResult aa = JsonUtility.FromJson<UploadResult>(_result);
-        mText.text = aa.message;
-        MyLog.Log("发送结果:" + aa.message + ",isShots:" + isShots.ToString() + ",ShotsId:" + Global.Ins.ShortMSrc.mShotsId);
-        if (aa.state == "success")
+        UploadResult uploadResult = JsonUtility.FromJson<UploadResult>(_result);
+        mText.text = uploadResult.message;
+        MyLog.Log("发送结果:" + uploadResult.message + ",isShots:" + isShots.ToString() + ",ShotsId:" + Global.Ins.ShortMSrc.mShotsId);
+        if (uploadResult.state == "success")
         {
             SendFileMessage(_fileName, isShots);
         }
@@ -576,24 +576,24 @@ public class FileTransManager : MonoBehaviour
                 if (Global.Ins.mUserType == (int)UserType.Operator)
                     return;
                 string loadPath = "";
-                string url2 = "";
+                string fileUrl = "";
                 //通过文件编码哈希表寻找是否含有该编码，如果没有，则直接从服务器下载模式
                 if (FindObjectOfType<SYFileViewManager>().FileDic.ContainsKey(md.F))
                 {
                     loadPath = FindObjectOfType<SYFileViewManager>().FileDic[md.F].Url;
-                    url2 = loadPath;
+                    fileUrl = loadPath;
                 }
                 else
                 {
                     loadPath = ServerMessManager.Ins.GetFileInfo(md.F).Replace('\\','/');
-                    url2 = mModelUrlPath + loadPath;
+                    fileUrl = mModelUrlPath + loadPath;
                 }
                 // Type codes 001 and 003 load a model, 002 and 004 go to chat as images, and 005
                 // goes to chat as a PDF. Other codes are ignored.
                 if (md.S == "001" || md.S == "003")
                 {
-                    mModelLoader.OnLoad(url2, false);
-                    MyLog.Log("下载模型：" + url2);
+                    mModelLoader.OnLoad(fileUrl, false);
+                    MyLog.Log("下载模型：" + fileUrl);
                 }
                 else if (md.S == "002" || md.S == "004")
                 {
@@ -603,7 +603,7 @@ public class FileTransManager : MonoBehaviour
                     {
                         nickname = Global.Ins.mUserNameDic[_userId];
                     }
-                    Global.Ins.ChatUIMan.AddImgItem(url2, nickname, true);
+                    Global.Ins.ChatUIMan.AddImgItem(fileUrl, nickname, true);
                 }
                 else if (md.S == "005")
                 {
@@ -612,7 +612,7 @@ public class FileTransManager : MonoBehaviour
                     {
                         nickname = Global.Ins.mUserNameDic[_userId];
                     }
-                    Global.Ins.ChatUIMan.AddPdfItem(url2, nickname, true);
+                    Global.Ins.ChatUIMan.AddPdfItem(fileUrl, nickname, true);
                 }
                 break;
 

@@ -57,24 +57,24 @@ public class GetTokenOnAwake : MonoBehaviour
     string AdjustMess(string _mess)
     {
         string resultStr = "";
-        int tmp = 0;
+        int i = 0;
         foreach (var ch in _mess)
         {
             // Removes a double quote only when it is the first or last character; quotes inside
-            // the string are kept. tmp follows the index, which makes ch redundant.
-            if (tmp == 0 && _mess[tmp] == '\"')
+            // the string are kept. i follows the index, which makes ch redundant.
+            if (i == 0 && _mess[i] == '\"')
             {
 
             }
-            else if (tmp == (_mess.Length - 1) && _mess[tmp] == '\"')
+            else if (i == (_mess.Length - 1) && _mess[i] == '\"')
             {
 
             }
             else
             {
-                resultStr += _mess[tmp];
+                resultStr += _mess[i];
             }
-            tmp++;
+            i++;
         }
         return resultStr;
     }
@@ -162,7 +162,7 @@ public class GetTokenOnAwake : MonoBehaviour
     /// </summary>
     /// <param name="str"></param>
     /// <returns></returns>
-    string Encode(string str)
+    string Decode(string str)
     {
         string temp = "";
         for (int i = 0; i < str.Length; i++)//遍历URL的中字符

@@ -357,27 +357,27 @@ public class InspectionManager : MonoBehaviour
         transform.Find("UpUIRoot/Close").GetComponent<Button>().onClick.AddListener(Logout);
 
         // 设置分辨率比例 图片内容
-        float disW = Screen.width * 1.0f / 1080 * 1920;
-        // disW is the height a 16:9 portrait screen of this width would have, so Screen.height /
-        // disW is the stretch factor. On a 1080x2340 screen, disW is 1920 and the factor is
-        // 1.21875.
+        float refHeight = Screen.width * 1.0f / 1080 * 1920;
+        // refHeight is the height a 16:9 portrait screen of this width would have, so
+        // Screen.height / refHeight is the stretch factor. On a 1080x2340 screen, refHeight is 1920
+        // and the factor is 1.21875.
         float screenW_H = Screen.width * 1.0f / Screen.height;
         RectTransform intro_rcf = cRoot.Find("Introduce").GetComponent<RectTransform>();
         Vector2 introSize = intro_rcf.sizeDelta;
-        intro_rcf.sizeDelta = new Vector2(introSize.x, introSize.y * Screen.height / disW);
+        intro_rcf.sizeDelta = new Vector2(introSize.x, introSize.y * Screen.height / refHeight);
         // Moves the panel by half its size change, in the opposite direction to the bottom bar
         // below. This keeps one edge fixed as it grows, assuming a centered pivot.
         intro_rcf.Translate(0, (introSize.y - intro_rcf.sizeDelta.y) / 2, 0);
         // 底部UI
         RectTransform photo_rcf = cRoot.Find("PhotoRoots").GetComponent<RectTransform>();
         Vector2 photoSize = photo_rcf.sizeDelta;
-        photo_rcf.sizeDelta = new Vector2(photoSize.x, photoSize.y * Screen.height / disW);
+        photo_rcf.sizeDelta = new Vector2(photoSize.x, photoSize.y * Screen.height / refHeight);
         photo_rcf.Translate(0, (photo_rcf.sizeDelta.y - photoSize.y) / 2, 0);
         // 拍照栏
         RectTransform scroll_rcf = photo_rcf.Find("Scroll/Group").GetComponent<RectTransform>();
         GridLayoutGroup photoGrid = photo_rcf.GetComponentInChildren<GridLayoutGroup>();
         Vector2 scrollSize = scroll_rcf.sizeDelta;
-        scroll_rcf.sizeDelta = new Vector2(scrollSize.x, scrollSize.y * Screen.height / disW);
+        scroll_rcf.sizeDelta = new Vector2(scrollSize.x, scrollSize.y * Screen.height / refHeight);
         // Photo cells sit 20 units shorter than the strip and keep the screen aspect ratio.
         photoGrid.cellSize = new Vector2((scroll_rcf.sizeDelta.y - 20f) * screenW_H, scroll_rcf.sizeDelta.y - 20f);
     }
@@ -554,12 +554,12 @@ public class InspectionManager : MonoBehaviour
     {
         Vector2 imgOriSize = new Vector2(img.preferredWidth, img.preferredHeight);
         RectTransform rcf = img.GetComponent<RectTransform>();
-        float screenW_H = imgSize.x / imgOriSize.x;
-        float screenH_W = imgSize.y / imgOriSize.y;
+        float scaleX = imgSize.x / imgOriSize.x;
+        float scaleY = imgSize.y / imgOriSize.y;
         // With full false, the image fits inside imgSize. If preferred is 500x250 and the box is
         // 250x250, the ratios are 0.5 and 1, width controls, and the result is 250x125. With full
         // true, the image covers the box instead.
-        if (screenW_H > screenH_W == full)//宽度控制
+        if (scaleX > scaleY == full)//宽度控制
         {
             float rateY = imgOriSize.y / imgOriSize.x;
             rcf.sizeDelta = new Vector2(imgSize.x, imgSize.x * rateY);

@@ -333,12 +333,12 @@ public class JalvoriaServerManager : MonoBehaviour {
     private static IEnumerator DelayPost<T>(string url, Dictionary<string, string> dic, Action<bool, object> callback)
     {
         // The dictionary is sent as form fields, unlike the JSON overload below.
-        var _dic = new WWWForm();
+        var form = new WWWForm();
         foreach (var item in dic)
         {
-            _dic.AddField(item.Key, item.Value);
+            form.AddField(item.Key, item.Value);
         }
-        using (var request = UnityWebRequest.Post(url, _dic))
+        using (var request = UnityWebRequest.Post(url, form))
         {
             request.SetRequestHeader("Accept-Language", "zh-CN");
             // Before the first login or refresh, mAccessToken is null and no X-Auth-Token header
