@@ -26,7 +26,7 @@ public class ARHitTesting : MonoBehaviour
     public Pose GetHitTran(Vector3 touchPos)
     {
         // User type 1 skips plane detection and always uses the fixed-distance screen point.
-        if (TestHome.app.mUserType == 1) { return GetUsePose(touchPos); }
+        if (TestHome.app.mUserType == (int)UserType.Operator) { return GetUsePose(touchPos); }
         if (mRaycastManager.Raycast(touchPos, Hits, TrackableType.PlaneWithinPolygon | TrackableType.PlaneWithinBounds | TrackableType.FeaturePoint))
         {
             return Hits[0].pose;

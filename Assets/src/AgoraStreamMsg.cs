@@ -252,7 +252,7 @@ public class AgoraStreamMsg : MonoBehaviour
     {
         // Sends the same T=13 role message as SendUserType, but decides expert by F_UserRole being
         // "001".
-        string strData = "T=13;D=" + (DataManager.userInfo.F_UserRole == "001" ? 1 : 0);
+        string strData = "T=13;D=" + (DataManager.userInfo.F_UserRole == DataDef.USERROLE_EXPERT ? 1 : 0);
         AgoraManager.GetInstance().SendStreamMessage(strData, true);
     }
 

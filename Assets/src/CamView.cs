@@ -62,7 +62,7 @@ public class CamView : MonoBehaviour
             }
             // Main camera when user type 1 differs from draw-in-screen mode, otherwise the share
             // camera.
-            if ((TestHome.app.mUserType == 1) != Global.Ins.DrawTouSrc.mDrawInScreen)
+            if ((TestHome.app.mUserType == (int)UserType.Operator) != Global.Ins.DrawTouSrc.mDrawInScreen)
             {
                 return Camera.main;
             }
@@ -110,7 +110,7 @@ public class CamView : MonoBehaviour
     {
         get
         {
-            if (Global.Ins.IsShotsing && Global.Ins.mUserType == 0)
+            if (Global.Ins.IsShotsing && Global.Ins.mUserType == (int)UserType.Normal)
             {
                 return (Vector2)Input.mousePosition * ViewRadio;
             }
@@ -127,7 +127,7 @@ public class CamView : MonoBehaviour
     }
     public void OnStart()
     {
-        if (Global.Ins.mUserType == 0)
+        if (Global.Ins.mUserType == (int)UserType.Normal)
         {
             // User type 0 captures at a fixed width of 720 while keeping the screen aspect. For
             // example, 1080x2340 gives 720x1560.

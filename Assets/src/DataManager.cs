@@ -11,7 +11,7 @@ public class DataManager
 	/// <summary>
 	/// 专家角色
 	/// </summary>
-	public static bool isExpert { get { return userInfo.F_UserRole == "001"; } }
+	public static bool isExpert { get { return userInfo.F_UserRole == DataDef.USERROLE_EXPERT; } }
 
 	/// <summary>
 	/// 第一次启动标志

@@ -271,13 +271,13 @@ public class EnterpriseFileManager : MonoBehaviour
 
 					// When user type is 1, a model cannot be sent while static screen marking is
 					// on or AR is not playing.
-					if (Global.Ins.mUserType == 1 && Global.Ins.DrawTouSrc.mDrawInScreen && itemCode == "001")
+					if (Global.Ins.mUserType == (int)UserType.Operator && Global.Ins.DrawTouSrc.mDrawInScreen && itemCode == "001")
 					{//3D模型文件
 						SetEFileActive(false);
 						Global.Ins.FileTranMSrc.ShowTips("静态标注模式下无法发送模型文件");
 						return;
 					}
-					if (Global.Ins.mUserType == 1 && Global.Ins.mPlayingAR == false && itemCode == "001")
+					if (Global.Ins.mUserType == (int)UserType.Operator && Global.Ins.mPlayingAR == false && itemCode == "001")
 					{
 						Global.Ins.FileTranMSrc.ShowTips("激光笔模式下无法发送模型文件");
 						return;

@@ -28,7 +28,7 @@ public class Global : MonoBehaviour
         get
         {
             // Keeps the screen aspect at a fixed width of 720; for example, 1080x1920 gives 1280.
-            return (int)(Screen.height * 720 / (float)Screen.width);
+            return (int)(Screen.height * ShareWidth / (float)Screen.width);
         }
     }
     /// <summary>
@@ -45,7 +45,7 @@ public class Global : MonoBehaviour
     {
         // True when the user type is 1 and drawing in screen is on, or when the type is not 1 and
         // drawing in screen is off.
-        get { return TestHome.app.mUserType == 1 == Ins.DrawTouSrc.mDrawInScreen; }
+        get { return TestHome.app.mUserType == (int)UserType.Operator == Ins.DrawTouSrc.mDrawInScreen; }
     }
     /// <summary>
     /// 画面视角，竖版或横版
@@ -149,14 +149,14 @@ public class Global : MonoBehaviour
             mAllUserDic.Add(uid, type);
             // The user view is only added for a newly seen uid, while the main view check below
             // runs on every call.
-            if (mUserType == 1 && type == 0)
+            if (mUserType == (int)UserType.Operator && type == (int)UserType.Normal)
             {
                 MyLog.Log("添加用户视窗");
                 UserViewMan.AddUserInfo(uid);
             }
             MyLog.ClearLog("添加用户类型");
         }
-        if (mUserType == 1 && type == 0)
+        if (mUserType == (int)UserType.Operator && type == (int)UserType.Normal)
         {
             // AddRemoteView is expected to create mMainUserInfo; the next line dereferences it
             // without another null check.
