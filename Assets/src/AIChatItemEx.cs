@@ -73,8 +73,7 @@ public class AIChatItemEx : MonoBehaviour
         _textName.text = name;
         // The time shown is when the item was filled, not when the answer was produced.
         _textTime.text = $"{DateTime.Now:yyyy-MM-dd HH:mm:ss}";
-        var tstr = Path.GetFileName(data.answer.value);
-        _textImgName.text = tstr;
+        _textImgName.text = Path.GetFileName(data.answer.value);
         StartDownload();
 
     }

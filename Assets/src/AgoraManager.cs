@@ -516,8 +516,7 @@ public class AgoraManager : MonoBehaviour
     {
         //第一个参数表示是否需要保证指令质量，第二个参数表示是否保证指令同步-此处表示必需保证信令质量并且需要保证信令同步。
 
-        int streamId = mRtcEngine.CreateDataStream(true, true);
-        return streamId;
+        return mRtcEngine.CreateDataStream(true, true);
     }
     /// <summary>
     /// 发送指令消息
@@ -532,9 +531,7 @@ public class AgoraManager : MonoBehaviour
         //向远端发送指令，不能保证对方收到
         int ss = common ? mDSID : mRoleDSID;
 
-        int s = mRtcEngine.SendStreamMessage(ss, _data);
-
-        return s;
+        return mRtcEngine.SendStreamMessage(ss, _data);
     }
 
     //指令状态广播

@@ -740,11 +740,10 @@ public class CDrawLineForMessage : MonoBehaviour
         foreach (var _point in _points)
         {
             _temp.positionCount++;
-            Vector3 point = (Vector3)_point;
             // Each received screen point is projected 1 unit in front of CamView.Cam. It is then
             // converted into the line's parent space, which suits useWorldSpace = false.
             Vector3 newPos = CamView.Cam.ScreenToWorldPoint(
-                new Vector3(point.x, point.y, 1f));
+                new Vector3(_point.x, _point.y, 1f));
             newPos = _temp.transform.parent.InverseTransformPoint(newPos);
             _temp.SetPosition(_temp.positionCount - 1, newPos);
         }

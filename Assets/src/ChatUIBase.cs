@@ -451,8 +451,7 @@ public class ChatUIBase : MonoBehaviour
                 androidView.Call("getWindowVisibleDisplayFrame", rect);
                 // Keyboard height is the screen height minus the visible frame's height, plus the
                 // decor view's height.
-                int height = Display.main.systemHeight - rect.Call<int>("height") + stateBarHeight;
-                return height;
+                return Display.main.systemHeight - rect.Call<int>("height") + stateBarHeight;
             }
         }
     }

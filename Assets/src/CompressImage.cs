@@ -20,7 +20,7 @@ public class CompressImage
     {
         if (h == 0)
         {
-            h = (int)((float)tex.height * (float)w / (float)tex.width);
+            h = (int)((float)tex.height * w / tex.width);
         }
         int w0 = tex.width;
         int h0 = tex.height;

@@ -291,9 +291,7 @@ public class FileViewManager : MonoBehaviour
         //设置图标
         if (mFileIconList.Count > (int)_fileData.Type)
         {
-            var tIconIndex = (int)_fileData.Type;
-            Sprite tTempSprite = mFileIconList[tIconIndex];
-            _obj.transform.Find("Icon").GetComponent<Image>().sprite = tTempSprite;
+            _obj.transform.Find("Icon").GetComponent<Image>().sprite = mFileIconList[(int)_fileData.Type];
         }
 
         //设置文件名称
@@ -475,8 +473,7 @@ public class FileViewManager : MonoBehaviour
         // A blank 4x4 texture used only as a fill shape. The overlay gets its color from
         // Image.color.
         Texture2D t = new Texture2D(4, 4, TextureFormat.ARGB32, false);
-        Sprite rSprite = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
-        return rSprite;
+        return Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
     }
 
     private void SetRectSize(Transform _tran, Vector2 _size)

@@ -202,7 +202,6 @@ public class GetTokenOnAwake : MonoBehaviour
     {
         //防止异常
         bool isException = false;
-        string VALUE = bundId;
         //此处用于Android手机（小米，华为）定向跳转应用
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
@@ -212,7 +211,7 @@ public class GetTokenOnAwake : MonoBehaviour
         {
             // If the package is not installed, getLaunchIntentForPackage returns null rather than
             // throwing, so startActivity below is the call that fails.
-            intent = packageManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", VALUE);
+            intent = packageManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", bundId);
             Debug.Log("没Try到");
         }
         catch (System.Exception e)

@@ -223,13 +223,10 @@ public class JalvoriaServerManager : MonoBehaviour {
     {
         string url = HttpDomName + "/portal/arexpert/ar/order/video/upload/path";
 
-        string srvNo = id;
-        string videoPath = path;
-
         var dic = new Dictionary<string, string>
         {
-            { "srvNo", srvNo },
-            { "videoPath", videoPath }
+            { "srvNo", id },
+            { "videoPath", path }
         };
         SYWebRequestPost<bool>(url, dic, callback);
     }

@@ -43,7 +43,6 @@ public class QRcodeScanning : MonoBehaviour
         // Shifts from the pivot to the lower-left corner, e.g. center 400,300 with size 200×100
         // gives 300,250.
         var target = new Vector2(worldPos.x - mRectTran.rect.size.x / 2, worldPos.y - mRectTran.rect.size.y / 2);
-        target = new Vector2(worldPos.x - mRectTran.rect.size.x / 2, worldPos.y - mRectTran.rect.size.y / 2);
         //设置截屏范围
         mRect = new Rect((int)target.x, (int)target.y, (int)mRectTran.rect.size.x, (int)mRectTran.rect.size.y);
         //创建贴图
