@@ -41,11 +41,11 @@ public class RemoteUIManager : MonoBehaviour
         //打开聊天界面
         mTipsTxt.transform.parent.transform.GetComponent<Button>().onClick.AddListener(()=> Global.Ins.ChatUIMan.ShowChatList());
 
-        RectTransform wiuBg = mTipsTxt.transform.parent.GetComponent<RectTransform>();
+        RectTransform tipsBg = mTipsTxt.transform.parent.GetComponent<RectTransform>();
         // Records the top edge of the tips background (centre y plus half its height).
         // AdjustTipsSize keeps this edge fixed while the height changes. For example, y = -100 and
         // height 200 give a top edge of 0.
-        mStartTipsY = wiuBg.localPosition.y + wiuBg.sizeDelta.y / 2;
+        mStartTipsY = tipsBg.localPosition.y + tipsBg.sizeDelta.y / 2;
         mRemoteIcon = transform.Find("RemoteIcon");
         InitRemoteIcon();
 
@@ -938,16 +938,16 @@ public class RemoteUIManager : MonoBehaviour
         }
     }
     public void AdjustTipsSize() {
-        RectTransform wiuBg = mTipsTxt.GetComponent<RectTransform>();
-        Vector2 curSize = wiuBg.rect.size;
-        wiuBg.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, curSize.x);
+        RectTransform tipsTextRect = mTipsTxt.GetComponent<RectTransform>();
+        Vector2 curSize = tipsTextRect.rect.size;
+        tipsTextRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, curSize.x);
         float tTipsTxtH = mTipsTxt.preferredHeight;
         //限制区域尺寸
         tTipsTxtH = Mathf.Max(160, tTipsTxtH);
         tTipsTxtH = Mathf.Min(300, tTipsTxtH);
-        wiuBg.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, tTipsTxtH);
+        tipsTextRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, tTipsTxtH);
         RectTransform rectParent = mTipsTxt.transform.parent.GetComponent<RectTransform>();
-        rectParent.sizeDelta = new Vector2(wiuBg.sizeDelta.x, tTipsTxtH);
+        rectParent.sizeDelta = new Vector2(tipsTextRect.sizeDelta.x, tTipsTxtH);
         // Moves the centre down by half the new height so the top edge stays at mStartTipsY. For
         // example, with mStartTipsY 0 and height 300, the centre goes to -150.
         rectParent.localPosition = new Vector3(rectParent.localPosition.x, -tTipsTxtH/2 + mStartTipsY);

@@ -24,7 +24,7 @@ public class RetrieveExpertList : MonoBehaviour
     /// Maps each pooled call button to the expert it currently shows; rows are reused, so the entry
     /// is overwritten on every refresh.
     /// </summary>
-    private Dictionary<Button, UserInfo> mExpertIdDic = new Dictionary<Button, UserInfo>();
+    private Dictionary<Button, UserInfo> mExpertDic = new Dictionary<Button, UserInfo>();
 
     private GroupSize mGroup;
 
@@ -139,15 +139,15 @@ public class RetrieveExpertList : MonoBehaviour
 
         // The listener is attached only the first time a button is seen; after that only the
         // mapped expert changes, so a click invites whoever the row shows now.
-        if (!mExpertIdDic.ContainsKey(callBtn))
+        if (!mExpertDic.ContainsKey(callBtn))
         {
-            mExpertIdDic.Add(callBtn, info);
+            mExpertDic.Add(callBtn, info);
             callBtn.onClick.RemoveAllListeners();
             callBtn.onClick.AddListener(() => { RetrieveExpert(callBtn); });
         }
         else
         {
-            mExpertIdDic[callBtn] = info;
+            mExpertDic[callBtn] = info;
         }
 
         root.gameObject.SetActive(true);
@@ -158,21 +158,21 @@ public class RetrieveExpertList : MonoBehaviour
     //邀人进入房间
     private void RetrieveExpert(Button btn)
     {
-        if (mExpertIdDic.ContainsKey(btn))
+        if (mExpertDic.ContainsKey(btn))
         {
             ServerManager.InviteIntoRoom((bool res, object data) =>
             {
                 if (res)
                 {
                     Alert.Show("邀请成功");
-                    EventCenter.DispatchEvent("RoomUser_Invitation", mExpertIdDic[btn]);
+                    EventCenter.DispatchEvent("RoomUser_Invitation", mExpertDic[btn]);
 
                 }
                 else
                 {
                     Alert.Show("邀请失败\n" + data.ToString());
                 }
-            }, mExpertIdDic[btn].F_UniqueCode);
+            }, mExpertDic[btn].F_UniqueCode);
         }
 
         // The list closes straight away; the invite result arrives later as an alert.

@@ -58,19 +58,18 @@ public class RoomInvitationList : MonoBehaviour
 
     void CheckInvitationList(List<ExpertRoleInfo> info)
     {
-        bool hasNotFind = false;
+        bool anyRemoved = false;
         foreach (ExpertRoleInfo _i in info)
         {
             if (mInvitationDic.ContainsKey(_i.F_UniqueCode))
             {
                 mInvitationDic.Remove(_i.F_UniqueCode);
-                // The flag actually means that at least one invitee was found in the room and
-                // removed, so the list needs redrawing.
-                hasNotFind = true;
+                // An invitee is now in the room, so the list needs redrawing.
+                anyRemoved = true;
             }
         }
 
-        if (hasNotFind)
+        if (anyRemoved)
         {
             // The redraw requests room info again and this check runs again; that stops only when
             // no more invitees are removed.

@@ -29,12 +29,12 @@ public class SYHallUIManager : MonoBehaviour {
         var ipt = questionUI.Find("InputField").GetComponent<InputField>();
         questionUI.Find("BtnRoot/Start").GetComponent<Button>().onClick.AddListener(() =>
         {
-            // The room number is read when the button is clicked, not when the listener is added.
-            string roomId = ipt.text;
+            // The question is read when the button is clicked, not when the listener is added.
+            string question = ipt.text;
             SYLoadManager.Ins.LoadScene(MyScene.UserListScene, ()=>{
                 // The call is made after the scene has loaded, and it passes the order picked at
                 // that moment.
-                SYPubRoomManager.Ins.SwitchToVisit(roomId,mCurrOrder.srvNo,mCurrOrder.processTypeDesc);
+                SYPubRoomManager.Ins.SwitchToVisit(question,mCurrOrder.srvNo,mCurrOrder.processTypeDesc);
             });
         });
     }

@@ -423,9 +423,9 @@ public class SYServerManager : MonoBehaviour
         string jsonString = await SYWebRequestGet(url);
         if (jsonString.StartsWith("HttpWebRequestError:"))
             return;
-        RequestData<ScanData> aichat = JsonUtility.FromJson<RequestData<ScanData>>(jsonString);
+        RequestData<ScanData> result = JsonUtility.FromJson<RequestData<ScanData>>(jsonString);
         mTaskList.Add(() => {
-            callback?.Invoke(aichat);
+            callback?.Invoke(result);
         });
     }
     /// <summary>
@@ -439,9 +439,9 @@ public class SYServerManager : MonoBehaviour
         string jsonString = await SYWebRequestGet(url);
         if (jsonString.StartsWith("HttpWebRequestError:"))
             return;
-        RequestData<RTDataDTO> aichat = JsonUtility.FromJson<RequestData<RTDataDTO>>(jsonString);
+        RequestData<RTDataDTO> result = JsonUtility.FromJson<RequestData<RTDataDTO>>(jsonString);
         mTaskList.Add(() => {
-            callback?.Invoke(aichat);
+            callback?.Invoke(result);
         });
     }
     /// <summary>
@@ -465,9 +465,9 @@ public class SYServerManager : MonoBehaviour
         string jsonString = await SYWebRequestGet(url);
         if (jsonString.StartsWith("HttpWebRequestError:"))
             return;
-        RequestData<List<OrderDTO>> aichat = JsonUtility.FromJson<RequestData<List<OrderDTO>>>(jsonString);
+        RequestData<List<OrderDTO>> result = JsonUtility.FromJson<RequestData<List<OrderDTO>>>(jsonString);
         mTaskList.Add(() => {
-            callback?.Invoke(aichat);
+            callback?.Invoke(result);
         });
     }
     /// <summary>
@@ -482,17 +482,17 @@ public class SYServerManager : MonoBehaviour
         srvNoId = id;
         string url = HttpDomName + GetCosInfoAPI + "?srvNo=" + Uri.EscapeDataString(id ?? "");
         string jsonString = await SYWebRequestGet(url);
-        RequestData<CosInfoData> aichat = jsonString.StartsWith("HttpWebRequestError:") ? null : JsonUtility.FromJson<RequestData<CosInfoData>>(jsonString);
+        RequestData<CosInfoData> result = jsonString.StartsWith("HttpWebRequestError:") ? null : JsonUtility.FromJson<RequestData<CosInfoData>>(jsonString);
         // This call must complete before UpLoadVideoByCos, which reads bucket, keys, region, token
         // and base path from these fields.
-        if (aichat != null && aichat.data != null)
+        if (result != null && result.data != null)
         {
-            bucket = aichat.data.bucketName;
-            secretId = aichat.data.tmpSecretId;
-            secretKey = aichat.data.tmpSecretKey;
-            region = aichat.data.region;
-            tmpToken = aichat.data.sessionToken;
-            videoBasePath = aichat.data.videoBasePath;
+            bucket = result.data.bucketName;
+            secretId = result.data.tmpSecretId;
+            secretKey = result.data.tmpSecretKey;
+            region = result.data.region;
+            tmpToken = result.data.sessionToken;
+            videoBasePath = result.data.videoBasePath;
         }
         Debug.Log(jsonString);
         // Invoked directly, not through the task queue, unlike the other request methods.
@@ -624,9 +624,9 @@ public class SYServerManager : MonoBehaviour
         string jsonString = await SYWebRequestPost(url, null, dic);
         if (jsonString.StartsWith("HttpWebRequestError:"))
             return;
-        RequestData<bool> aichat = JsonUtility.FromJson<RequestData<bool>>(jsonString);
+        RequestData<bool> result = JsonUtility.FromJson<RequestData<bool>>(jsonString);
         mTaskList.Add(() => {
-            callback?.Invoke(aichat);
+            callback?.Invoke(result);
         });
         Debug.Log(jsonString);
     }
@@ -649,9 +649,9 @@ public class SYServerManager : MonoBehaviour
         string jsonString = await SYWebRequestGet(url);
         if (jsonString.StartsWith("HttpWebRequestError:"))
             return;
-        RequestData<List<AreasDTO>> aichat = JsonUtility.FromJson<RequestData<List<AreasDTO>>>(jsonString);
+        RequestData<List<AreasDTO>> result = JsonUtility.FromJson<RequestData<List<AreasDTO>>>(jsonString);
         mTaskList.Add(() => {
-            callback?.Invoke(aichat);
+            callback?.Invoke(result);
         });
     }
     /// <summary>
@@ -664,9 +664,9 @@ public class SYServerManager : MonoBehaviour
         string jsonString = await SYWebRequestGet(url);
         if (jsonString.StartsWith("HttpWebRequestError:"))
             return;
-        RequestData<List<ProductDTO>> aichat = JsonUtility.FromJson<RequestData<List<ProductDTO>>>(jsonString);
+        RequestData<List<ProductDTO>> result = JsonUtility.FromJson<RequestData<List<ProductDTO>>>(jsonString);
         mTaskList.Add(() => {
-            callback?.Invoke(aichat);
+            callback?.Invoke(result);
         });
     }
     /// <summary>
@@ -680,9 +680,9 @@ public class SYServerManager : MonoBehaviour
         string jsonString = await SYWebRequestGet(url);
         if (jsonString.StartsWith("HttpWebRequestError:"))
             return;
-        RequestData<List<ProductTypeDTO>> aichat = JsonUtility.FromJson<RequestData<List<ProductTypeDTO>>>(jsonString);
+        RequestData<List<ProductTypeDTO>> result = JsonUtility.FromJson<RequestData<List<ProductTypeDTO>>>(jsonString);
         mTaskList.Add(() => {
-            callback?.Invoke(aichat);
+            callback?.Invoke(result);
         });
     }
     /// <summary>
@@ -705,9 +705,9 @@ public class SYServerManager : MonoBehaviour
         string jsonString = await SYWebRequestGet(url);
         if (jsonString.StartsWith("HttpWebRequestError:"))
             return;
-        RequestData<List<JalvoriaDivisionDTO>> aichat = JsonUtility.FromJson<RequestData<List<JalvoriaDivisionDTO>>>(jsonString);
+        RequestData<List<JalvoriaDivisionDTO>> result = JsonUtility.FromJson<RequestData<List<JalvoriaDivisionDTO>>>(jsonString);
         mTaskList.Add(() => {
-            callback?.Invoke(aichat);
+            callback?.Invoke(result);
         });
     }
     /// <summary>
@@ -720,9 +720,9 @@ public class SYServerManager : MonoBehaviour
         string jsonString = await SYWebRequestGet(url);
         if (jsonString.StartsWith("HttpWebRequestError:"))
             return;
-        RequestData<List<JalvoriaOrgDefDTO>> aichat = JsonUtility.FromJson<RequestData<List<JalvoriaOrgDefDTO>>>(jsonString);
+        RequestData<List<JalvoriaOrgDefDTO>> result = JsonUtility.FromJson<RequestData<List<JalvoriaOrgDefDTO>>>(jsonString);
         mTaskList.Add(() => {
-            callback?.Invoke(aichat);
+            callback?.Invoke(result);
         });
     }
     /// <summary>
@@ -735,15 +735,15 @@ public class SYServerManager : MonoBehaviour
         // Same endpoint as GetDivisionOrg, read into a different entry type.
         string url = HttpDomName + GetDivisionOrgApi + "?divisionId=" + Uri.EscapeDataString(divisionId ?? "");
         string jsonString = await SYWebRequestGet(url);
-        RequestData<List<OrgDefDTO>> aichat = jsonString.StartsWith("HttpWebRequestError:") ? null : JsonUtility.FromJson<RequestData<List<OrgDefDTO>>>(jsonString);
-        for (int i = 0; aichat != null && aichat.data != null && i < aichat.data.Count; i++)
+        RequestData<List<OrgDefDTO>> result = jsonString.StartsWith("HttpWebRequestError:") ? null : JsonUtility.FromJson<RequestData<List<OrgDefDTO>>>(jsonString);
+        for (int i = 0; result != null && result.data != null && i < result.data.Count; i++)
         {
             // Each entry is stamped with the requested division so callers can tell which division
             // a list belongs to.
-            aichat.data[i].divisionId= divisionId;
+            result.data[i].divisionId= divisionId;
         }
         mTaskList.Add(() => {
-            callback?.Invoke(aichat);
+            callback?.Invoke(result);
         });
     }
 

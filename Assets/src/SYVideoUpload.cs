@@ -427,7 +427,7 @@ public partial class SYVideoUpload : MonoBehaviour
             long loops = chunks;
 
 
-            long toltalSize = 0;
+            long chunkBytes = 0;
 
             int i = 0;
 
@@ -447,27 +447,27 @@ public partial class SYVideoUpload : MonoBehaviour
                         // 读取缓冲区
                         byte[] buffer = new byte[i == loops - 1 ? lastChunkSize : _filePackageSize];
 
-                        int tympResult = 0;
+                        int readCount = 0;
                         using (FileStream stream1 = new FileStream(tempFileName, FileMode.Create, FileAccess.Write))
                         {
                             using (BinaryWriter writer = new BinaryWriter(stream1))
                             {
                                 // 包大小，读取之前的位置作为 Chunk 的大小
-                                tympResult = reader.Read(buffer, 0, buffer.Length);
+                                readCount = reader.Read(buffer, 0, buffer.Length);
                                 // A read of zero bytes means the offset is at or past the end of
                                 // the file, and the upload stops with a failure.
-                                if (tympResult == 0)
+                                if (readCount == 0)
                                 {
                                     callbackRslt?.Invoke(false, "读取文件失败");
                                     return;
                                 }
 
                                 // 将读取的内容写到临时文件中、
-                                writer.Write(buffer, 0, tympResult);
+                                writer.Write(buffer, 0, readCount);
                             }
                         }
                         // 在将读取之前的位置作为一个 Chunk 的大小
-                        toltalSize = tympResult;
+                        chunkBytes = readCount;
                     }
                 }
 
@@ -509,7 +509,7 @@ public partial class SYVideoUpload : MonoBehaviour
                         param1.Add("size", fileSize.ToString());
                         // chunkSize is the number of bytes actually read for this slice, which can
                         // be less than the buffer length.
-                        param1.Add("chunkSize", toltalSize.ToString());
+                        param1.Add("chunkSize", chunkBytes.ToString());
                         foreach (string key in param1.Keys)
                         {
                             string item = string.Format(format, key, param1[key]);

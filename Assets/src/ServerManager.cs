@@ -954,9 +954,9 @@ public class ServerManager : MonoBehaviour
     private static IEnumerator DelayPost<T>(string url, Dictionary<string, string> dic, Action<bool, object> callback)
     {
         WWWForm form = new WWWForm();
-        foreach (KeyValuePair<string, string> VARIABLE in dic)
+        foreach (KeyValuePair<string, string> pair in dic)
         {
-            form.AddField(VARIABLE.Key, VARIABLE.Value);
+            form.AddField(pair.Key, pair.Value);
         }
 
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))

@@ -257,12 +257,12 @@ public class ServerMessManager : MonoBehaviour
     string CreateCachePath(string _folderName)
     {
 
-        string imgPath = Application.persistentDataPath + "/" + _folderName + "/";
+        string folderPath = Application.persistentDataPath + "/" + _folderName + "/";
         if (!Directory.Exists(Application.persistentDataPath + "/" + _folderName + "/"))
         {
             Directory.CreateDirectory(Application.persistentDataPath + "/" + _folderName + "/");
         }
-        return imgPath;
+        return folderPath;
     }
 
     public void ClearCache()

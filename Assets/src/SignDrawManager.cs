@@ -232,8 +232,7 @@ public class SignDrawManager : MonoBehaviour
             if (isHit && m_onTouchHitInfo.collider.tag== "plane")
             {
                 mDrawObj.transform.position = m_onTouchHitInfo.point;
-                var right = Vector3.forward;
-                Quaternion rotation = Quaternion.FromToRotation(right, m_onTouchHitInfo.normal);
+                Quaternion rotation = Quaternion.FromToRotation(Vector3.forward, m_onTouchHitInfo.normal);
                 mDrawObj.transform.eulerAngles = rotation.eulerAngles;
             }
         }
@@ -252,13 +251,13 @@ public class SignDrawManager : MonoBehaviour
             _count = int.MaxValue;
             NumID = 1;
         }
-        int childID = SignRoot.transform.childCount;
+        int childCount = SignRoot.transform.childCount;
         int step = 0;
-        for (int i = 1; i <= childID && step < _count; i++)
+        for (int i = 1; i <= childCount && step < _count; i++)
         {
-            if (childID - i >= 0)
+            if (childCount - i >= 0)
             {
-                GameObject r_obj = SignRoot.transform.GetChild(childID - i).gameObject;
+                GameObject r_obj = SignRoot.transform.GetChild(childCount - i).gameObject;
                 if (r_obj.GetComponent<SignMapping>() != null)
                 {
                     // A SignMapping child absorbs undo steps until its own Revoke returns false.

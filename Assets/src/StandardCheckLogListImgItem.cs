@@ -90,10 +90,10 @@ public class StandardCheckLogListImgItem : UIListItemRenderer
 
         if (_img.gameObject.activeSelf)
         {
-            UIViewerImageInfo dic = new UIViewerImageInfo();
-            dic.sprite = _img.sprite;
-            dic.desc = (_data as StandardCheckStepInfo).Intro;
-            UIManager.Show("UIViewerImage", dic);
+            UIViewerImageInfo info = new UIViewerImageInfo();
+            info.sprite = _img.sprite;
+            info.desc = (_data as StandardCheckStepInfo).Intro;
+            UIManager.Show("UIViewerImage", info);
         }
     }
 }
