@@ -79,7 +79,7 @@ public class MainMenuManager : MonoBehaviour
             SYLoadManager.Ins.Role = SYLoadManager.RoleType.Expert;
             SYLoadManager.Ins.LoginTemp(() =>
             {
-                SetRoleAndJoin(1);
+                SetRoleAndJoin((int)SYLoadManager.RoleType.Expert);
             });
         });
         //普通用户
@@ -90,7 +90,7 @@ public class MainMenuManager : MonoBehaviour
             SYLoadManager.Ins.LoginTemp(() =>
             {
                 //普通用户
-                SetRoleAndJoin(0);
+                SetRoleAndJoin((int)SYLoadManager.RoleType.User);
             });
         });
 
@@ -101,7 +101,7 @@ public class MainMenuManager : MonoBehaviour
 
         // Role 1 (expert) leaves for the user list scene; any other value stays here and shows the
         // main menu.
-        if (role == 1)
+        if (role == (int)SYLoadManager.RoleType.Expert)
             SYLoadManager.Ins.LoadScene(MyScene.UserListScene, null);
         else
             mMainRoot.gameObject.SetActive(true);

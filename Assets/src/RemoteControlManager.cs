@@ -197,11 +197,11 @@ public partial class RemoteControlManager : MonoBehaviour
 		}
 		Global.Ins.RemoteTMSrc.mRevokeBtn.GetComponent<Button>().onClick.AddListener(delegate
 		{
-			SendBtnMessage(21);
+			SendBtnMessage((int)ButtonCmdState.REVOKE);
 		});
 		Global.Ins.RemoteTMSrc.mClearBtn.GetComponent<Button>().onClick.AddListener(delegate
 		{
-			SendBtnMessage(22);
+			SendBtnMessage((int)ButtonCmdState.CLEAN);
 		});
 	}
 
@@ -267,12 +267,12 @@ public partial class RemoteControlManager : MonoBehaviour
 	//验证指令是否应该处理
 	private bool CheckMessToDo(uint _userId, int messType)
 	{
-		if (messType == 40 || messType == 12 || messType == 13)
+		if (messType == (int)SendCmdState.QUIT || messType == (int)SendCmdState.CONTROLLER || messType == (int)SendCmdState.UserType)
 			return true;
 		if (!Global.Ins.mRemoteMatchDic.ContainsKey(_userId) && (!Global.Ins.mRemoteMatchDic.ContainsKey(Global.Ins.mUserId) || Global.Ins.mRemoteMatchDic[Global.Ins.mUserId] != _userId))
 		{
 			MyLog.Log("不存在指令对象");
-			if (messType != 12 && messType != 13)
+			if (messType != (int)SendCmdState.CONTROLLER && messType != (int)SendCmdState.UserType)
 			{
 				return false;
 			}
@@ -280,7 +280,7 @@ public partial class RemoteControlManager : MonoBehaviour
 		else if (mUserType == USERTYPE.ANCTOR && Global.Ins.mRemoteMatchDic.ContainsKey(_userId) && Global.Ins.mRemoteMatchDic[_userId] != Global.Ins.mUserId)
 		{
 			MyLog.Log("指令对象不匹配");
-			if (messType != 12 && messType != 13)
+			if (messType != (int)SendCmdState.CONTROLLER && messType != (int)SendCmdState.UserType)
 			{
 				return false;
 			}
@@ -288,7 +288,7 @@ public partial class RemoteControlManager : MonoBehaviour
 		else if (mUserType == USERTYPE.EXPERT && !Global.Ins.mRemoteMatchDic.ContainsKey(Global.Ins.mUserId))
 		{
 			MyLog.Log("未添加指令权限");
-			if (messType != 12 && messType != 13)
+			if (messType != (int)SendCmdState.CONTROLLER && messType != (int)SendCmdState.UserType)
 			{
 				return false;
 			}
@@ -296,7 +296,7 @@ public partial class RemoteControlManager : MonoBehaviour
 		else if (mUserType == USERTYPE.EXPERT && Global.Ins.mRemoteMatchDic.ContainsKey(Global.Ins.mUserId) && Global.Ins.mRemoteMatchDic[Global.Ins.mUserId] != _userId)
 		{
 			MyLog.Log("指令所有权不匹配");
-			if (messType != 12 && messType != 13)
+			if (messType != (int)SendCmdState.CONTROLLER && messType != (int)SendCmdState.UserType)
 			{
 				return false;
 			}
@@ -414,7 +414,7 @@ public partial class RemoteControlManager : MonoBehaviour
 					{
 						Global.Ins.RemoArConSrc.SwitchAR(isPlaying, mesData.D + 1, () =>
 						{
-							string mData = "T=9;D=" + (mesData.D + 2).ToString();
+							string mData = "T=" + (int)SendCmdState.AR_STATE + ";D=" + (mesData.D + 2).ToString();
 							TestHome.app.SendStreamMessage(mDSID, mData);
 						});
 					}
@@ -534,7 +534,7 @@ public partial class RemoteControlManager : MonoBehaviour
 	//显示数据表
 	public void SendShowTRData(string id)
 	{
-		string str = "T=50;F=" + id;
+		string str = "T=" + (int)SendCmdState.View_TechnicalDocs + ";F=" + id;
 		TestHome.app.SendStreamMessage(Global.Ins.RemoteSrc.mDSID, str);
 	}
 	//签发标注指令发送

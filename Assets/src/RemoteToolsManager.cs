@@ -184,17 +184,17 @@ public class RemoteToolsManager : MonoBehaviour
             {
                 case "画笔":
                     item.Value.onClick.AddListener(() => {
-                        Global.Ins.DrawTouSrc.SetCurrentTool(0);
+                        Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.BRUSH);
                     });
                     break;
                 case "箭头":
                     item.Value.onClick.AddListener(() => {
-                        Global.Ins.DrawTouSrc.SetCurrentTool(1);
+                        Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.SIGN);
                     });
                     break;
                 case "顺序":
                     item.Value.onClick.AddListener(() => {
-                        Global.Ins.DrawTouSrc.SetCurrentTool(2);
+                        Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.NUMBER);
                     });
                     // The Btn's parent is the entry root, whose "Tools" child holds the numbered
                     // sub-buttons.
@@ -202,13 +202,13 @@ public class RemoteToolsManager : MonoBehaviour
                     break;
                 case "对错":
                     item.Value.onClick.AddListener(() => {
-						Global.Ins.DrawTouSrc.SetCurrentTool(3);
+						Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.RORW);
                     });
                     InitSonBtnEvent(item.Value.transform.parent.Find("Tools"));
                     break;
                 case "旋转":
                     item.Value.onClick.AddListener(() => {
-                        Global.Ins.DrawTouSrc.SetCurrentTool(4);
+                        Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.ROTATE);
                     });
                     InitSonBtnEvent(item.Value.transform.parent.Find("Tools"));
                     break;
@@ -222,7 +222,7 @@ public class RemoteToolsManager : MonoBehaviour
                         {
                             return;
                         }
-                        Global.Ins.DrawTouSrc.SetCurrentTool(5);
+                        Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.MODEL);
                         Global.Ins.FileTranMSrc.OpenModPanle();
                     });
                     break;

@@ -349,7 +349,7 @@ public class RemoteUIManager : MonoBehaviour
                     else if (modeView.name == "Revoke")
                     {
                         modeBtn.onClick.AddListener(() => {
-                            Global.Ins.RemoteSrc.SendBtnMessage(21);
+                            Global.Ins.RemoteSrc.SendBtnMessage((int)ButtonCmdState.REVOKE);
                             Global.Ins.DrawTouSrc.Revoke(1);
                         });
                     }
@@ -407,7 +407,7 @@ public class RemoteUIManager : MonoBehaviour
                                 Global.Ins.mBtnDic[btn.gameObject].SetChoiceUI();
                                 // Tells the remote side the mode has changed once SwitchAR
                                 // completes. "Screen" sends 4 in the same way.
-                                string mess = "T=9;D=" + 3;
+                                string mess = "T=" + (int)SendCmdState.AR_STATE + ";D=" + (int)ARState.ANNOTATION;
                                 TestHome.app.SendStreamMessage(Global.Ins.RemoteSrc.mDSID, mess);
                             });
                         });
@@ -420,7 +420,7 @@ public class RemoteUIManager : MonoBehaviour
                             {
                                 ShowChoiceIcon(btn.transform);
                                 Global.Ins.mBtnDic[btn.gameObject].SetChoiceUI();
-                                string mess = "T=9;D=" + 4;
+                                string mess = "T=" + (int)SendCmdState.AR_STATE + ";D=" + (int)ARState.HOVER;
                                 TestHome.app.SendStreamMessage(Global.Ins.RemoteSrc.mDSID, mess);
                             });
                         });
@@ -532,7 +532,7 @@ public class RemoteUIManager : MonoBehaviour
                             // In freeze-frame mode the brush header shows the temp icon and label
                             // instead of the ring.
                             ShowChoiceIcon(btn.transform, Global.Ins.IsShotsing);
-                            Global.Ins.RemoteSrc.SendBtnMessage(1);
+                            Global.Ins.RemoteSrc.SendBtnMessage((int)ButtonCmdState.DRAW);
                             Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.BRUSH);
                         });
                         break;
@@ -542,7 +542,7 @@ public class RemoteUIManager : MonoBehaviour
                         {
                             mCurToolBtn = btn;
                             ShowChoiceIcon(btn.transform);
-                            Global.Ins.RemoteSrc.SendBtnMessage(2);
+                            Global.Ins.RemoteSrc.SendBtnMessage((int)ButtonCmdState.ARROW);
                             Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.SIGN);
                         });
                         break;
@@ -899,7 +899,7 @@ public class RemoteUIManager : MonoBehaviour
             {
                 // The remote side is told to clear before the local marks are removed, and this
                 // only happens once the prompt is confirmed.
-                Global.Ins.RemoteSrc.SendBtnMessage(22);
+                Global.Ins.RemoteSrc.SendBtnMessage((int)ButtonCmdState.CLEAN);
                 Global.Ins.RevokeRemoteAll(0);
                 Global.Ins.DrawTouSrc.Revoke();
             });

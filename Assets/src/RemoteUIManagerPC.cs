@@ -614,7 +614,7 @@ public class RemoteUIManagerPC : RemoteUIManager
                 Global.Ins.RemoArConSrc.SwitchAR(false, 1, () =>
                 {
                     Global.Ins.mBtnDic[btn.gameObject].SetChoiceUI();
-                    string str = "T=9;D=" + 4;
+                    string str = "T=" + (int)SendCmdState.AR_STATE + ";D=" + (int)ARState.HOVER;
                     TestHome.app.SendStreamMessage(Global.Ins.RemoteSrc.mDSID, str);
                 });
                 break;
@@ -622,17 +622,17 @@ public class RemoteUIManagerPC : RemoteUIManager
                 Global.Ins.RemoArConSrc.SwitchAR(true, 0, () =>
                 {
                     Global.Ins.mBtnDic[btn.gameObject].SetChoiceUI();
-                    string str = "T=9;D=" + 3;
+                    string str = "T=" + (int)SendCmdState.AR_STATE + ";D=" + (int)ARState.ANNOTATION;
                     TestHome.app.SendStreamMessage(Global.Ins.RemoteSrc.mDSID, str);
                 });
                 break;
             case "Arrow":
-                Global.Ins.RemoteSrc.SendBtnMessage(2);
-                Global.Ins.DrawTouSrc.SetCurrentTool(1);
+                Global.Ins.RemoteSrc.SendBtnMessage((int)ButtonCmdState.ARROW);
+                Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.SIGN);
                 break;
             case "Brush":
-                Global.Ins.RemoteSrc.SendBtnMessage(1);
-                Global.Ins.DrawTouSrc.SetCurrentTool(0);
+                Global.Ins.RemoteSrc.SendBtnMessage((int)ButtonCmdState.DRAW);
+                Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.BRUSH);
                 break;
             case "Red":
             case "Green":
@@ -686,12 +686,12 @@ public class RemoteUIManagerPC : RemoteUIManager
                     // cases.
                     return;
                 }
-                Global.Ins.DrawTouSrc.SetCurrentTool(5);
+                Global.Ins.DrawTouSrc.SetCurrentTool((int)CDrawLineForTouch.CURRENTTOOL.MODEL);
                 Global.Ins.FileTranMSrc.OpenModPanle();//打开添加模型界面
 
                 break;
             case "Revoke":
-                Global.Ins.RemoteSrc.SendBtnMessage(21);
+                Global.Ins.RemoteSrc.SendBtnMessage((int)ButtonCmdState.REVOKE);
                 Global.Ins.DrawTouSrc.Revoke(1);
                 break;
             case "Clear":

@@ -552,7 +552,7 @@ public class RoomUserManager : MonoBehaviour
             {
                 // Codes 21 and 22 go over the wire, while the local Revoke takes 1 for one and 0
                 // for all. The two numberings differ.
-                int id = all == true ? 22 : 21;
+                int id = all ? (int)ButtonCmdState.CLEAN : (int)ButtonCmdState.REVOKE;
                 AgoraStreamMsg.GetInstance().SendBtnMessage(id);
             }
             if (mSignConDic[mUid].IsTouchDraw)
@@ -909,11 +909,11 @@ public class RoomUserManager : MonoBehaviour
         }
         else
         {
-            if (mData.B == 21)  // 撤销本人
+            if (mData.B == (int)ButtonCmdState.REVOKE)  // 撤销本人
             {
                 sign.Revoke(1);
             }
-            else if (mData.B == 22) // 撤销全部
+            else if (mData.B == (int)ButtonCmdState.CLEAN) // 撤销全部
             {
                 sign.Revoke(0);
             }

@@ -306,7 +306,7 @@ public class ShareScreManager : MonoBehaviour
         MyLog.Log("发送模式切换信息");
         int mode = _isAR ? 1 : 2;
         // The message is "T=9;D=1" for AR and "T=9;D=2" for laser pointer.
-        string str = "T=9;D=" + mode;//1AR，2激光
+        string str = "T=" + (int)SendCmdState.AR_STATE + ";D=" + mode;//1AR，2激光
         TestHome.app.SendStreamMessage(Global.Ins.RemoteSrc.mDSID,str);
 
         if (TestHome.app.mUserType == 1)
