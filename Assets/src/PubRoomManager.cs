@@ -636,7 +636,7 @@ public class PubRoomManager : MonoBehaviour
         }
         name.text = info.F_UserName;
         // Marks of zero or less show red, 1 (callable) green, anything higher blue.
-        int I_OnLine = int.Parse(info.F_UsingMark.ToString());
+        int I_OnLine = info.F_UsingMark;
         if (I_OnLine<=0)
         {
             ol_color.color = new Color(1, 0.2f, 0.2f, 1);

@@ -694,8 +694,7 @@ public partial class RemoteControlManager : MonoBehaviour
 		if (UserLoad.Ins.RunPaltform == Platform.PHONE)
 			return pos;
 		var rect = Global.Ins.ConViewSize.mRect;
-		float fourLarge = Screen.width;
-		Vector2 fourSize = (fourLarge * rect.rect.size / 1920);
+		Vector2 fourSize = (Screen.width * rect.rect.size / 1920);
 		if (Global.Ins.RemoteViewType == ViewType.Horizontal)
 			fourSize = (Screen.height * rect.rect.size / 1080);
 

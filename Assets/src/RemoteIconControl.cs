@@ -63,10 +63,8 @@ public class RemoteIconControl : MonoBehaviour
         if (mCurrShowType == SendFileType.None)return;
         Confirm.Show("是否要关闭对方显示的" + mMessDic[mCurrShowType], (obj) =>
         {
-            int index = 0;
             // The enum value is sent as the wire index, so these numbers must match the other end.
-            index = (int)mCurrShowType;
-            AgoraStreamMsg.GetInstance().SendCloseRemoteFile(index);
+            AgoraStreamMsg.GetInstance().SendCloseRemoteFile((int)mCurrShowType);
             mIconImg.enabled = false;
         }, null, null, "关闭", "取消");
     }

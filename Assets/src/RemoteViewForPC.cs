@@ -69,11 +69,11 @@ public class RemoteViewForPC : MonoBehaviour
             case ViewType.Horizontal:
                 // Keeps 16:9; a 1600 wide parent gives a height of 900. Vertical uses 9:16 of the
                 // parent height.
-                mViewRect.sizeDelta = new Vector2(mMaskRect.x, ((float)9 * mMaskRect.x / 16));
+                mViewRect.sizeDelta = new Vector2(mMaskRect.x, (9 * mMaskRect.x / 16));
                 break;
             //竖屏
             case ViewType.Vertical:
-                mViewRect.sizeDelta = new Vector2(((float)9 * mMaskRect.y / 16), mMaskRect.y);
+                mViewRect.sizeDelta = new Vector2((9 * mMaskRect.y / 16), mMaskRect.y);
                 break;
         }
     }

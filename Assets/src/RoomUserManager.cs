@@ -995,7 +995,6 @@ public class RoomUserManager : MonoBehaviour
         // free-mode bypass used for strokes does not apply here.
         if (mUserDic[mData.userId].sendTargets.ContainsKey(mUid) && mSignConDic.ContainsKey(mData.userId))  // 远端的目标是本机
         {
-            SignControlManager sign = mSignConDic[mData.userId];
             Confirm.Show("收到实时工况共享，是否要查看", (data) =>
             {
                 UIManager.Show("UITRData", mData.F);

@@ -93,17 +93,16 @@ public class SYPubRoomManager : MonoBehaviour
         VisitInfo = que;
         var ui = transform.Find("User1UIRoot");
         ui.gameObject.SetActive(true);
-        Transform wait = ui;
-        RectTransform rt = wait.GetComponent<RectTransform>();
+        RectTransform rt = ui.GetComponent<RectTransform>();
         rt.anchorMin = new Vector2(0, 0);
         rt.anchorMax = new Vector2(1, 1);
         rt.offsetMin = new Vector2(0, 0);
         rt.offsetMax = new Vector2(0, 0);
-        var Qui = wait.Find("Question");
+        var Qui = ui.Find("Question");
         Qui.gameObject.SetActive(true);
         Qui.Find("Text").GetComponent<Text>().text = que;
-        wait.Find("Agree").gameObject.SetActive(false);
-        var qBtn = wait.Find("Quit").GetComponent<Button>();
+        ui.Find("Agree").gameObject.SetActive(false);
+        var qBtn = ui.Find("Quit").GetComponent<Button>();
         // Centers Quit horizontally because the Agree button is hidden on this screen.
         qBtn.transform.position = new Vector3(Screen.width / 2f,qBtn.transform.position.y,0f);
         qBtn.onClick.AddListener(() => {
@@ -658,7 +657,7 @@ public class SYPubRoomManager : MonoBehaviour
             // A mark <= 0 shows red, 1 shows the call button in teal, and anything else shows
             // blue. The call button is visible only for mark 1. int.Parse throws if F_UsingMark is
             // not numeric.
-            var mark = int.Parse(item.F_UsingMark.ToString());
+            var mark = int.Parse(item.F_UsingMark);
             Color col ;
             if (mark <= 0)
             {

@@ -244,8 +244,8 @@ public class SYServerManager : MonoBehaviour
 
             StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("utf-8"));
             var rBackInfo = sr.ReadToEnd();
-            Debug.Log("响应报文：" + rBackInfo.ToString());
-            return rBackInfo.ToString();
+            Debug.Log("响应报文：" + rBackInfo);
+            return rBackInfo;
         }
         catch (WebException ex)
         {
@@ -286,8 +286,8 @@ public class SYServerManager : MonoBehaviour
             var response = await httpRequest.GetResponseAsync() as HttpWebResponse;
             StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("utf-8"));
             var rBackInfo = sr.ReadToEnd();
-            Debug.Log("响应报文：" + rBackInfo.ToString());
-            return rBackInfo.ToString();
+            Debug.Log("响应报文：" + rBackInfo);
+            return rBackInfo;
         }
         catch (WebException ex)
         {
@@ -452,7 +452,6 @@ public class SYServerManager : MonoBehaviour
     public async void GetOrder(bool isEvi, int orderType, Action<RequestData<List<OrderDTO>>> callback)
     {
         //orderType: 0:全部  1:待开始  2:进行中  3:已完成
-        int powerno = orderType;
         // Only the first page of 20 orders is requested; orders beyond the twentieth are not
         // fetched.
         int current = 1;
@@ -460,7 +459,7 @@ public class SYServerManager : MonoBehaviour
         string _url = isEvi ? GetOrderAPI : GetOrderAPI1;
         // orderType is passed through as orderClass: 0 all, 1 not started, 2 in progress, 3
         // finished.
-        string url = HttpDomName + _url + "?orderClass=" + powerno + "&current=" + current + "&size=" + size;
+        string url = HttpDomName + _url + "?orderClass=" + orderType + "&current=" + current + "&size=" + size;
 
         string jsonString = await SYWebRequestGet(url);
         if (jsonString.StartsWith("HttpWebRequestError:"))
@@ -508,13 +507,12 @@ public class SYServerManager : MonoBehaviour
         // "videos" and "a.mp4" give "videos/a.mp4".
         var _cosPath = videoBasePath + "/" + cosPath;
 
-        var localDstPath = _path; // 本地文件路径
-        if (!File.Exists(localDstPath))
+        if (!File.Exists(_path))
         {
             // A missing local file returns an empty key and nothing is uploaded.
             return "";
         }
-        COSXML.Model.Object.PutObjectRequest request = new COSXML.Model.Object.PutObjectRequest(bucket, _cosPath, localDstPath);
+        COSXML.Model.Object.PutObjectRequest request = new COSXML.Model.Object.PutObjectRequest(bucket, _cosPath, _path);
         request.SetCosProgressCallback(delegate (long completed, long total)
         {
             // The percentage is completed over total, for example 512 of 2048 bytes shows 25.
@@ -538,10 +536,8 @@ public class SYServerManager : MonoBehaviour
         try
         {
             // 这里以获取对象属性请求为例
-            string bucket = SYServerManager.bucket; //格式：BucketName-APPID
             // Keys are the full paths returned by putObject, base path included.
-            string key = _key; //对象在存储桶中的位置标识符，即对象键
-            COSXML.Model.Object.HeadObjectRequest request = new COSXML.Model.Object.HeadObjectRequest(bucket, key);
+            COSXML.Model.Object.HeadObjectRequest request = new COSXML.Model.Object.HeadObjectRequest(bucket, _key);
             // 执行请求
             COSXML.Model.Object.HeadObjectResult result = cosXml.HeadObject(request);
             // 请求成功
@@ -565,8 +561,6 @@ public class SYServerManager : MonoBehaviour
     /// <param name="callBack"></param>
     public void UpLoadVideoByCos(string cosPath, string _path,Action<string> callBack)
     {
-        // 服务器所处区域
-        string region = this.region;
         // 构造 CosXmlServiceConfig 对象，用于指定服务器所处区域、是否使用 https
         COSXML.CosXmlConfig cosXmlServiceConfig = new COSXML.CosXmlConfig.Builder()
           .SetRegion(region)
@@ -614,13 +608,11 @@ public class SYServerManager : MonoBehaviour
     public async void SetVoidPath(string id, string path, Action<RequestData<bool>> callback)
     {
         string url = HttpDomName + SetVoidPathAPI;
-        string srvid = id;
-        string tmpPath = path;
         Dictionary<string, string> dic = new Dictionary<string, string>();
         // Reports the uploaded object key for the service number so the backend records where the
         // video is stored.
-        dic.Add("srvNo", srvid);
-        dic.Add("videoPath", tmpPath);
+        dic.Add("srvNo", id);
+        dic.Add("videoPath", path);
         string jsonString = await SYWebRequestPost(url, null, dic);
         if (jsonString.StartsWith("HttpWebRequestError:"))
             return;

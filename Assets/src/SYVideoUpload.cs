@@ -423,21 +423,15 @@ public partial class SYVideoUpload : MonoBehaviour
 
 
 
-            // 分块总数
-            long loops = chunks;
-
-
             long chunkBytes = 0;
 
             int i = 0;
 
             
 
-            while (i < loops)
+            while (i < chunks)
             {
-                var inputFile = fileName;
-
-                using (FileStream stream = new FileStream(inputFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     // The product is computed as a long, so slice offsets at or past 2 GB stay
                     // valid.
@@ -445,7 +439,7 @@ public partial class SYVideoUpload : MonoBehaviour
                     using (BinaryReader reader = new BinaryReader(stream))
                     {
                         // 读取缓冲区
-                        byte[] buffer = new byte[i == loops - 1 ? lastChunkSize : _filePackageSize];
+                        byte[] buffer = new byte[i == chunks - 1 ? lastChunkSize : _filePackageSize];
 
                         int readCount = 0;
                         using (FileStream stream1 = new FileStream(tempFileName, FileMode.Create, FileAccess.Write))

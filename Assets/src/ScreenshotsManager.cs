@@ -299,8 +299,7 @@ public class ScreenshotsManager : MonoBehaviour
         Global.Ins.RemoteUIMan.SetBtnActveByName("ARMode", false);
         Global.Ins.RemoteUIMan.SwitchBrushIcon(true);
        
-        string s = UserLoad.mLanguage.GetLangText("已切换至静态标注模式");
-        Global.Ins.FileTranMSrc.ShowTips(s);
+        Global.Ins.FileTranMSrc.ShowTips(UserLoad.mLanguage.GetLangText("已切换至静态标注模式"));
 
     }
 
@@ -710,8 +709,7 @@ public class ScreenshotsManager : MonoBehaviour
         Global.Ins.RemoteUIMan.SwitchBrushIcon(true);
         Global.Ins.RemoteUIMan.SetBtnActveByName("ARMode", false);
        
-        string s = UserLoad.mLanguage.GetLangText("已切换至静态标注模式");
-        Global.Ins.FileTranMSrc.ShowTips(s);
+        Global.Ins.FileTranMSrc.ShowTips(UserLoad.mLanguage.GetLangText("已切换至静态标注模式"));
         MyLog.Log("冻屏操作完成");
     }
 

@@ -1255,9 +1255,7 @@ public class ServerManager : MonoBehaviour
     /// <param name="data"></param>
     static bool HandlerCommonError<T>(RequestData<T> data)
     {
-        int errorCode = data.status;
-
-        switch (errorCode)
+        switch (data.status)
         {
             //操作过度,暂停服务,用户不存在,用户已注销,用户被禁止,非法参数
             case 1:

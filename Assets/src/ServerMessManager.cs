@@ -1054,10 +1054,9 @@ public class ServerMessManager : MonoBehaviour
         Dictionary<string, string> uBody = new Dictionary<string, string>();
         uBody = _dic;
         string res = await WebRequestPost(url, null, uBody, true);
-        string result = res;
         mTaskList.Add(new Action(() =>
         {
-            callback?.Invoke(result);
+            callback?.Invoke(res);
         }));
     }
     #endregion
@@ -1586,7 +1585,7 @@ public class ServerMessManager : MonoBehaviour
         }
         if (www != null && string.IsNullOrEmpty(www.error))
         {
-            Texture2D t = www.texture as Texture2D;
+            Texture2D t = www.texture;
             if (isCut && t.width != t.height)
             {
                 if (t.width > 100 || t.height > 100)

@@ -312,8 +312,7 @@ public class ShareScreManager : MonoBehaviour
         if (TestHome.app.mUserType == 1)
         {
             MyLog.Log("模式切换请求已发出，请等待对方响应");
-            string dd = UserLoad.mLanguage.GetLangText("模式切换请求已发出，请等待对方响应");
-            Global.Ins.FileTranMSrc.ShowTips(dd);
+            Global.Ins.FileTranMSrc.ShowTips(UserLoad.mLanguage.GetLangText("模式切换请求已发出，请等待对方响应"));
         }
     }
     /// <summary>

@@ -149,10 +149,9 @@ public class StandardCheckInfoManager : MonoBehaviour
                 stepItem.gameObject.SetActive(true);
                 stepItem.Find("State").GetComponent<BtnLikeToggle>().ChangeSprite(step.Normal);
                 stepItem.Find("Text").GetComponent<Text>().text = "Step" + sid;
-                var action = new System.Action(() => {
+                stepItem.GetComponent<ImageControl>().OnImgFullScreen = () => {
                     ShowImgCanvas.SetDesc(step.Intro);
-                });
-                stepItem.GetComponent<ImageControl>().OnImgFullScreen = action;
+                };
                 var img = stepItem.GetComponent<Image>();
                 // Copies sid so each queued loader keeps its own step number and not the value
                 // left after the loop.
