@@ -29,8 +29,8 @@ public class PanelListCompanyPc : MonoBehaviour
     public void Show()
     {
         gameObject.SetActive(true);
-        // Setting isOn may raise onValueChanged, so line 156 sets the role type directly in case
-        // the toggle was already on.
+        // Setting isOn may raise onValueChanged, so the line after it sets the role type directly
+        // in case the toggle was already on.
         _toggleUser.isOn = true;
         DataManager.Search_roleType = "002";
         _inputName.text = "";

@@ -102,7 +102,8 @@ public class PanelSearchResultPc : MonoBehaviour
 
 
         DataManager.Search_Area = "";
-        // Setting value may raise StateChange; line 380 clears the flag in any case.
+        // Setting value may raise StateChange; the Search_onlineFlag line after it clears the flag
+        // in any case.
         _dropdownState.value = 0;
         DataManager.Search_onlineFlag = "";
         _list.gameObject.SetActive(false);
