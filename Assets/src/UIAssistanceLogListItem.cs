@@ -274,30 +274,30 @@ public class UIAssistanceLogListItem : UIListItemRenderer
         // two row pairs.
         for (int j = 0; j < list_expert.Count; j++)
         {
-            GameObject temp1 = GameObject.Instantiate(_expertItem_type1, expertContainer);
-            if (temp1 != null)
+            GameObject nameRow = GameObject.Instantiate(_expertItem_type1, expertContainer);
+            if (nameRow != null)
             {
-                temp1.gameObject.SetActive(true);
-                var expert_name = temp1.transform.Find("TextExpert").GetComponent<Text>();
-                Button btn_call_clk=temp1.transform.Find("Buttons/ButtonCallExpert").GetComponent<Button>();
-                Button btn_call_clk2 = temp1.transform.Find("Buttons/ButtonCallExpert2").GetComponent<Button>();
+                nameRow.gameObject.SetActive(true);
+                var expert_name = nameRow.transform.Find("TextExpert").GetComponent<Text>();
+                Button btn_call_clk=nameRow.transform.Find("Buttons/ButtonCallExpert").GetComponent<Button>();
+                Button btn_call_clk2 = nameRow.transform.Find("Buttons/ButtonCallExpert2").GetComponent<Button>();
                 expert_name.text = GetDataResult(list_expert[j].F_UserName);
-                // The row name carries the unique code. The button handlers read temp1.name when
+                // The row name carries the unique code. The button handlers read nameRow.name when
                 // clicked, not the code at the time of this loop.
-                temp1.name = list_expert[j].F_UserUniqueCode;
+                nameRow.name = list_expert[j].F_UserUniqueCode;
 
                 // A clone copies the template's persistent listeners only. RemoveAllListeners
                 // keeps one handler per button even if the template had any.
                 btn_call_clk.onClick.RemoveAllListeners();
                 btn_call_clk.onClick.AddListener(delegate
                 {
-                    ClkBtnCallHandle(temp1.name);
+                    ClkBtnCallHandle(nameRow.name);
                 });
 
                 btn_call_clk2.onClick.RemoveAllListeners();
                 btn_call_clk2.onClick.AddListener(delegate
                 {
-                    ClkBtnPhoneHandle(temp1.name);
+                    ClkBtnPhoneHandle(nameRow.name);
                 });
 
                 btn_call_clk.gameObject.SetActive(true);
@@ -305,15 +305,15 @@ public class UIAssistanceLogListItem : UIListItemRenderer
 
 
 
-                GameObject temp2 = GameObject.Instantiate(_expertItem_type2, expertContainer);
-                temp2.gameObject.SetActive(true);
-                if (temp2 != null)
+                GameObject scoreRow = GameObject.Instantiate(_expertItem_type2, expertContainer);
+                scoreRow.gameObject.SetActive(true);
+                if (scoreRow != null)
                 {
-                    Text ExpertScore = temp2.transform.Find("TextScore").GetComponent<Text>();
+                    Text ExpertScore = scoreRow.transform.Find("TextScore").GetComponent<Text>();
                     GetScore(list_expert[j].F_Score, ExpertScore);
 
-                    Text ExpertTitle = temp2.transform.Find("Text").GetComponent<Text>();
-                    Text ExpertText = temp2.transform.Find("TextBadReview").GetComponent<Text>();
+                    Text ExpertTitle = scoreRow.transform.Find("Text").GetComponent<Text>();
+                    Text ExpertText = scoreRow.transform.Find("TextBadReview").GetComponent<Text>();
                     if (!string.IsNullOrEmpty(list_expert[j].F_Description))
                     {
                         ExpertText.text = list_expert[j].F_Description;
@@ -593,15 +593,15 @@ public class UIAssistanceLogListItem : UIListItemRenderer
         // Both call paths send assistance type "003", the same code that GetCallType shows as
         // "再次呼叫".
         obj.assistanceType = "003";
-        UserInfo obj2 = new UserInfo();
-        obj2.F_UserHeaderUrl = expertInfo.F_UserHeaderUrl;
-        obj2.F_UserName = expertInfo.F_UserName;
-        obj2.F_UserCompany = expertInfo.F_UserCompany;
-        obj2.F_UserDepartment = expertInfo.F_UserDepartment;
-        obj2.F_UniqueCode = expertInfo.F_UserUniqueCode;
-        obj2.F_UserRole = expertInfo.F_UserRole;
+        UserInfo callee = new UserInfo();
+        callee.F_UserHeaderUrl = expertInfo.F_UserHeaderUrl;
+        callee.F_UserName = expertInfo.F_UserName;
+        callee.F_UserCompany = expertInfo.F_UserCompany;
+        callee.F_UserDepartment = expertInfo.F_UserDepartment;
+        callee.F_UniqueCode = expertInfo.F_UserUniqueCode;
+        callee.F_UserRole = expertInfo.F_UserRole;
         obj.usageInfoEntity = info;
-        obj.userInfo = obj2;
+        obj.userInfo = callee;
         UIManager.Show("UICall", obj);
     }
 
@@ -644,31 +644,31 @@ public class UIAssistanceLogListItem : UIListItemRenderer
         UICall_Obj obj = new UICall_Obj();
 
         obj.assistanceType = "003";
-        UserInfo obj2 = new UserInfo();
+        UserInfo callee = new UserInfo();
         // The callee is whichever side has role "002", checked active first. If neither side has
         // it, an empty UserInfo is passed to UICall.
         if (info.F_ActiveRole.Equals("002"))
         {
             Debug.LogError("info name:-----" + info.F_ActiveName);
-            obj2.F_UserHeaderUrl = info.F_ActiveHeaderUrl;
-            obj2.F_UserName = info.F_ActiveName;
-            obj2.F_UserCompany = info.F_ActiveCompany;
-            obj2.F_UserDepartment = info.F_ActiveDepartment;
-            obj2.F_UniqueCode = info.F_ActiveUniqueCode;
-            obj2.F_UserRole = info.F_ActiveRole;
+            callee.F_UserHeaderUrl = info.F_ActiveHeaderUrl;
+            callee.F_UserName = info.F_ActiveName;
+            callee.F_UserCompany = info.F_ActiveCompany;
+            callee.F_UserDepartment = info.F_ActiveDepartment;
+            callee.F_UniqueCode = info.F_ActiveUniqueCode;
+            callee.F_UserRole = info.F_ActiveRole;
         }
         else if (info.F_PassiveRole.Equals("002"))
         {
             Debug.LogError("info name:-----" + info.F_PassiveName);
-            obj2.F_UserHeaderUrl = info.F_PassiveHeaderUrl;
-            obj2.F_UserName = info.F_PassiveName;
-            obj2.F_UserCompany = info.F_PassiveCompany;
-            obj2.F_UserDepartment = info.F_PassiveDepartment;
-            obj2.F_UniqueCode = info.F_PassiveUniqueCode;
-            obj2.F_UserRole = info.F_PassiveRole;
+            callee.F_UserHeaderUrl = info.F_PassiveHeaderUrl;
+            callee.F_UserName = info.F_PassiveName;
+            callee.F_UserCompany = info.F_PassiveCompany;
+            callee.F_UserDepartment = info.F_PassiveDepartment;
+            callee.F_UniqueCode = info.F_PassiveUniqueCode;
+            callee.F_UserRole = info.F_PassiveRole;
         }
         obj.usageInfoEntity = info;
-        obj.userInfo = obj2;
+        obj.userInfo = callee;
         UIManager.Show("UICall", obj);
 
     }

@@ -7,7 +7,7 @@ public class UIAssistanceLogListString : UIListItemRenderer
     Text m_ShowVideoText;
     Button m_ShowVideoButton;
 
-    string stringArray;
+    string entry;
    
     void Awake()
     {
@@ -24,7 +24,7 @@ public class UIAssistanceLogListString : UIListItemRenderer
 
         // The raw "label|url" string is kept for OpenVideoPanel. Only the label part is displayed
         // here.
-        stringArray = data as string;
+        entry = data as string;
         string[] s = (data as string).Split('|');
         if (s == null) return;
         if (m_ShowVideoText == null) return;
@@ -41,10 +41,10 @@ public class UIAssistanceLogListString : UIListItemRenderer
     /// </summary>
     void OpenVideoPanel()
     {
-        if (string.IsNullOrEmpty(stringArray))
+        if (string.IsNullOrEmpty(entry))
             return;
 
-        string[] parts = stringArray.Split('|');
+        string[] parts = entry.Split('|');
         if (parts.Length < 2)
             return;
         string str = parts[1];

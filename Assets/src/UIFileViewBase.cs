@@ -78,7 +78,7 @@ public class UIFileViewBase : UIBase
             Alert.Show("搜索条件不能为空");
             return;
         }
-        List<FileData> tmp = new List<FileData>();
+        List<FileData> matches = new List<FileData>();
         foreach(var l in _dic.Values)
         {
             foreach(var data in l)
@@ -86,11 +86,11 @@ public class UIFileViewBase : UIBase
                 // Type "0" marks folders, so only files can match. Matching is a case-sensitive
                 // substring test.
                 if(data.Type != "0" && data.Name.Contains(str)){
-                    tmp.Add(data);
+                    matches.Add(data);
                 }
             }
         }
-        if(tmp.Count == 0)
+        if(matches.Count == 0)
         {
             Alert.Show("没有找到文件");return;
         }
@@ -104,7 +104,7 @@ public class UIFileViewBase : UIBase
         // Swap first so the outgoing page keeps its contents while the other list takes the new
         // data and slides in.
         var tmpList = _preList; _preList = _curList; _curList = tmpList;
-        _curList.SetData<UIFileViewItem>(tmp);
+        _curList.SetData<UIFileViewItem>(matches);
         DoAnimMoveNext();
         TestDebugLog();
     }
@@ -120,12 +120,12 @@ public class UIFileViewBase : UIBase
     {
         // Pop throws on an empty stack. Back is hidden when the root "0" is popped, so it should
         // only be clickable while something is stacked.
-        var panel = _stackFolder.Pop();
-        if(panel == "0"){
+        var folderId = _stackFolder.Pop();
+        if(folderId == "0"){
             _btnPre.gameObject.SetActive(false);
         }
 
-        var list = SetFolder(panel);
+        var list = SetFolder(folderId);
         // An empty or unknown folder leaves the current page on screen, and the popped id is not
         // pushed back.
         if(list!=null && list.Count>0)

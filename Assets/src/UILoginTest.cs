@@ -43,7 +43,7 @@ public class UILoginTest : UILoginBase
     {
         // The typed text becomes both user name and account, so an empty input gives an empty
         // account.
-        string Action = _input.text;
+        string account = _input.text;
         UserRoleDTO userRoleDTO = new UserRoleDTO();
         userRoleDTO.groupId = 3;
         DataManager.jalvoriaUserInfo.roleDetailList.Add(userRoleDTO);
@@ -60,14 +60,14 @@ public class UILoginTest : UILoginBase
         DataManager.userInfo.F_UserCompany = key;
         DataManager.userInfo.F_UserDepartment = item.orgId;
         DataManager.userInfo.F_UserRole = "001";
-        DataManager.userInfo.F_UserName = Action;
-        DataManager.userInfo.F_UserAccount = Action;
+        DataManager.userInfo.F_UserName = account;
+        DataManager.userInfo.F_UserAccount = account;
         // The unique code must match the account set just above, so these two lines keep that
         // order.
         DataManager.jalvoriaUserInfo.userUniquecode = DataManager.userInfo.F_UserAccount;
-        string sanyuserinfo222 = JsonUtility.ToJson(DataManager.userInfo);
-        string aaa2 = DataManager.GetAreasJsonFromObj(DataManager.JalvoriaAreasList);
-        string aaa3 = DataManager.GetJsonFromObjList(DataManager.JalvoriaDivisionList);
+        string userInfoJson = JsonUtility.ToJson(DataManager.userInfo);
+        string areasJson = DataManager.GetAreasJsonFromObj(DataManager.JalvoriaAreasList);
+        string divisionJson = DataManager.GetJsonFromObjList(DataManager.JalvoriaDivisionList);
         List<OrgDefDTO> OrgList = new List<OrgDefDTO>();
         foreach (var itmeKey in DataManager.DicOrg)
         {

@@ -80,20 +80,20 @@ public class UIManagerOld : MonoBehaviour
     {
         if (mTips == null)
         {
-            GameObject prefab = Instantiate(Resources.Load<GameObject>("UI/TipsCanvas"));
-            DontDestroyOnLoad(prefab);
-            mTips = prefab.transform.Find("Tips");
+            GameObject tipsCanvas = Instantiate(Resources.Load<GameObject>("UI/TipsCanvas"));
+            DontDestroyOnLoad(tipsCanvas);
+            mTips = tipsCanvas.transform.Find("Tips");
             mTips.localScale = Vector3.zero;
-            mBlack = prefab.transform.Find("Black").gameObject;
+            mBlack = tipsCanvas.transform.Find("Black").gameObject;
             mBlack.SetActive(false);
 
-            mTipsB1 = prefab.transform.Find("TipsB1");
+            mTipsB1 = tipsCanvas.transform.Find("TipsB1");
             mTipsB1.localScale = Vector3.zero;
 
-            mTipsB2 = prefab.transform.Find("TipsB2");
+            mTipsB2 = tipsCanvas.transform.Find("TipsB2");
             mTipsB2.localScale = Vector3.zero;
 
-            mDownTips = prefab.transform.Find("DownTips");
+            mDownTips = tipsCanvas.transform.Find("DownTips");
             mDownTips.localScale = Vector3.zero;
         }
     }
@@ -192,10 +192,10 @@ public class UIManagerOld : MonoBehaviour
     }
 
     /// <summary>
-    /// Btn1 is cancel (name2) and Btn2 is confirm (name1). doAct must not be null, because it is
-    /// called without a check.
+    /// Btn1 is cancel (cancelText) and Btn2 is confirm (confirmText). doAct must not be null,
+    /// because it is called without a check.
     /// </summary>
-    public void ShowChoiceTips(string str, string name1, Action doAct, string name2 = "取消", Action cancel = null)
+    public void ShowChoiceTips(string str, string confirmText, Action doAct, string cancelText = "取消", Action cancel = null)
     {
         if (mTipsB2 == null)
         {
@@ -210,7 +210,7 @@ public class UIManagerOld : MonoBehaviour
 
         tips.Find("Text").GetComponent<Text>().text = str;
 
-        tips.Find("Btn1/Text").GetComponent<Text>().text = name2;
+        tips.Find("Btn1/Text").GetComponent<Text>().text = cancelText;
         tips.Find("Btn1").GetComponent<Button>().onClick.AddListener(() =>
         {
             if (cancel != null)
@@ -223,7 +223,7 @@ public class UIManagerOld : MonoBehaviour
             });
         });
 
-        tips.Find("Btn2/Text").GetComponent<Text>().text = name1;
+        tips.Find("Btn2/Text").GetComponent<Text>().text = confirmText;
         tips.Find("Btn2").GetComponent<Button>().onClick.AddListener(() =>
         {
             doAct();

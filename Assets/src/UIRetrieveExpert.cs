@@ -159,11 +159,11 @@ public class UIRetrieveExpert : UIBase
         mDivisionList = DataManager.JalvoriaDivisionList;
         // The division dropdown must be built first; it supplies the index whose org list is
         // shown.
-        int dviId = InitDivisionOrgUI();
-        GetOrgDefData(dviId);
+        int divisionIndex = InitDivisionOrgUI();
+        GetOrgDefData(divisionIndex);
     }
 
-    private void GetOrgDefData(int dviId)
+    private void GetOrgDefData(int divisionIndex)
     {
         foreach (var data in mDivisionList)
         {
@@ -173,7 +173,7 @@ public class UIRetrieveExpert : UIBase
                 {
                     mOrgDefDic.Add(data.divisionId, list);
                 }
-                if (data.divisionId == mDivisionList[dviId].divisionId)
+                if (data.divisionId == mDivisionList[divisionIndex].divisionId)
                 {
                     InitOrgDefUI(data.divisionId);
                 }

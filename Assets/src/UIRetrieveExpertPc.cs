@@ -147,7 +147,7 @@ public class UIRetrieveExpertPc : MonoBehaviour
         GetOrgDefData(selectDvi);
     }
 
-    private void GetOrgDefData(int dviId)
+    private void GetOrgDefData(int divisionIndex)
     {
         foreach (var item in mDivisionList)
         {
@@ -156,9 +156,9 @@ public class UIRetrieveExpertPc : MonoBehaviour
             {
                 if (!mOrgDefDic.ContainsKey(item.divisionId))
                     mOrgDefDic.Add(item.divisionId, dto);
-                // dviId is a list index; InitDivisionOrgUI returns 0 when the user's division is
-                // not found.
-                if (item.divisionId == mDivisionList[dviId].divisionId)
+                // divisionIndex is a list index; InitDivisionOrgUI returns 0 when the user's
+                // division is not found.
+                if (item.divisionId == mDivisionList[divisionIndex].divisionId)
                     InitOrgDefUI(item.divisionId);
             }
         }

@@ -38,19 +38,18 @@ public class UISearchExpert : UIBase
         _textBtnJiaGuaDingDan = _btnJiaGuaDingDan.GetComponentInChildren<Text>();
 
 
-        Transform _transPanelJiaGuaDingDan = transform.FindInChildren("PanelJiaGuaDingDan");
-        this._transPanelJiaGuaDingDan = _transPanelJiaGuaDingDan;
+        _transPanelJiaGuaDingDan = transform.FindInChildren("PanelJiaGuaDingDan");
         _transPanelJiaGuaInfo = _transPanelJiaGuaDingDan.FindInChildren("PanelJiaGuaInfo");
         _textJiaGuaId = _transPanelJiaGuaInfo.FindInChildren("TextJiaGuaId").GetComponent<Text>();
         _textJiaGuaType = _transPanelJiaGuaInfo.FindInChildren("TextJiaGuaType").GetComponent<Text>();
 
         // The "as" cast yields null if either transform is not a RectTransform, and reading rect
         // from it would then throw.
-        RectTransform transPanelJiaGuaDingDanRect = _transBtnJiaGuaDingDan as RectTransform;
+        RectTransform btnJiaGuaDingDanRect = _transBtnJiaGuaDingDan as RectTransform;
         RectTransform transPanelJiaGuaInfoRect = _transPanelJiaGuaInfo as RectTransform;
         // The collapsed panel height is the button height plus 20 units of padding. For example, a
         // 60-unit button gives 80 and a 100-unit info panel gives 80+100+20 = 200 expanded.
-        _transPanelJiaGuaDingDanHeightMin = transPanelJiaGuaDingDanRect.rect.height + 20f;
+        _transPanelJiaGuaDingDanHeightMin = btnJiaGuaDingDanRect.rect.height + 20f;
         _transPanelJiaGuaDingDanHeightMax = _transPanelJiaGuaDingDanHeightMin + transPanelJiaGuaInfoRect.rect.height + 20f;
 
 

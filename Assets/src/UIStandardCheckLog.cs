@@ -45,11 +45,11 @@ public class UIStandardCheckLog : UIBase
         if (succ)
         {
             _list.gameObject.SetActive(true);
-            List<StandardCheckResultEntity> l = obj as List<StandardCheckResultEntity>;
+            List<StandardCheckResultEntity> results = obj as List<StandardCheckResultEntity>;
 
             // An empty result still sets the list data, which clears old rows, and then shows the
             // "no records" text.
-            if (l.Count <= 0)
+            if (results.Count <= 0)
             {
                 _textNoData.gameObject.SetActive(true);
             }
@@ -58,7 +58,7 @@ public class UIStandardCheckLog : UIBase
                 _textNoData.gameObject.SetActive(false);
             }
             
-            _list.SetData<StandardCheckLogListItem>(l);
+            _list.SetData<StandardCheckLogListItem>(results);
 
         }
         else

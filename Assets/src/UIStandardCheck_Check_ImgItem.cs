@@ -119,10 +119,10 @@ public class UIStandardCheck_Check_ImgItem : UIListItemRenderer
         if (_img.gameObject.activeSelf)
         {
 
-            UIViewerImageInfo dic = new UIViewerImageInfo();
-            dic.desc = "";
-            dic.sprite = _img.sprite;
-            UIManager.Show("UIViewerImage", dic);
+            UIViewerImageInfo viewerInfo = new UIViewerImageInfo();
+            viewerInfo.desc = "";
+            viewerInfo.sprite = _img.sprite;
+            UIManager.Show("UIViewerImage", viewerInfo);
         }
     }
 

@@ -64,14 +64,14 @@ public class UIXunzhenSearchInfo : UIBase
 
         // The parent dropdown always offers just this single type, so the fault list below is
         // always drawn from it.
-        string _strAll = "技术支持";
+        string supportTypeName = "技术支持";
         _supportTypeList = new List<string>();
-        _supportTypeList.Add(_strAll);
+        _supportTypeList.Add(supportTypeName);
 
         _dropDown1.ClearOptions();
         _dropDown1.AddOptions(_supportTypeList);
 
-        Dictionary<string, string> _dic = Config.GetFaultTypeDic(_strAll);
+        Dictionary<string, string> _dic = Config.GetFaultTypeDic(supportTypeName);
         _dropDown2.ClearOptions();
         _dropDown2.AddOptions(_dic.Values.ToList());
 

@@ -454,10 +454,10 @@ public class UserLoad : MonoBehaviour
     private string GetFID(string str)
     {
         string strF_Id = "";
-        string[] kStr = str.Split(new string[] { "F_Id\":\"" }, StringSplitOptions.RemoveEmptyEntries);
-        if (kStr.Length > 1)
+        string[] parts = str.Split(new string[] { "F_Id\":\"" }, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length > 1)
         {
-            string kbKStr = kStr[1];
+            string kbKStr = parts[1];
             foreach (char ch in kbKStr)
             {
                 if (ch == '"')

@@ -19,17 +19,17 @@ public class UserViewManager : MonoBehaviour
             VideoSf = vs;
             ViewObj = obj;
 
-            Transform vo = ViewObj.transform.Find("Image/Voice");
-            if (vo != null)
+            Transform voiceTrans = ViewObj.transform.Find("Image/Voice");
+            if (voiceTrans != null)
             {
-                mVOiceBlt = vo.GetComponent<BtnLikeToggle>();
+                mVOiceBlt = voiceTrans.GetComponent<BtnLikeToggle>();
                 mVOiceBlt.OnClickEvent = SwitchVoice;
             }
 
-            Transform dNo = ViewObj.transform.Find("Image/Leave");
-            if (dNo != null)
+            Transform leaveTrans = ViewObj.transform.Find("Image/Leave");
+            if (leaveTrans != null)
             {
-                Button btn = dNo.GetComponent<Button>();
+                Button btn = leaveTrans.GetComponent<Button>();
                 btn.onClick.RemoveAllListeners();
                 btn.onClick.AddListener(() =>
                 {

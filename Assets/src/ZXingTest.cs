@@ -123,7 +123,7 @@ public class ZxingTest : MonoBehaviour
         mCam = GetComponent<Camera>();
         _go.transform.parent = mCam.transform;
         _go.transform.localEulerAngles = new Vector3(0, 0, -90);
-        Vector3 v3 = mCam.transform.eulerAngles;
+        Vector3 savedEuler = mCam.transform.eulerAngles;
         mCam.transform.eulerAngles = Vector3.zero;
         //计算在Z距离下，求出屏幕宽高
         Vector3 v0 = mCam.ScreenToWorldPoint(new Vector3(0, 0, _z));
@@ -134,7 +134,7 @@ public class ZxingTest : MonoBehaviour
         float screenHeight = Mathf.Abs(v1.y - v0.y);
         _go.transform.localScale = new Vector3(screenHeight, screenWidth, 1);//对应在Z距离下的屏幕宽高
         _go.transform.localPosition = new Vector3(0, 0, _z);
-        mCam.transform.eulerAngles = v3;
+        mCam.transform.eulerAngles = savedEuler;
     }
 
     /// <summary>

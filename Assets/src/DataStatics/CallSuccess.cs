@@ -35,16 +35,16 @@ namespace DataStatics
                 {
                     // The pie request returns the same key and value list shape as the bar
                     // requests.
-                    BarData PlayData = _datas as BarData;
-                    print("专家画像通话成功周" + JsonUtility.ToJson(PlayData));
+                    BarData data = _datas as BarData;
+                    print("专家画像通话成功周" + JsonUtility.ToJson(data));
                     // An empty list leaves the chart as it was and skips the redraw.
-                    if (PlayData.list.Count == 0)
+                    if (data.list.Count == 0)
                     {
                         return;
                     }
-                    for (int i = 0; i < PlayData.list.Count; i++)
+                    for (int i = 0; i < data.list.Count; i++)
                     {
-                        KeyValueClass keyValueClass = PlayData.list[i];
+                        KeyValueClass keyValueClass = data.list[i];
                         GraphData graphData = new GraphData();
                         graphData.Desc = keyValueClass.Key;
                         graphData.Value = keyValueClass.Value;
@@ -70,15 +70,15 @@ namespace DataStatics
                 IsBtnCanClick = true;
                 if (_isOk)
                 {
-                    BarData PlayData = _datas as BarData;
-                    print("专家画像通话成功月" + JsonUtility.ToJson(PlayData));
-                    if (PlayData.list.Count == 0)
+                    BarData data = _datas as BarData;
+                    print("专家画像通话成功月" + JsonUtility.ToJson(data));
+                    if (data.list.Count == 0)
                     {
                         return;
                     }
-                    for (int i = 0; i < PlayData.list.Count; i++)
+                    for (int i = 0; i < data.list.Count; i++)
                     {
-                        KeyValueClass keyValueClass = PlayData.list[i];
+                        KeyValueClass keyValueClass = data.list[i];
                         GraphData graphData = new GraphData();
                         graphData.Desc = keyValueClass.Key;
                         graphData.Value = keyValueClass.Value;
@@ -101,15 +101,15 @@ namespace DataStatics
                 IsBtnCanClick = true;
                 if (_isOk)
                 {
-                    BarData PlayData = _datas as BarData;
-                    print("专家画像通话成功年" + JsonUtility.ToJson(PlayData));
-                    if (PlayData.list.Count == 0)
+                    BarData data = _datas as BarData;
+                    print("专家画像通话成功年" + JsonUtility.ToJson(data));
+                    if (data.list.Count == 0)
                     {
                         return;
                     }
-                    for (int i = 0; i < PlayData.list.Count; i++)
+                    for (int i = 0; i < data.list.Count; i++)
                     {
-                        KeyValueClass keyValueClass = PlayData.list[i];
+                        KeyValueClass keyValueClass = data.list[i];
                         GraphData graphData = new GraphData();
                         graphData.Desc = keyValueClass.Key;
                         graphData.Value = keyValueClass.Value;

@@ -32,16 +32,16 @@ namespace DataStatics
                 IsBtnCanClick = true;
                 if (_isOk)
                 {
-                    BarData PlayData = _datas as BarData;
-                    print("专家在线时长日:" + JsonUtility.ToJson(PlayData));
+                    BarData data = _datas as BarData;
+                    print("专家在线时长日:" + JsonUtility.ToJson(data));
                     // An empty reply returns early and the chart is not redrawn.
-                    if (PlayData.list.Count == 0)
+                    if (data.list.Count == 0)
                     {
                         return;
                     }
-                    for (int i = 0; i < PlayData.list.Count; i++)
+                    for (int i = 0; i < data.list.Count; i++)
                     {
-                        KeyValueClass keyValueClass = PlayData.list[i];
+                        KeyValueClass keyValueClass = data.list[i];
                         GraphData graphData = new GraphData();
                         graphData.Desc = keyValueClass.Key;
                         graphData.Value = keyValueClass.Value;
@@ -67,15 +67,15 @@ namespace DataStatics
                 IsBtnCanClick = true;
                 if (_isOk)
                 {
-                    BarData PlayData = _datas as BarData;
-                    print("专家在线时长月:" + JsonUtility.ToJson(PlayData));
-                    if (PlayData.list.Count == 0)
+                    BarData data = _datas as BarData;
+                    print("专家在线时长月:" + JsonUtility.ToJson(data));
+                    if (data.list.Count == 0)
                     {
                         return;
                     }
-                    for (int i = 0; i < PlayData.list.Count; i++)
+                    for (int i = 0; i < data.list.Count; i++)
                     {
-                        KeyValueClass keyValueClass = PlayData.list[i];
+                        KeyValueClass keyValueClass = data.list[i];
                         GraphData graphData = new GraphData();
                         graphData.Desc = keyValueClass.Key;
                         graphData.Value = keyValueClass.Value;
@@ -98,15 +98,15 @@ namespace DataStatics
                 IsBtnCanClick = true;
                 if (_isOk)
                 {
-                    BarData PlayData = _datas as BarData;
-                    print("专家在线时长年:" + JsonUtility.ToJson(PlayData));
-                    if (PlayData.list.Count == 0)
+                    BarData data = _datas as BarData;
+                    print("专家在线时长年:" + JsonUtility.ToJson(data));
+                    if (data.list.Count == 0)
                     {
                         return;
                     }
-                    for (int i = 0; i < PlayData.list.Count; i++)
+                    for (int i = 0; i < data.list.Count; i++)
                     {
-                        KeyValueClass keyValueClass = PlayData.list[i];
+                        KeyValueClass keyValueClass = data.list[i];
                         GraphData graphData = new GraphData();
                         graphData.Desc = keyValueClass.Key;
                         graphData.Value = keyValueClass.Value;

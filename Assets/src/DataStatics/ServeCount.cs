@@ -37,16 +37,16 @@ namespace DataStatics
                 IsBtnCanClick = true;
                 if (_isOk)
                 {
-                    BarData PlayData = _datas as BarData;
-                    print("专家服务次数日:" + JsonUtility.ToJson(PlayData));
+                    BarData data = _datas as BarData;
+                    print("专家服务次数日:" + JsonUtility.ToJson(data));
                     // An empty reply leaves the previous chart in place.
-                    if (PlayData.list.Count == 0)
+                    if (data.list.Count == 0)
                     {
                         return;
                     }
-                    for (int i = 0; i < PlayData.list.Count; i++)
+                    for (int i = 0; i < data.list.Count; i++)
                     {
-                        KeyValueClass keyValueClass = PlayData.list[i];
+                        KeyValueClass keyValueClass = data.list[i];
                         GraphData graphData = new GraphData();
                         graphData.Desc = keyValueClass.Key;
                         graphData.Value = keyValueClass.Value;
@@ -72,15 +72,15 @@ namespace DataStatics
                 IsBtnCanClick = true;
                 if (_isOk)
                 {
-                    BarData PlayData = _datas as BarData;
-                    print("专家服务次数月:" + JsonUtility.ToJson(PlayData));
-                    if (PlayData.list.Count == 0)
+                    BarData data = _datas as BarData;
+                    print("专家服务次数月:" + JsonUtility.ToJson(data));
+                    if (data.list.Count == 0)
                     {
                         return;
                     }
-                    for (int i = 0; i < PlayData.list.Count; i++)
+                    for (int i = 0; i < data.list.Count; i++)
                     {
-                        KeyValueClass keyValueClass = PlayData.list[i];
+                        KeyValueClass keyValueClass = data.list[i];
                         GraphData graphData = new GraphData();
                         graphData.Desc = keyValueClass.Key;
                         graphData.Value = keyValueClass.Value;
@@ -103,15 +103,15 @@ namespace DataStatics
                 IsBtnCanClick = true;
                 if (_isOk)
                 {
-                    BarData PlayData = _datas as BarData;
-                    print("专家服务次数年:" + JsonUtility.ToJson(PlayData));
-                    if (PlayData.list.Count == 0)
+                    BarData data = _datas as BarData;
+                    print("专家服务次数年:" + JsonUtility.ToJson(data));
+                    if (data.list.Count == 0)
                     {
                         return;
                     }
-                    for (int i = 0; i < PlayData.list.Count; i++)
+                    for (int i = 0; i < data.list.Count; i++)
                     {
-                        KeyValueClass keyValueClass = PlayData.list[i];
+                        KeyValueClass keyValueClass = data.list[i];
                         GraphData graphData = new GraphData();
                         graphData.Desc = keyValueClass.Key;
                         graphData.Value = keyValueClass.Value;

@@ -32,16 +32,16 @@ namespace DataStatics
                 IsBtnCanClick = true;
                 if (_isOk)
                 {
-                    BarData PlayData = _datas as BarData;
-                    print("专家画像通话类型周" + JsonUtility.ToJson(PlayData));
+                    BarData data = _datas as BarData;
+                    print("专家画像通话类型周" + JsonUtility.ToJson(data));
                     // An empty result leaves the chart unchanged.
-                    if (PlayData.list.Count == 0)
+                    if (data.list.Count == 0)
                     {
                         return;
                     }
-                    for (int i = 0; i < PlayData.list.Count; i++)
+                    for (int i = 0; i < data.list.Count; i++)
                     {
-                        KeyValueClass keyValueClass = PlayData.list[i];
+                        KeyValueClass keyValueClass = data.list[i];
                         GraphData graphData = new GraphData();
                         graphData.Desc = keyValueClass.Key;
                         graphData.Value = keyValueClass.Value;
@@ -66,15 +66,15 @@ namespace DataStatics
                 IsBtnCanClick = true;
                 if (_isOk)
                 {
-                    BarData PlayData = _datas as BarData;
-                    print("专家画像通话类型月" + JsonUtility.ToJson(PlayData));
-                    if (PlayData.list.Count == 0)
+                    BarData data = _datas as BarData;
+                    print("专家画像通话类型月" + JsonUtility.ToJson(data));
+                    if (data.list.Count == 0)
                     {
                         return;
                     }
-                    for (int i = 0; i < PlayData.list.Count; i++)
+                    for (int i = 0; i < data.list.Count; i++)
                     {
-                        KeyValueClass keyValueClass = PlayData.list[i];
+                        KeyValueClass keyValueClass = data.list[i];
                         GraphData graphData = new GraphData();
                         graphData.Desc = keyValueClass.Key;
                         graphData.Value = keyValueClass.Value;
@@ -97,15 +97,15 @@ namespace DataStatics
                 IsBtnCanClick = true;
                 if (_isOk)
                 {
-                    BarData PlayData = _datas as BarData;
-                    print("专家画像通话类型年" + JsonUtility.ToJson(PlayData));
-                    if (PlayData.list.Count == 0)
+                    BarData data = _datas as BarData;
+                    print("专家画像通话类型年" + JsonUtility.ToJson(data));
+                    if (data.list.Count == 0)
                     {
                         return;
                     }
-                    for (int i = 0; i < PlayData.list.Count; i++)
+                    for (int i = 0; i < data.list.Count; i++)
                     {
-                        KeyValueClass keyValueClass = PlayData.list[i];
+                        KeyValueClass keyValueClass = data.list[i];
                         GraphData graphData = new GraphData();
                         graphData.Desc = keyValueClass.Key;
                         graphData.Value = keyValueClass.Value;

@@ -118,9 +118,9 @@ namespace DataStatics
                 // -270° as "75.0%".
                 if (sumData > 0)
                 {
-                    float oper_angle = float.Parse(graphData.Value) / sumData;
-                   target_angle = -oper_angle * 360;
-                    pieItem.SetPieData(currentAngle, target_angle, (oper_angle * 100).ToString("f1") + "%", tempColor);
+                    float share = float.Parse(graphData.Value) / sumData;
+                   target_angle = -share * 360;
+                    pieItem.SetPieData(currentAngle, target_angle, (share * 100).ToString("f1") + "%", tempColor);
                 }
                 else
                 {

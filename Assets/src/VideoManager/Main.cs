@@ -435,14 +435,14 @@ namespace VideoManager
             yield return new WaitForSeconds(5);
             // 分片完成或者等待其余两个相同视频上传结束后 会发送一个 文件上传成功 的消息
             //如果是https：就允许
-            string appKey2 = _configFile.videoJalvoriaServerUrl + "/index/checkFileMd5";
-            if (appKey2.Contains("https"))
+            string recheckUrl = _configFile.videoJalvoriaServerUrl + "/index/checkFileMd5";
+            if (recheckUrl.Contains("https"))
             {
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             }
             string appKey3 = _configFile.videoJalvoriaServerAppKey;
             string boundary2 = "----" + DateTime.Now.Ticks.ToString("x");//分隔符
-            HttpWebRequest uploadRequest2 = (HttpWebRequest)WebRequest.Create(appKey2);//创建HttpWebRequests对象
+            HttpWebRequest uploadRequest2 = (HttpWebRequest)WebRequest.Create(recheckUrl);//创建HttpWebRequests对象
             //设置传输的编码格式
             uploadRequest2.ContentType = "multipart/form-data;  boundary=" + boundary2;
             uploadRequest2.Method = "POST";

@@ -75,11 +75,11 @@ namespace WindowsFormsApplication3
                 req.GetRequestStream().Write(data, 0, data.Length);
 
                 HttpWebResponse response = req.GetResponse() as HttpWebResponse;
-                StreamReader aspx = new StreamReader(response.GetResponseStream());
-                string result = aspx.ReadToEnd();
+                StreamReader reader = new StreamReader(response.GetResponseStream());
+                string result = reader.ReadToEnd();
 
                 response.Close();
-                aspx.Close();
+                reader.Close();
                 req.Abort();
 
                 response.Close();
@@ -166,11 +166,11 @@ namespace WindowsFormsApplication3
                 req.GetRequestStream().Write(data, 0, data.Length);
 
                 HttpWebResponse response = req.GetResponse() as HttpWebResponse;
-                StreamReader aspx = new StreamReader(response.GetResponseStream());
-                string result = aspx.ReadToEnd();
+                StreamReader reader = new StreamReader(response.GetResponseStream());
+                string result = reader.ReadToEnd();
 
                 response.Close();
-                aspx.Close();
+                reader.Close();
                 req.Abort();
 
                 response.Close();
@@ -221,11 +221,11 @@ namespace WindowsFormsApplication3
                 req.GetRequestStream().Write(data, 0, data.Length);
 
                 HttpWebResponse response = req.GetResponse() as HttpWebResponse;
-                StreamReader aspx = new StreamReader(response.GetResponseStream());
-                string result = aspx.ReadToEnd();
+                StreamReader reader = new StreamReader(response.GetResponseStream());
+                string result = reader.ReadToEnd();
 
                 response.Close();
-                aspx.Close();
+                reader.Close();
                 req.Abort();
 
                 response.Close();
@@ -261,11 +261,11 @@ namespace WindowsFormsApplication3
                 req.Accept = "application/json";
                 req.Method = "GET";
                 HttpWebResponse response = req.GetResponse() as HttpWebResponse;
-                StreamReader aspx = new StreamReader(response.GetResponseStream());
-                string result = aspx.ReadToEnd();
+                StreamReader reader = new StreamReader(response.GetResponseStream());
+                string result = reader.ReadToEnd();
 
                 response.Close();
-                aspx.Close();
+                reader.Close();
                 req.Abort();
 
                 response.Close();
