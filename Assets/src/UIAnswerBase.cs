@@ -47,7 +47,7 @@ public class UIAnswerBase : UIBase
         _imgHead.gameObject.SetActive(false);
         ResLoadManager.LoadRes(_info.F_UserHeaderUrl, HandlerHeadImgOk, ResType.Texture);
         _textName.text = _info.F_UserName;
-        if (DataManager.userInfo.F_UsingMark == "3")
+        if (DataManager.userInfo.F_UsingMark == UserMark.BeCalled)
         {
             _textTitle.text = $"请求与您通话...";
         }
@@ -105,7 +105,7 @@ public class UIAnswerBase : UIBase
     private void ClkBtnRefuse()
     {
         Hide();
-        if (DataManager.userInfo.F_UsingMark == "5")
+        if (DataManager.userInfo.F_UsingMark == UserMark.BeCalled_Invite)
         {
             ServerManager.RefuseInvite(HandlerRefuseInvite, DataManager.userInfo.F_RoomId);
         }
@@ -137,7 +137,7 @@ public class UIAnswerBase : UIBase
     {
         Hide();
         Tips.Show("正在建立通话");
-        if (DataManager.userInfo.F_UsingMark == "5")
+        if (DataManager.userInfo.F_UsingMark == UserMark.BeCalled_Invite)
         {
             ServerManager.AcceptInvite(HandlerAcceptInviteCall, DataManager.userInfo.F_RoomId);
         }

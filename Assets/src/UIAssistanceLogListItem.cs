@@ -242,7 +242,7 @@ public class UIAssistanceLogListItem : UIListItemRenderer
 
         // Role code "002" chooses which side's name is shown as the user. If the active side does
         // not have this code, the passive name is used.
-        if (info.F_ActiveRole.Equals("002"))
+        if (info.F_ActiveRole.Equals(DataDef.USERROLE_USER))
         {
             _textUser.text       = info.F_ActiveName;
         }
@@ -338,7 +338,7 @@ public class UIAssistanceLogListItem : UIListItemRenderer
         // the next frame. UpdateLayout rebuilds twice after waiting.
         StartCoroutine(UpdateLayout(expertContainer.GetComponent<RectTransform>()));
         //进入页面判断跳地方，进入DataManager.userInfo.F_UserRole为002，
-        if (DataManager.userInfo.F_UserRole == "002")
+        if (DataManager.userInfo.F_UserRole == DataDef.USERROLE_USER)
         {
             if (string.IsNullOrEmpty(info.F_OrderId))
             {
@@ -647,7 +647,7 @@ public class UIAssistanceLogListItem : UIListItemRenderer
         UserInfo callee = new UserInfo();
         // The callee is whichever side has role "002", checked active first. If neither side has
         // it, an empty UserInfo is passed to UICall.
-        if (info.F_ActiveRole.Equals("002"))
+        if (info.F_ActiveRole.Equals(DataDef.USERROLE_USER))
         {
             Debug.LogError("info name:-----" + info.F_ActiveName);
             callee.F_UserHeaderUrl = info.F_ActiveHeaderUrl;
@@ -657,7 +657,7 @@ public class UIAssistanceLogListItem : UIListItemRenderer
             callee.F_UniqueCode = info.F_ActiveUniqueCode;
             callee.F_UserRole = info.F_ActiveRole;
         }
-        else if (info.F_PassiveRole.Equals("002"))
+        else if (info.F_PassiveRole.Equals(DataDef.USERROLE_USER))
         {
             Debug.LogError("info name:-----" + info.F_PassiveName);
             callee.F_UserHeaderUrl = info.F_PassiveHeaderUrl;
@@ -679,11 +679,11 @@ public class UIAssistanceLogListItem : UIListItemRenderer
         {
             UsageInfoEntity info_phone = data as UsageInfoEntity;
             string phone = "";
-            if (info_phone.F_ActiveRole.Equals("002"))
+            if (info_phone.F_ActiveRole.Equals(DataDef.USERROLE_USER))
             {
                 phone = info_phone.F_ActiveMobilePhone;
             }
-            else if (info_phone.F_PassiveRole.Equals("002"))
+            else if (info_phone.F_PassiveRole.Equals(DataDef.USERROLE_USER))
             {
                 phone = info_phone.F_PassiveMobilePhone;
             }

@@ -119,7 +119,7 @@ public class UIAssistanceLogListItemPc : UIListItemRenderer
        
         // Role "002" picks which side of the call is shown as the user; the same rule chooses the
         // phone number and the callback target.
-        if (info.F_ActiveRole.Equals("002"))
+        if (info.F_ActiveRole.Equals(DataDef.USERROLE_USER))
             _textUser.text = info.F_ActiveName;
         else
             _textUser.text = info.F_PassiveName;
@@ -169,7 +169,7 @@ public class UIAssistanceLogListItemPc : UIListItemRenderer
         _textResultHandling.text = Config.GetResultById(info.F_FaultProcessResult);
         _textEquipmentType.text = GetDataResult(info.F_FaultModel);
         _textWorkTime.text = info.F_Hours.ToString();
-        if (info.F_ActiveRole.Equals("002"))
+        if (info.F_ActiveRole.Equals(DataDef.USERROLE_USER))
         {
             _userPhone.text = info.F_ActiveMobilePhone;
         }
@@ -392,7 +392,7 @@ public class UIAssistanceLogListItemPc : UIListItemRenderer
         UICall_Obj uICall_ = new UICall_Obj();
         uICall_.assistanceType = "003";
         UserInfo user = new UserInfo();
-        if (info.F_ActiveRole.Equals("002"))
+        if (info.F_ActiveRole.Equals(DataDef.USERROLE_USER))
         {
             user.F_UserHeaderUrl = info.F_ActiveHeaderUrl;
             user.F_UserName = info.F_ActiveName;
@@ -401,7 +401,7 @@ public class UIAssistanceLogListItemPc : UIListItemRenderer
             user.F_UniqueCode = info.F_ActiveUniqueCode;
             user.F_UserRole = info.F_ActiveRole;
         }
-        else if (info.F_PassiveRole.Equals("002"))
+        else if (info.F_PassiveRole.Equals(DataDef.USERROLE_USER))
         {
             user.F_UserHeaderUrl = info.F_PassiveHeaderUrl;
             user.F_UserName = info.F_PassiveName;

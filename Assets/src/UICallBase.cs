@@ -88,7 +88,7 @@ public class UICallBase : UIBase
             {
                 _textCompany.gameObject.SetActive(false);
             }
-            if (_info.userInfo.F_UserRole == "001")
+            if (_info.userInfo.F_UserRole == DataDef.USERROLE_EXPERT)
             {
                 //正在呼叫专家
                 _textTitle.text = "正在呼叫专家，请稍后...";
@@ -113,7 +113,7 @@ public class UICallBase : UIBase
                 _textCompany.gameObject.SetActive(false);
             }
 
-            if (_info.userInfo.F_UserRole == "001")
+            if (_info.userInfo.F_UserRole == DataDef.USERROLE_EXPERT)
             {
                 //正在呼叫专家
                 _textTitle.text = "正在呼叫专家，请稍后...";

@@ -76,7 +76,7 @@ public class UIEvaluationNew : UIBase
             var expert = ParticipantList[i];
             // Rows are reused from the pool. HideAllChild first hides rows left over from the
             // previous list.
-            if (expert.F_UserRole != "001")
+            if (expert.F_UserRole != DataDef.USERROLE_EXPERT)
             {
                 continue;
             }

@@ -155,7 +155,7 @@ public class UIFileViewItem : UIListItemRenderer
     void CheckAndAddSendBtnEvent(FileData info)
     {
         // Only user marks "4" and "7" may send. Everyone else never sees the button.
-        if(DataManager.CurUserMark != "4" && DataManager.CurUserMark != "7")
+        if(DataManager.CurUserMark != UserMark.InRoom && DataManager.CurUserMark != UserMark.InRoom_QiangDan)
         {
             _sendBtn.gameObject.SetActive(false);
             return;
@@ -188,11 +188,11 @@ public class UIFileViewItem : UIListItemRenderer
             {
                 // "016" is the action for images and "014" for PDFs. Only these types ever get a
                 // send button.
-                chat.F_ActionType = "016";
+                chat.F_ActionType = ConversationActionType.ShareImage;
             }
             else if(FileDataUtils.Type(info) == FILEDATA_TYPE.Pdf)
             {
-                chat.F_ActionType = "014";
+                chat.F_ActionType = ConversationActionType.ShareFile;
             }
 
             ServerManager.SendFileAction(chat, (res, data)=>{

@@ -87,12 +87,12 @@ public class UILogin : UILoginBase
         {
             //专家
 
-            DataManager.userInfo.F_UserRole = "001";
+            DataManager.userInfo.F_UserRole = DataDef.USERROLE_EXPERT;
             DataManager.userInfo.F_UniqueCode = DataManager.jalvoriaUserInfo.userUniquecode + "_001";
         }
         else
         {
-            DataManager.userInfo.F_UserRole = "002";
+            DataManager.userInfo.F_UserRole = DataDef.USERROLE_USER;
             DataManager.userInfo.F_UniqueCode = DataManager.jalvoriaUserInfo.userUniquecode + "_002";
         }
 

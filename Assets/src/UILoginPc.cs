@@ -79,7 +79,7 @@ public class UILoginPc : UILoginBase
             return;
         }
         
-        DataManager.userInfo.F_UserRole = "001";
+        DataManager.userInfo.F_UserRole = DataDef.USERROLE_EXPERT;
         DataManager.userInfo.F_UniqueCode = DataManager.jalvoriaUserInfo.userUniquecode + "_001";
 
         string json = JsonUtility.ToJson(DataManager.userInfo);

@@ -59,7 +59,7 @@ public class UILoginTest : UILoginBase
 
         DataManager.userInfo.F_UserCompany = key;
         DataManager.userInfo.F_UserDepartment = item.orgId;
-        DataManager.userInfo.F_UserRole = "001";
+        DataManager.userInfo.F_UserRole = DataDef.USERROLE_EXPERT;
         DataManager.userInfo.F_UserName = account;
         DataManager.userInfo.F_UserAccount = account;
         // The unique code must match the account set just above, so these two lines keep that
@@ -109,7 +109,7 @@ public class UILoginTest : UILoginBase
         {
             // Role "002" may log in only in portrait; a wide screen is treated as the PC build and
             // is allowed experts only.
-            if (DataManager.userInfo.F_UserRole == "002")
+            if (DataManager.userInfo.F_UserRole == DataDef.USERROLE_USER)
             {
                 if (Screen.width < Screen.height)
                 {

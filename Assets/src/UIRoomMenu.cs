@@ -45,8 +45,8 @@ public class UIRoomMenu : UIBase
 
     void Awake()
     {
-        // -1 equals SleepTimeout.NeverSleep, so the screen stays on for the whole call.
-        Screen.sleepTimeout = -1;
+        // The screen stays on for the whole call.
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         mMenuControl = transform.GetComponentInChildren<UIMenuControl>();
         mRoomMan = transform.GetComponentInChildren<RoomUserManager>();
         InitData();
@@ -388,7 +388,7 @@ public class UIRoomMenu : UIBase
                     content.F_FileId = returnData.materialName;
                     content.F_TextContent = ServerManager.HttpDN + returnData.materialPath.Replace('\\', '/');
                     content.F_TextSummary = "静态标注截图";
-                    content.F_ActionType = "016";
+                    content.F_ActionType = ConversationActionType.ShareImage;
                     // This is declared first and assigned after callBack, so the retry button
                     // inside callBack can call the send again without a new upload.
                     Action sendEvent = null;
@@ -533,7 +533,7 @@ public class UIRoomMenu : UIBase
             if (res == true)
             {
                 mInRoom = false;
-                DataManager.CurUserMark = "1";
+                DataManager.CurUserMark = UserMark.Free;
                 DataManager.ClearOrderDTO();
                 UIManager.HideAll();
                 Screen.orientation = ScreenOrientation.Portrait;

@@ -252,7 +252,7 @@ public class UIRoomMenuPC : UIRoomMenu
             Tips.Hide();
             if (res)
             {
-                DataManager.CurUserMark = "1";
+                DataManager.CurUserMark = UserMark.Free;
                 DataManager.ClearOrderDTO();
                 UIManager.HideAll();
                 if (DataManager.isExpert)

@@ -35,10 +35,10 @@ public class UITxl : UIBase {
 	{
 		if (b)
 		{
-			DataManager.Search_roleType = "002";
+			DataManager.Search_roleType = DataDef.USERROLE_USER;
 		}else
 		{
-			DataManager.Search_roleType = "001";
+			DataManager.Search_roleType = DataDef.USERROLE_EXPERT;
 		}
 	}
 
@@ -75,7 +75,7 @@ public class UITxl : UIBase {
 		// Setting isOn may fire ToggleUserChange; the next line sets the same role anyway in case
 		// the toggle was already on.
 		_toggleUser.isOn = true;
-		DataManager.Search_roleType = "002";	
+		DataManager.Search_roleType = DataDef.USERROLE_USER;	
 		_inputName.text = "";
 		DataManager.Search_Name = "";
 		// Query flag 0 marks that no result window is active.

@@ -75,7 +75,7 @@ public class UITxlSearchResult : UIBase {
 
 
 		//专家身份 可选择专家类型  专家代表 只能搜索专家类型的
-		if (DataManager.Search_roleType == "002")
+		if (DataManager.Search_roleType == DataDef.USERROLE_USER)
 		{
 			_dropdownArea.gameObject.SetActive(false);
 		}

@@ -77,7 +77,7 @@ public class UIWaitOthersInRoom : UIBase
     private void CheckUseingMask(UserInfo _info)
     {
         // Any usage mark other than "4" or "7" is taken as a closed room and ends the call.
-        if (_info.F_UsingMark != "4" && _info.F_UsingMark != "7")
+        if (_info.F_UsingMark != UserMark.InRoom && _info.F_UsingMark != UserMark.InRoom_QiangDan)
         {
             Debug.Log("WaitOthers：房间已解散");
             EventCenter.DispatchEvent(ConstMsg.Agora_AllUserIsLeave);

@@ -401,7 +401,7 @@ public class UserLoad : MonoBehaviour
                 mTeamId = newUser.listTeamId;
                 UnityEngine.Debug.Log("公司ID：" + CompanyId);
                 UserName = newUser.F_UserName;
-                if (newUser.F_UserRole == "001") //专家
+                if (newUser.F_UserRole == DataDef.USERROLE_EXPERT) //专家
                 {
                     UserType = 1;
                     UnityEngine.Debug.Log("专家号：" + UserName);
@@ -552,7 +552,7 @@ public class UserLoad : MonoBehaviour
         {
             mFID = GetLoadToken();
         }
-        string role = UserType == 1 ? "001" : "002";
+        string role = UserType == 1 ? DataDef.USERROLE_EXPERT : DataDef.USERROLE_USER;
         string _url = ServerMessManager.Ins.HttpDN + "/InterfaceManage/DataCtrl/UploadUsageInfo?useInfo=";
 
         return _url +

@@ -123,7 +123,7 @@ public class UserViewManager : MonoBehaviour
             Global.Ins.mMpMeeting = false;
         });
 
-        if (TestHome.app.mUserType == 0)
+        if (TestHome.app.mUserType == (int)UserType.Normal)
         {
             mMeetingUI.gameObject.SetActive(false);
             mOpenMPBtn.gameObject.SetActive(false);
@@ -157,7 +157,7 @@ public class UserViewManager : MonoBehaviour
 
     public void InitMainUserInfo(uint id, VideoSurface vs, GameObject obj)
     {
-        if (Global.Ins.mUserType == 1) { id = 0; }
+        if (Global.Ins.mUserType == (int)UserType.Operator) { id = 0; }
         MyLog.Log("初始化主视窗用户信息" + id);
 
         mMainUserInfo = new UserInfo(id, vs, obj);
