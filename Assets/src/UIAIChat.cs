@@ -89,7 +89,7 @@ public class UIAIChat : UIBase
     /// <param name="str"></param>
     private void AddItem1(string str)
     {
-        var item = Instantiate(_item1, _itemParent) as Component;
+        var item = Instantiate(_item1, _itemParent);
         item.gameObject.SetActive(true);
         var comp = item.gameObject.AddComponent<AIChatItemText>();
         comp.SetData(DataManager.userInfo.F_UserName, str);
@@ -99,7 +99,7 @@ public class UIAIChat : UIBase
 
     private void AddItem2(string msg)
     {
-        var item = Instantiate(_item2, _itemParent) as Component;
+        var item = Instantiate(_item2, _itemParent);
         item.gameObject.SetActive(true);
         var comp = item.gameObject.AddComponent<AIChatItemText>();
         comp.SetData("AI小蜜蜂", msg);
@@ -112,7 +112,7 @@ public class UIAIChat : UIBase
     private void AddItem3(ChatData data)
     {
         // Non-text answers are treated as downloadable images.
-        var item = Instantiate(_item3, _itemParent) as Component;
+        var item = Instantiate(_item3, _itemParent);
         item.gameObject.SetActive(true);
         var comp = item.gameObject.AddComponent<AIChatItemEx>();
         comp.SetData("AI小蜜蜂", data);

@@ -47,8 +47,7 @@ public class UIAssistanceLogListString : UIListItemRenderer
         string[] parts = entry.Split('|');
         if (parts.Length < 2)
             return;
-        string str = parts[1];
-        UIManager.Show(UIViewerVideo.NAME, str);
+        UIManager.Show(UIViewerVideo.NAME, parts[1]);
     }
 
 }

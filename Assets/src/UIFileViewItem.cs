@@ -271,8 +271,7 @@ public class UIFileViewItem : UIListItemRenderer
             var data = new UIViewerImageInfo();
             var resfile = ResLoadManager.GetResFile(info.Url);
             if(resfile == null) break;
-            var spr = resfile.obj as Sprite;
-            data.sprite = spr;
+            data.sprite = resfile.obj as Sprite;
             UIManager.Show("UIViewerImage", data);
             break;
             case FILEDATA_TYPE.Pdf:
@@ -310,8 +309,7 @@ public class UIFileViewItem : UIListItemRenderer
         if(_resStatus == ResStatus.Downloading)
         {
             var info = _data as FileData;
-            float f = ResLoadManager.GetProgress(info.Url);
-            _imgFileMask.fillAmount = f;
+            _imgFileMask.fillAmount = ResLoadManager.GetProgress(info.Url);
         }
     }
 

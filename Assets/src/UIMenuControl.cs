@@ -85,8 +85,7 @@ public class MenuBtnInfo
     {
         isOpen = !isOpen;
 
-        var tempV3 = isOpen ? openPos : closePos;
-        moveTran.DOLocalMove(tempV3, 0.3f);
+        moveTran.DOLocalMove(isOpen ? openPos : closePos, 0.3f);
     }
 
     public void CloseUI()
@@ -302,9 +301,7 @@ public class UIMenuControl : MonoBehaviour
 
                 // Nested groups are 10000 plus the child index, so submenus at the same index in
                 // different parents share a group and highlight each other out.
-                int tempIndex = 10000 + i;
-
-                InitBtnOfSon(tempGroup, tempIndex);
+                InitBtnOfSon(tempGroup, 10000 + i);
             }
             else
             {

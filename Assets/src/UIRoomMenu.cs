@@ -796,7 +796,7 @@ public class UIRoomMenu : UIBase
         if (isBef)
         {
             Debug.Log("屏幕翻转：翻转前调整");
-            float whRatio = (float)Screen.height / (float)Screen.width;
+            float whRatio = (float)Screen.height / Screen.width;
             AdjustCanVasForHor(GetComponent<CanvasScaler>(), whRatio);
             for (int i = 0; i < box.childCount; i++)
             {

@@ -358,8 +358,7 @@ public class UIRoomMenuPC : UIRoomMenu
     private void GetToolModeMess(object data)
     {
         // Only BRUSH and SIGN change the menu; other tool modes leave the selection as it was.
-        ToolMode tm = (data as SignDrawInfo).ToolMode;
-        switch (tm)
+        switch ((data as SignDrawInfo).ToolMode)
         {
             case ToolMode.BRUSH:
                 UIMenuControl.mBtnDic["Brush"].SetChoiceUI(true);

@@ -54,8 +54,7 @@ public class UIStandardCheck_Check_ImgItem : UIListItemRenderer
             _img.gameObject.SetActive(true);
             // A new sprite is built on every call, pivoted at the centre and covering the whole
             // texture.
-            var sprite = Sprite.Create(info.tex, new Rect(0, 0, info.tex.width, info.tex.height), new Vector2(0.5f, 0.5f));
-            _img.sprite=sprite;
+            _img.sprite = Sprite.Create(info.tex, new Rect(0, 0, info.tex.width, info.tex.height), new Vector2(0.5f, 0.5f));
         }
         
         
@@ -82,8 +81,7 @@ public class UIStandardCheck_Check_ImgItem : UIListItemRenderer
                 _goImgException.SetActive(!info.isNormal);
                 _goImgNormal.SetActive(info.isNormal);
                 _img.gameObject.SetActive(true);
-                var sprite = Sprite.Create(info.tex, new Rect(0, 0, info.tex.width, info.tex.height), new Vector2(0.5f, 0.5f));
-                _img.sprite = sprite;
+                _img.sprite = Sprite.Create(info.tex, new Rect(0, 0, info.tex.width, info.tex.height), new Vector2(0.5f, 0.5f));
                
                 ImgUtils.AutoSizeByParent(_img);
 

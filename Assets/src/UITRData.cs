@@ -334,8 +334,7 @@ public class UITRData : UIBase {
         // object gives a null id, and polling then calls GetRtData with null.
         if (obj !=null)
         {
-            string deviceId = obj as string;
-            mCurrDeviceID = deviceId;
+            mCurrDeviceID = obj as string;
             InputRoot.gameObject.SetActive(false);
             ShareBtn.gameObject.SetActive(true);                      
         }

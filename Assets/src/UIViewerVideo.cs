@@ -54,8 +54,8 @@ public class UIViewerVideo : UIBase
     {
         _textTime.text = _videoPlayer.frame + "-" + _videoPlayer.frameCount;
 
-        var pTime = (float)_videoPlayer.frame / (float)_videoPlayer.frameRate;
-        var sTime = (float)_videoPlayer.frameCount / (float)_videoPlayer.frameRate;
+        var pTime = (float)_videoPlayer.frame / _videoPlayer.frameRate;
+        var sTime = (float)_videoPlayer.frameCount / _videoPlayer.frameRate;
         _textTime.text = DateTimeUtils.FormatTime(pTime) + "/" + DateTimeUtils.FormatTime(sTime);
     }
 

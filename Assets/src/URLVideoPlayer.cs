@@ -167,10 +167,10 @@ public class URLVideoPlayer : MonoBehaviour
                 loadDaly = 0;
             }
             lastsliderValue = slider.value;
-            lastFrame = (long)videoPlayer.frame;
+            lastFrame = videoPlayer.frame;
 
             // Both times are frames divided by frame rate, in seconds.
-            string str = getTimeText((float)videoPlayer.frame / (float)videoPlayer.frameRate) + "/" + getTimeText((float)videoPlayer.frameCount / (float)videoPlayer.frameRate);
+            string str = getTimeText((float)videoPlayer.frame / videoPlayer.frameRate) + "/" + getTimeText((float)videoPlayer.frameCount / videoPlayer.frameRate);
             mProgress.text = str;
         }
     }

@@ -310,7 +310,7 @@ public class UploadUIManager : MonoBehaviour
                 {
                     ProgressImg.fillAmount = progress;
                     // Progress is a fraction from 0 to 1; 0.4567 shows as "45.67%".
-                    progressText.text = ((float)(progress * 100)).ToString("0.00") + "%";
+                    progressText.text = (progress * 100).ToString("0.00") + "%";
                 }
             }
         }

@@ -457,8 +457,7 @@ public class UserLoad : MonoBehaviour
         string[] parts = str.Split(new string[] { "F_Id\":\"" }, StringSplitOptions.RemoveEmptyEntries);
         if (parts.Length > 1)
         {
-            string kbKStr = parts[1];
-            foreach (char ch in kbKStr)
+            foreach (char ch in parts[1])
             {
                 if (ch == '"')
                 {
@@ -515,8 +514,7 @@ public class UserLoad : MonoBehaviour
     public LoadInfo GetLoadInfo(string _url)
     {
         string[] resStr = HttpTest(_url).Split(new string[] { "</script>" }, StringSplitOptions.RemoveEmptyEntries);
-        LoadInfo lInfo = JsonUtility.FromJson<LoadInfo>(resStr[resStr.Length - 1]);
-        return lInfo;
+        return JsonUtility.FromJson<LoadInfo>(resStr[resStr.Length - 1]);
     }
 
     /// <summary>

@@ -162,7 +162,7 @@ namespace DataStatics
             {
                 return 0;
             }
-            float initRato = ((float)1 / (allLength - 12));
+            float initRato = (1f / (allLength - 12));
             float rato = (currentLength - 6) * initRato;
             Debug.Log("柱状图居中：" + currentLength + "/" + allLength + "=" + rato);
             return rato;

@@ -79,8 +79,7 @@ namespace DataStatics
                         MonthDataList.Add(gData);
                     }
                     // The month view here always starts scrolled to 0, unlike the day view.
-                    float offsetX = 0;
-                    OptionBarData(MonthDataList, false, offsetX);
+                    OptionBarData(MonthDataList, false, 0);
                 }
             }, YearFirstDay.ToString("yyyy-MM-dd"), YearLastDay.ToString("yyyy-MM-dd"), "1", "2");
         }

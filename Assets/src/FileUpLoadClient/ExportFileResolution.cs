@@ -70,8 +70,7 @@ namespace FileUpLoadClient
             MyLog.Log("Log:" + url);
             if (response.IsSuccessStatusCode)
             {
-                var readAsStringAsync = response.Content.ReadAsStringAsync().Result;
-                result = readAsStringAsync;
+                result = response.Content.ReadAsStringAsync().Result;
                 return null;
             }
             else

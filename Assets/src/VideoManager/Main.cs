@@ -365,8 +365,7 @@ namespace VideoManager
                     keyOrValue2.Add("company", _configFile.companyName);
                     keyOrValue2.Add("chunks", filePackageCount.ToString());
                     keyOrValue2.Add("chunk", nowFilePackageIndex.ToString());
-                    string temMd5 = md5sum;
-                    keyOrValue2.Add("md5", temMd5);
+                    keyOrValue2.Add("md5", md5sum);
                     keyOrValue2.Add("size", fileSize.ToString());
                     keyOrValue2.Add("chunkSize", chunckSize.ToString());
 
