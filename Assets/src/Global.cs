@@ -325,9 +325,9 @@ public class Global : MonoBehaviour
     /// <summary>
     /// 引擎管理器
     /// </summary>
-    public TestHome AgoiaMan
+    public TestHome AgoraMan
     {
-        get { return mAgoiaMan; }
+        get { return mAgoraMan; }
     }
     /// <summary>
     /// 上传界面
@@ -395,7 +395,7 @@ public class Global : MonoBehaviour
     private UserViewManager mUserViewMan;//视窗管理器
     private ControlObjViewByUISize mConViewSize;//主视窗尺寸控制
     private UeerTexFileManager mUserTexFileMan;//用户图片文件管理器
-    public TestHome mAgoiaMan;//引擎管理器
+    public TestHome mAgoraMan;//引擎管理器
     private UploadUIManager mUpLoadUIMan;//上传视频管理器
     private ChatUIManager mChatUIMan;
     private TRDataManager mTRDataMan;
@@ -413,7 +413,7 @@ public class Global : MonoBehaviour
         mModelLoader = AdjustGetObjSrc<MyAssetDownloader>("ModelDownloader");
         mFileTranMSrc = AdjustGetObjSrc<FileTransManager>("FileTransManager/FileTransManager");
         mShortMSrc = AdjustGetObjSrc<ScreenshotsManager>("Screenshots/Screenshots");
-        mAgoiaMan = AdjustGetObjSrc<TestHome>("GameController");
+        mAgoraMan = AdjustGetObjSrc<TestHome>("GameController");
         mUserTexFileMan = AdjustGetObjSrc<UeerTexFileManager>("Canvas/UserTexFileManager");
         mTRDataMan = AdjustGetObjSrc<TRDataManager>("TRDataManager");
 

@@ -511,7 +511,7 @@ public partial class RemoteControlManager : MonoBehaviour
 			case SendCmdState.QUIT:
 				if (mesData.U == Global.Ins.mUserId)
 				{
-					Global.Ins.AgoiaMan.onLeaveButtonClicked();
+					Global.Ins.AgoraMan.onLeaveButtonClicked();
 				}
 				break;
 			case SendCmdState.View_TechnicalDocs: // 显示技术文档

@@ -186,7 +186,7 @@ public class RemoteUIManager : MonoBehaviour
                 if (isMe)
                 {
                     newItem.transform.Find("LeaveBtn").GetComponent<Button>().onClick.AddListener(() => {
-                        Global.Ins.AgoiaMan.onLeaveButtonClicked();
+                        Global.Ins.AgoraMan.onLeaveButtonClicked();
                     });
                 }
                 else

@@ -298,7 +298,7 @@ public class RemoteUIManagerPC : RemoteUIManager
             {
                 child.transform.Find("LeaveBtn").GetComponent<Button>().onClick.AddListener(() =>
                 {
-                    Global.Ins.AgoiaMan.onLeaveButtonClicked();
+                    Global.Ins.AgoraMan.onLeaveButtonClicked();
 
                 });
             }
@@ -311,11 +311,11 @@ public class RemoteUIManagerPC : RemoteUIManager
             }
             var mVOiceBlt = child.transform.Find("Voice").GetComponent<BtnLikeToggle>();
             // A missing (null or empty) F_AgoraId leaves the id at 0 here, as in the check below.
-            uint agoiaId = string.IsNullOrEmpty(item.F_AgoraId) ? 0 : uint.Parse(item.F_AgoraId);
+            uint agoraId = string.IsNullOrEmpty(item.F_AgoraId) ? 0 : uint.Parse(item.F_AgoraId);
 
             mVOiceBlt.OnClickEvent = () =>
             {
-                TestHome.app.mRtcEngine.MuteRemoteAudioStream(agoiaId, mVOiceBlt.IsOn);
+                TestHome.app.mRtcEngine.MuteRemoteAudioStream(agoraId, mVOiceBlt.IsOn);
             };
 
             if (!string.IsNullOrEmpty(item.F_AgoraId))
@@ -386,7 +386,7 @@ public class RemoteUIManagerPC : RemoteUIManager
         UserInfo.Find("Account").GetComponent<Text>().text = UserLoad.mUserNiceName;
         UserInfo.Find("Logout").GetComponent<Button>().onClick.AddListener(() =>
       {
-          Global.Ins.AgoiaMan.onLeaveButtonClicked();
+          Global.Ins.AgoraMan.onLeaveButtonClicked();
       });
 
         Image Icon = UserInfo.Find("VideoView/Image/Image/Image").GetComponent<Image>();
