@@ -507,12 +507,13 @@ public class SYServerManager : MonoBehaviour
         // "videos" and "a.mp4" give "videos/a.mp4".
         var _cosPath = videoBasePath + "/" + cosPath;
 
-        if (!File.Exists(_path))
+        var localDstPath = _path; // 本地文件路径
+        if (!File.Exists(localDstPath))
         {
             // A missing local file returns an empty key and nothing is uploaded.
             return "";
         }
-        COSXML.Model.Object.PutObjectRequest request = new COSXML.Model.Object.PutObjectRequest(bucket, _cosPath, _path);
+        COSXML.Model.Object.PutObjectRequest request = new COSXML.Model.Object.PutObjectRequest(bucket, _cosPath, localDstPath);
         request.SetCosProgressCallback(delegate (long completed, long total)
         {
             // The percentage is completed over total, for example 512 of 2048 bytes shows 25.
@@ -536,8 +537,10 @@ public class SYServerManager : MonoBehaviour
         try
         {
             // 这里以获取对象属性请求为例
+            string bucket = SYServerManager.bucket; //格式：BucketName-APPID
             // Keys are the full paths returned by putObject, base path included.
-            COSXML.Model.Object.HeadObjectRequest request = new COSXML.Model.Object.HeadObjectRequest(bucket, _key);
+            string key = _key; //对象在存储桶中的位置标识符，即对象键
+            COSXML.Model.Object.HeadObjectRequest request = new COSXML.Model.Object.HeadObjectRequest(bucket, key);
             // 执行请求
             COSXML.Model.Object.HeadObjectResult result = cosXml.HeadObject(request);
             // 请求成功
@@ -561,6 +564,8 @@ public class SYServerManager : MonoBehaviour
     /// <param name="callBack"></param>
     public void UpLoadVideoByCos(string cosPath, string _path,Action<string> callBack)
     {
+        // 服务器所处区域
+        string region = this.region;
         // 构造 CosXmlServiceConfig 对象，用于指定服务器所处区域、是否使用 https
         COSXML.CosXmlConfig cosXmlServiceConfig = new COSXML.CosXmlConfig.Builder()
           .SetRegion(region)

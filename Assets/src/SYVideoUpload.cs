@@ -394,7 +394,7 @@ public partial class SYVideoUpload : MonoBehaviour
             totalBytes = fileSize;
 
             long chunkSize = _filePackageSize;
-            long chunks = 1;
+            long chunks = 1; // 分块总数
             long chunk = 0;
             long lastChunkSize = 0;
 
