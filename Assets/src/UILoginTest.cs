@@ -81,10 +81,11 @@ public class UILoginTest : UILoginBase
                 OrgList.Add(org);
             }
         }
+        string orgJson = DataManager.GetJsonFromObjList(OrgList);
 
-        // A user with two roles is sent to role selection; otherwise no screen is opened here.
-        if (DataManager.IsDoubleRole())
-            UIManager.Show("UISelectRole");
+        // HandlerUpdateUserInfoTest goes on to role selection or the login check.
+        Tips.Show("更新用户数据", -1);
+        ServerManager.UpdateUserInfo(userInfoJson, areasJson, orgJson, divisionJson, HandlerUpdateUserInfoTest);
     }
 
     private void HandlerUpdateUserInfoTest(bool succ, object obj)
@@ -94,7 +95,8 @@ public class UILoginTest : UILoginBase
         {
             if (DataManager.IsDoubleRole())
                 UIManager.Show("UISelectRole");
-
+            else
+                ServerManager.UserCheckLogin(HandlerUserCheckLogin);
         }
         else
         {
