@@ -50,7 +50,7 @@ public class RemoteViewForPC : MonoBehaviour
         EventCenter.AddEventListener(ConstMsg.Screen_ToFull, ScreenToFull);
     }
 
-    private void OnDestroy()
+    private void OnDisable()
     {
         EventCenter.RemoveEventListener(ConstMsg.Agora_AddRemoteView, AddRemoteView);
         EventCenter.RemoveEventListener(ConstMsg.Screen_ToFull, ScreenToFull);
@@ -113,8 +113,8 @@ public class RemoteViewForPC : MonoBehaviour
         mRoomMan = roomMan;
         mVideoSurface = roomMan.mRemoteVideoMan.ShowRemoteVideo<VideoSurface>(mViewRect);
         mVideoSurface.SetForUser(mCurrRemoteUid);
-        // Scale is relative to a 1920 wide design, e.g. 1280 pixels scales by 2/3. It multiplies,
-        // so each call compounds.
+        // Scale is relative to a 1920 wide design, e.g. 1280 pixels scales by 2/3. ShowRemoteVideo
+        // has just set the plane's scale from the view, so it is applied once.
         mVideoSurface.transform.localScale *= ((float)Screen.width / 1920);
         if (rote)
         {
@@ -129,7 +129,7 @@ public class RemoteViewForPC : MonoBehaviour
         // screen.
         ViewCurType = ViewCurType;
         yield return null;
-        mRoomMan.mRemoteVideoMan.ShowRemoteVideo<VideoSurface>(mViewRect);
+        mVideoSurface = mRoomMan.mRemoteVideoMan.ShowRemoteVideo<VideoSurface>(mViewRect);
 
         mVideoSurface.transform.localScale *= ((float)Screen.width / 1920);
     }
