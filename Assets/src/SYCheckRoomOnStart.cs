@@ -68,8 +68,8 @@ public class SYCheckRoomOnStart : MonoBehaviour
         else
         {
             Dictionary<string, string> data = new Dictionary<string, string>();
-            data.Add("companyName", "test");
-            data.Add("teamId", "1");
+            data.Add("companyName", SYLoadManager.Ins.MainUserInfo.F_UserCompany);
+            data.Add("teamId", "");
             data.Add("expertUniqueCode", SYLoadManager.Ins.MainUserInfo.F_UniqueCode);
             ServerMessManager.Ins.ExpertWaiting(data, (info) =>
             {

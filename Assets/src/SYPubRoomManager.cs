@@ -783,8 +783,8 @@ public class SYPubRoomManager : MonoBehaviour
     void GetUserList()
     {
         Dictionary<string, string> dic = new Dictionary<string, string>();
-        dic.Add("companyName", "test");
-        dic.Add("teamId", "1");
+        dic.Add("companyName", MainUserInfo.F_UserCompany);
+        dic.Add("teamId", "");
         dic.Add("expertUniqueCode", MainUserInfo.F_UniqueCode);
         ServerMessManager.Ins.ExpertWaiting(dic, (info) => {
             if (info.state == "success" && !string.IsNullOrEmpty(info.data))
