@@ -547,6 +547,9 @@ public class JobsOldTests : PlayerTest
         Assert.Equal("1", (string)StoredUser("U3001_002")["F_UsingMark"]);
         Assert.Equal((string)StoredUser("U3001_002")["F_UserToken"], PlayerPrefs.GetString(SYLoadManager.TokenKey));
         Assert.Equal("U3001_002", UserLoad.mUserAccount);
+        // The areas and products fetched at login are the ones the user info update sends.
+        Assert.NotEmpty((List<AreasDTO>)typeof(SYLoadManager).GetField("AreasList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(load));
+        Assert.NotEmpty((List<ProductDTO>)typeof(SYLoadManager).GetField("ProductList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(load));
     }
 
     [Fact]
@@ -844,6 +847,22 @@ public class JobsOldTests : PlayerTest
         Host.Frame();
         Assert.Equal(0, root.childCount);
         Assert.Equal(1, draw.m_numSignID);
+    }
+
+    [Fact]
+    public void ThePlacedModelFollowsTheWholeDrag()
+    {
+        Global global = ChannelScene(0);
+        TestHome.app.mUserType = (int)UserType.Normal;
+        Make("Main Camera/CamDir", typeof(GetCamHorDir));
+        GameObject model = Make("Model");
+        SetField(Find("FileTransManager/FileTransManager").GetComponent<FileTransManager>(), "mPutModel", model);
+        global.DrawTouSrc.m_currentTool = CDrawLineForMessage.CURRENTTOOL.MODEL;
+        Host.Frame();
+
+        // 120 px to the right, 10 px a frame: the model goes 0.12 along the camera's right, though it moves only every 0.1 s.
+        Stroke(Enumerable.Range(0, 13).Select(i => new Vector2(400 + 10 * i, 400)).ToArray());
+        Assert.Equal(0.12f, model.transform.position.x, 2);
     }
 
     [Fact]

@@ -755,17 +755,15 @@ public class FileTransManager : MonoBehaviour
                 mLastDTouCenter = t;
                 mlastTouchTime = Time.time;
             }
-            // Rotation is applied at most every 0.1 s, and the delta is measured from the previous
-            // frame's centre, which is updated each frame. A 50 px move to the left turns the
-            // model 10° about Y.
+            // Rotation is applied at most every 0.1 s, and the delta is measured from the centre
+            // where it was last applied. A 50 px move to the left turns the model 10° about Y.
             if (Time.time - mlastTouchTime > 0.1f)
             {
                 float k = (mLastDTouCenter.x - t.x) / 5f;
                 mPutModel.transform.Rotate(0, k, 0);
                 mlastTouchTime = Time.time;
+                mLastDTouCenter = t;
             }
-
-            mLastDTouCenter = t;
 
 
         }
@@ -787,9 +785,8 @@ public class FileTransManager : MonoBehaviour
                 Vector3 moveValue = GetCamHorDir.Instance.GetDirX() * temp.x / 1000f + GetCamHorDir.Instance.GetDirZ() * temp.y / 1000f;
                mPutModel.transform.Translate(moveValue, Space.World);
                 mlastTouchTime = Time.time;
+                mLastDTouCenter = t;
             }
-
-            mLastDTouCenter = t;
         }
         else if (Input.GetMouseButton(0))
         {

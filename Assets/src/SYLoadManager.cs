@@ -273,10 +273,12 @@ public class SYLoadManager : MonoBehaviour
         {
             if (res.result == 1 && res.data != null)
             {
+                AreasList = res.data;
                 SYServerManager.Ins.ProduceOfExpertise(result =>
                 {
-                    if (res.result == 1 && result.data != null)
+                    if (result.result == 1 && result.data != null)
                     {
+                        ProductList = result.data;
                         if (finish == false)
                         {
                             callback?.Invoke();
