@@ -36,12 +36,15 @@ public class RulesTests : PlayerTest
     {
         AgoraStreamMsg msg = new GameObject("Agora").AddComponent<AgoraStreamMsg>();
         MethodInfo parse = typeof(AgoraStreamMsg).GetMethod("GetMesData", BindingFlags.NonPublic | BindingFlags.Instance);
-        MesData data = (MesData)parse.Invoke(msg, new object[] { "T=11;S=005;F=abc.pdf;x;D=oops;U=7" });
+        MesData data = (MesData)parse.Invoke(msg, new object[] { "T=11;S=005;F=abc=1.pdf;x;D=oops;U=7" });
         Assert.Equal(11, data.T);
         Assert.Equal("005", data.S);
-        Assert.Equal("abc.pdf", data.F);
+        Assert.Equal("abc=1.pdf", data.F);
         Assert.Equal(1, data.D);
         Assert.Equal(7u, data.U);
+        // The room's own parser keeps an '=' in a chat text too.
+        RemoteControlManager room = new GameObject("RemoteControlManager").AddComponent<RemoteControlManager>();
+        Assert.Equal("1+1=2", room.GetMesData("T=" + (int)SendCmdState.CHAT + ";F=1+1=2").F);
     }
 
     [Fact]
@@ -78,6 +81,22 @@ public class RulesTests : PlayerTest
         Assert.False(content.GetChild(1).gameObject.activeSelf);
         list.ClearItems();
         Assert.Equal(-1, list.IndexSelected());
+    }
+
+    [Fact]
+    public void AGroupFilledWhileHiddenFitsItsItemsOnceShown()
+    {
+        GameObject go = new GameObject("List", typeof(RectTransform));
+        go.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 150);
+        go.AddComponent<GridLayoutGroup>().cellSize = new Vector2(600, 150);
+        new GameObject("Item", typeof(RectTransform)).transform.SetParent(go.transform);
+        GroupSize group = go.AddComponent<GroupSize>();
+        Host.RunFrames(2);
+        go.SetActive(false);
+        for (int i = 0; i < 3; i++) group.AddChildByOrder().SetActive(true);
+        go.SetActive(true);
+        Host.RunFrames(2);
+        Assert.Equal(450, go.GetComponent<RectTransform>().sizeDelta.y);
     }
 
     [Fact]

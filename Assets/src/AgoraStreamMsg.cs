@@ -339,11 +339,11 @@ public class AgoraStreamMsg : MonoBehaviour
     {
         MesData msg = new MesData();
         // Pairs without '=' are skipped, and a repeated key keeps its last value. A numeric value
-        // that fails to parse keeps the default. "F=a=b" yields F="a".
+        // that fails to parse keeps the default. "F=a=b" yields F="a=b".
         string[] sArray = _data.Split(new char[1] { ';' });
         foreach (string str in sArray)
         {
-            string[] sArr2 = str.Split(new char[1] { '=' });
+            string[] sArr2 = str.Split(new char[1] { '=' }, 2);
             if (sArr2.Length < 2)
             {
                 continue;

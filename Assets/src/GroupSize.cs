@@ -40,6 +40,10 @@ public class GroupSize : MonoBehaviour
     {
         InitOnEnable?.Invoke();
         InitOnEnable = null;
+        if (mFinishInit)
+        {
+            StartCoroutine(AdjustGroupSize());
+        }
     }
 
     IEnumerator OnUIInitFinish(Action callBack = null)
@@ -108,7 +112,8 @@ public class GroupSize : MonoBehaviour
             item = transform.GetChild(id + 1).gameObject;
         }
 
-        if (adjustSize)
+        // A coroutine can't start on an inactive object; OnEnable resizes once it is shown.
+        if (adjustSize && gameObject.activeInHierarchy)
         {
             StartCoroutine(AdjustGroupSize());
         }

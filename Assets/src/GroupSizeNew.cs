@@ -105,8 +105,8 @@ public class GroupSizeNew : MonoBehaviour
             item = transform.GetChild(id + 1).gameObject;
         }
 
-        // StartCoroutine throws on an inactive object. OnEnable's AdjustGroupSizeNow covers the
-        // resize once the object is shown.
+        // StartCoroutine doesn't start on an inactive object. OnEnable's AdjustGroupSizeNow covers
+        // the resize once the object is shown.
         if (adjustSize&& gameObject.activeInHierarchy)
         {
             StartCoroutine(AdjustGroupSize());

@@ -811,7 +811,7 @@ public partial class RemoteControlManager : MonoBehaviour
 		string[] mStrs = _data.Split(';');
 		foreach (string _s in mStrs)
 		{
-			string[] mVals = _s.Split('=');
+			string[] mVals = _s.Split(new char[] { '=' }, 2);
 			switch (mVals[0])
 			{
 				case "T":
