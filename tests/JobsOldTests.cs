@@ -547,6 +547,7 @@ public class JobsOldTests : PlayerTest
         Assert.Equal("1", (string)StoredUser("U3001_002")["F_UsingMark"]);
         Assert.Equal((string)StoredUser("U3001_002")["F_UserToken"], PlayerPrefs.GetString(SYLoadManager.TokenKey));
         Assert.Equal("U3001_002", UserLoad.mUserAccount);
+        Assert.Equal("D01", (string)StoredUser("U3001_002")["F_UserCompany"]);
         // The areas and products fetched at login are the ones the user info update sends.
         Assert.NotEmpty((List<AreasDTO>)typeof(SYLoadManager).GetField("AreasList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(load));
         Assert.NotEmpty((List<ProductDTO>)typeof(SYLoadManager).GetField("ProductList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(load));

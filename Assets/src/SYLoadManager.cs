@@ -328,6 +328,8 @@ public class SYLoadManager : MonoBehaviour
 
                     MainUserInfo.F_UserExpertiseAreas = GetAreasStrFormList(res.data.areasList);
                     MainUserInfo.F_UserHeaderUrl = res.data.headIco;
+                    MainUserInfo.F_UserCompany = res.data.divisionId;
+                    MainUserInfo.F_UserDepartment = res.data.orgId;
 
                     if (res.data.isExpert == 1)
                     {
