@@ -84,9 +84,9 @@ public class SYCheckRoomOnStart : MonoBehaviour
     }
     void CheckUseingMask(string mask)
     {
-        // Any using mark other than "4" is taken as the room being gone. Leaving goes through the
-        // quit button so the same handler runs as for a manual exit.
-        if (mask != "4")
+        // Any using mark other than "4" or "7" (both in a room) is taken as the room being gone.
+        // Leaving goes through the quit button so the same handler runs as for a manual exit.
+        if (mask != "4" && mask != "7")
         {
             QiutBtn.onClick.Invoke();
             UIManagerOld.Ins.ShowTips("通话结束：房间已解散", 3);
