@@ -411,6 +411,8 @@ public class JobsOldTests : PlayerTest
     public void LogsInWithAccountAndPassword()
     {
         SYLoginScene();
+        // A token left from an earlier session does not stand in the way.
+        PlayerPrefs.SetString("Token", "earlier-token");
         Do("type Canvas/LoadRoot/Account " + UserPhone);
         Do("type Canvas/LoadRoot/Password old-user");
         Do("click Canvas/LoadRoot/LoadBtn");
@@ -419,6 +421,11 @@ public class JobsOldTests : PlayerTest
         Assert.Equal("U3001", UserLoad.mUserAccount);
         Assert.Equal("1", (string)StoredUser("U3001_002")["F_UsingMark"]);
         Assert.Equal((string)StoredUser("U3001_002")["F_UserToken"], PlayerPrefs.GetString("Token"));
+        // The keep-alive check keeps a session that no one took over.
+        bool? alive = null;
+        UserLoad.Ins.SendLiveMess(ok => alive = ok);
+        Wait(() => alive != null, 5, "the keep-alive check");
+        Assert.True(alive);
 
         // Another device logs the account in: the keep-alive check (every 20 s) logs this one out.
         Peer("UserCheckLogin_31", "userUniqueCode=U3001_002");

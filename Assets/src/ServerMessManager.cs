@@ -1070,7 +1070,7 @@ public class ServerMessManager : MonoBehaviour
 
         string header = token == null ? "" : ("&authToken=" + token);
         string url = HttpDomName + CheckLoadAPI + string.Format("userAccount={0}&password={1}", Uri.EscapeDataString(account ?? ""), Uri.EscapeDataString(Password ?? ""));
-        string res = await WebRequestGet(url);
+        string res = await WebRequestGet(url, false);
         RequestInfo resLoadInfo = JsonUtility.FromJson<RequestInfo>(res);
         mUserInfo = JsonUtility.FromJson<UserInfo>(resLoadInfo.data.ToString());
 
@@ -1680,6 +1680,7 @@ public class ServerMessManager : MonoBehaviour
     {
         print("用WWW下载安装包");
 
+        StartDLApk = true;
         WWW www = new WWW(_Url);
         StartCoroutine(ShowApkProgress(www, progress));
 

@@ -423,6 +423,8 @@ public class UserLoad : MonoBehaviour
                 PlayerPrefs.SetString("Token", newUser.F_UserToken);
                 PushManager.SetAlias(mUserAccount);
                 mFID = newUser.F_Id;
+                // ServerMessManager signs its requests with SYLoadManager's user.
+                SYLoadManager.Ins.MainUserInfo = JsonUtility.FromJson<global::UserInfo>(res.data);
 
                 mTokenReady = true;
                 if (UserType == 1)
