@@ -169,6 +169,11 @@ public class JobsOldTests : PlayerTest
         target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
     }
 
+    static T GetField<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+    }
+
     /// <summary>A stroke with the mouse through the given screen points (down, moves, up), a frame each.</summary>
     static void Stroke(params Vector2[] points)
     {
@@ -556,8 +561,8 @@ public class JobsOldTests : PlayerTest
         Assert.Equal("U3001_002", UserLoad.mUserAccount);
         Assert.Equal("D01", (string)StoredUser("U3001_002")["F_UserCompany"]);
         // The areas and products fetched at login are the ones the user info update sends.
-        Assert.NotEmpty((List<AreasDTO>)typeof(SYLoadManager).GetField("AreasList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(load));
-        Assert.NotEmpty((List<ProductDTO>)typeof(SYLoadManager).GetField("ProductList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(load));
+        Assert.NotEmpty(GetField<List<AreasDTO>>(load, "AreasList"));
+        Assert.NotEmpty(GetField<List<ProductDTO>>(load, "ProductList"));
     }
 
     [Fact]
@@ -911,7 +916,7 @@ public class JobsOldTests : PlayerTest
         view.sizeDelta = new Vector2(1200, 675);
         view.position = new Vector3(900, 500, 0);
         RemoteControlManager rc = Find("RemoteControlManager").GetComponent<RemoteControlManager>();
-        ScreenInfo mine = (ScreenInfo)rc.GetType().GetField("mYViewInfo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(rc);
+        ScreenInfo mine = GetField<ScreenInfo>(rc, "mYViewInfo");
         ScreenInfo phone = new ScreenInfo(1080, 1920);
         foreach (Vector3 p in new[] { new Vector3(700, 400, 0), new Vector3(1100, 650, 0), new Vector3(900, 500, 0) })
         {
